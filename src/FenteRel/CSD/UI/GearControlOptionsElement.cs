@@ -1,0 +1,99 @@
+using Sirenix.OdinInspector;
+using System.Collections.Generic;
+using System.Linq;
+using FenteRel.ScriptableFramework.Sound;
+using FenteRel.VPExtensions;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FenteRel.CSD.UI
+{
+    using DoTweenExtension = com.FenteRel.DOTweenExtension;
+
+    [System.Serializable]
+    public class GearControlChangedEvent : UnityEngine.Events.UnityEvent<GearControlType> { }
+    /// <summary>
+    /// Picker that cycles through the gear control types a preset supports, with one tween per
+    /// type.
+    /// </summary>
+    public class GearControlOptionsElement : SerializedMonoBehaviour
+    {
+        [FoldoutGroup("Tween Objects")]
+        public Dictionary<GearControlType, DoTweenExtension.UITweenOdin> gearOptions;
+        [SerializeField]
+        [FoldoutGroup("Change Event")]
+        public GearControlChangedEvent changeEvent;
+        [FoldoutGroup("Sound")]
+        [Header("Sound")]
+        public FmodSoundSequence buttonSound;
+        [SerializeField] List<GearControlType> supportedItems;
+        [SerializeField] int selectedOption = 0;
+
+        /// <summary>
+        /// Expects type to be in supportedItems. If it is not, IndexOf gives -1 and the next step
+        /// will index out of range.
+        /// </summary>
+        public void Set(GearControlType type)
+        {
+            gearOptions[supportedItems[selectedOption]].PlayTweenOut();
+            selectedOption = supportedItems.IndexOf(type);
+            gearOptions[type].PlayTweenIn();
+            changeEvent?.Invoke(type);
+        }
+        /// <summary>
+        /// An empty list deactivates the object, but the code goes on and activates it again, and
+        /// Set then fails on the empty list.
+        /// </summary>
+        public void SetSupported(List<GearControlType> types, GearControlType selected)
+        {
+            if (types == null || types.Count <= 0)
+            {
+                this.gameObject.SetActive(false);
+            }
+            // Tweens out the previous selection only while the old index is still valid for the
+            // old list.
+            if (supportedItems != null && supportedItems.Count > selectedOption)
+                gearOptions[supportedItems[selectedOption]].PlayTweenOut();
+            this.gameObject.SetActive(true);
+            supportedItems = types;
+            selectedOption = 0;
+            Set(selected);
+        }
+        public int GetIndexOfItem(GearControlType key)
+        {
+            // This index comes from the dictionary's key order, not from supportedItems.
+            return gearOptions.Keys.ToList().IndexOf(key);
+        }
+        /// <summary>
+        /// Steps forward through the supported types and wraps from the last back to the first.
+        /// </summary>
+        public void NextOptions()
+        {
+            buttonSound.PlaySequence();
+            gearOptions[supportedItems[selectedOption]].PlayTweenOut();
+            selectedOption++;
+            if (selectedOption >= supportedItems.Count)
+            {
+                selectedOption = 0;
+            }
+            gearOptions[supportedItems[selectedOption]].PlayTweenIn();
+            changeEvent?.Invoke(supportedItems[selectedOption]);
+        }
+        /// <summary>
+        /// Steps backward through the supported types and wraps from the first to the last.
+        /// </summary>
+        public void PrevOptions()
+        {
+            buttonSound.PlaySequence();
+            gearOptions[supportedItems[selectedOption]].PlayTweenOut();
+            selectedOption--;
+            if (selectedOption < 0)
+            {
+                selectedOption = supportedItems.Count - 1;
+            }
+            gearOptions[supportedItems[selectedOption]].PlayTweenIn();
+            changeEvent?.Invoke(supportedItems[selectedOption]);
+
+        }
+    }
+}

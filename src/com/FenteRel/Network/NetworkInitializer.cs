@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace com.FenteRel.Network
+{
+	public class NetworkInitializer : MonoBehaviour
+	{
+		[Tooltip ("Settings for specific network, create from Assets/Create/Network")]
+		public NetworkSettings settings;
+		public NetworkSource networkSource = NetworkSource.UNet;
+		/// <summary>
+		/// Creates the network manager only if none exists, so several initializers in scenes do
+		/// not make duplicates.
+		/// </summary>
+		public void Awake ()
+		{
+			if (FindObjectOfType<NetworkManager> () == null) {
+				GameObject obj = new GameObject ("Network Manager");
+				obj.AddComponent<NetworkManager> ().Init (networkSource, settings);
+				
+			}
+		}
+	}
+}
