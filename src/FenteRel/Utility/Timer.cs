@@ -1,4 +1,3 @@
-using FenteRel.Levels;
 using UnityEngine;
 
 namespace FenteRel.Utility

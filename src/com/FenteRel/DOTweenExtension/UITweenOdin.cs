@@ -411,7 +411,7 @@ namespace com.FenteRel.DOTweenExtension {
             Tweener tween = this.rectTrans.DOAnchorPos3D(pos, tweener.positionTweener.settings.duration)
                 .SetDelay(tweener.positionTweener.settings.delay);
 
-            if (tweener.positionTweener.settings.easeType == EaseTypeOdin.DOTweenEase) {
+            if (tweener.positionTweener.settings.easeType == UITweenEaseTypeOdin.Standard) {
                 tween.SetEase(tweener.positionTweener.settings.ease);
             } else {
                 tween.SetEase(tweener.positionTweener.settings.easeCurve);
@@ -438,7 +438,7 @@ namespace com.FenteRel.DOTweenExtension {
             Tweener tween = this.rectTrans.DOLocalRotate(tweener.roatationTweener.toRotation.ToVector3(this.rectTrans.localEulerAngles), tweener.roatationTweener.settings.duration, mode: RotateMode.Fast)
                 .SetDelay(tweener.roatationTweener.settings.delay);
 
-            if (tweener.roatationTweener.settings.easeType == EaseTypeOdin.DOTweenEase) {
+            if (tweener.roatationTweener.settings.easeType == UITweenEaseTypeOdin.Standard) {
                 tween.SetEase(tweener.roatationTweener.settings.ease);
             } else {
                 tween.SetEase(tweener.roatationTweener.settings.easeCurve);
@@ -463,7 +463,7 @@ namespace com.FenteRel.DOTweenExtension {
             Tweener tween = this.rectTrans.DOScale(tweener.scaleTweener.toScale.ToVector3(this.rectTrans.localScale), tweener.scaleTweener.settings.duration)
                 .SetDelay(tweener.scaleTweener.settings.delay);
 
-            if (tweener.scaleTweener.settings.easeType == EaseTypeOdin.DOTweenEase) {
+            if (tweener.scaleTweener.settings.easeType == UITweenEaseTypeOdin.Standard) {
                 tween.SetEase(tweener.scaleTweener.settings.ease);
             } else {
                 tween.SetEase(tweener.scaleTweener.settings.easeCurve);
@@ -497,7 +497,7 @@ namespace com.FenteRel.DOTweenExtension {
                    .SetDelay(tweener.fadeTweener.settings.delay);
             }
 
-            if (tweener.fadeTweener.settings.easeType == EaseTypeOdin.DOTweenEase) {
+            if (tweener.fadeTweener.settings.easeType == UITweenEaseTypeOdin.Standard) {
                 tween.SetEase(tweener.fadeTweener.settings.ease);
             } else {
                 tween.SetEase(tweener.fadeTweener.settings.easeCurve);
