@@ -1,6 +1,6 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using FenteRel.CSD.Manager;
+using static FenteRel.CSD.Manager;
 namespace speedhackdetector
 {
     /// <summary>

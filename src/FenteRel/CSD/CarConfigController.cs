@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using VehiclePhysics;
+using Engine = FenteRel.Upgrades.Engine;
 
 namespace FenteRel.CSD
 {

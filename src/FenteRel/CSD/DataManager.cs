@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using com.FenteRel.Network;
-using com.FenteRel.Utility;
 using Newtonsoft.Json;
 using FenteRel.CSD.Data;
 using FenteRel.Upgrades;

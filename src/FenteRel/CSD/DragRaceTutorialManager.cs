@@ -1,9 +1,4 @@
-using FenteRel.CSD.Boosting;
-using FenteRel.CSD.Store;
-using FenteRel.CSD.Boosting;
-using FenteRel.CSD.Events;
 using FenteRel.CSD.UI;
-using FenteRel.ScriptableFramework.Events;
 using FenteRel.ScriptableFramework.Variables;
 using FenteRel.VPExtensions;
 using DG.Tweening;

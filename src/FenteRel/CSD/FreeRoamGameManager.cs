@@ -8,8 +8,6 @@ using MarchingBytes;
 using UnityEngine;
 using FenteRel.CSD.Network;
 using FenteRel.CSD.UI;
-using com.FenteRel.UI;
-using com.FenteRel.ScriptableFramework.Variables;
 using FenteRel.ProCamera;
 using Cinemachine;
 

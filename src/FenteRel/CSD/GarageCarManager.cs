@@ -1,5 +1,4 @@
 using System.Collections;
-using FenteRel.Config.Data;
 using FenteRel.CSD.Data;
 using FenteRel.CSD.UI;
 using FenteRel.ScriptableFramework.Variables;
@@ -157,7 +156,7 @@ namespace FenteRel.CSD
 
         private IEnumerator WaitForReplayEnd()
         {
-            while (carInReplay.state != VPReplayCustom.ReplayState.Paused) yield return 0;
+            while (carInReplay.state != VPReplayCustom.State.Idle) yield return 0;
 
             StopCoroutine("InitializeDummyCar");
             Destroy(dummyCar);

@@ -1,7 +1,6 @@
 using System.Collections;
 using FenteRel.CSD.UI;
 using FenteRel.CSD.Utility;
-using FenteRel.CSD.Views;
 using FenteRel.ProCamera;
 using FenteRel.ScriptableFramework;
 using FenteRel.ScriptableFramework.Variables;
@@ -11,8 +10,6 @@ using UnityEngine;
 using UnityEngine.Playables;
 using VehiclePhysics;
 using Cinemachine;
-using FenteRel.Common.UI;
-using FenteRel.Services;
 
 namespace FenteRel.CSD
 {

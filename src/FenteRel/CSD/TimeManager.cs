@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using FenteRel.Common;
-using FenteRel.Services;
 using UnityEngine;
 
 namespace FenteRel.CSD

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
-using FenteRel.Config.Data;
 using FenteRel.CSD.UI;
 using UnityEngine;
 

@@ -63,7 +63,7 @@ namespace FenteRel.CharacterController {
         }
 
         void SetCamera() {
-            Camera cam = Utility.FindCamera(this.gameObject);
+            Camera cam = Opsive.ThirdPersonController.Utility.FindCamera(this.gameObject);
             cam.GetComponent<CameraController>().Character = m_player;
         }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using VehiclePhysics;
-using FenteRel.CSD.Vehicles;
 using FenteRel.CSD.Utility;
 
 namespace FenteRel.VPExtensions

@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using VehiclePhysics;
-using FenteRel.CSD.Vehicles;
 using FenteRel.CSD.Utility;
 
 namespace FenteRel.VPExtensions

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityEngine.Internal;
 using VehiclePhysics;
 
 namespace FenteRel.VPExtensions

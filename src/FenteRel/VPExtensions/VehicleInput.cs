@@ -5,12 +5,13 @@ namespace FenteRel.VPExtensions
 {
     public enum SteerControlType
     {
-        None, SimpleSteer, DoubleSteer, JoyStickSteer, ArrowButtons, SwipeControl
+        None, SimpleSteer, DoubleSteer, JoyStickSteer, ArrowButtons, SwipeControl,
+        Touch, Wheel, Tilt, Button = ArrowButtons, Swipe = SwipeControl
     }
 
     public enum ThrottleControlType
     {
-        None, SimpleThottle, DoubleThottle
+        None, SimpleThottle, DoubleThottle, Button, Touch
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using FenteRel.CSD.Data;
-using FenteRel.Services;
 using FenteRel.VPExtensions;
 using UnityEngine;
 

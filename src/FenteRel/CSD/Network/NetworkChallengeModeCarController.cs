@@ -1,9 +1,7 @@
 using System.Collections;
-using FenteRel.Common;
-using FenteRel.Common.Data;
 using FenteRel.CSD.Data;
-using FenteRel.Services;
 using FenteRel.VPExtensions;
+using VehiclePhysics;
 using UnityEngine;
 
 namespace FenteRel.CSD.Network

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using FenteRel.VPExtensions;
 using FenteRel.CSD.Data;
-using FenteRel.CSD.Data.InputControl;
 
 namespace FenteRel.CSD.Network
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Photon;
 using VehiclePhysics;
 using FenteRel.CSD.Data;
-using FenteRel.CSD.Data.InputControl;
 
 namespace FenteRel.CSD.Network
 {

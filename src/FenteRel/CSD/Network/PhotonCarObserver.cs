@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using FenteRel.CSD.Data;
-using FenteRel.CSD.Data.InputControl;
 using FenteRel.VPExtensions;
 
 namespace FenteRel.CSD.Network

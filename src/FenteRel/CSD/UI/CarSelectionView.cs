@@ -135,7 +135,7 @@ namespace FenteRel.CSD.UI
             {
                 backButtonTween.PlayTweenIn();
                 performanceRectTween.PlayTweenIn();
-                GarageUIManager.GetView<UIBlurImageHelper>().EnableBlur(enabled: true, maskType);
+                GarageUIManager.GetView<UIBlurImageHelper>().EnableBlur(true, maskType);
             }
 
             View.UnityAnalyticsManager.LogEvent("Selected Car", selectedCarConfig.carName);
@@ -330,7 +330,7 @@ namespace FenteRel.CSD.UI
         {
             backButtonTween.PlayTweenOut();
             performanceRectTween.PlayTweenOut();
-            GarageUIManager.GetView<UIBlurImageHelper>().EnableBlur(enabled: true, MaskType.Bottom);
+            GarageUIManager.GetView<UIBlurImageHelper>().EnableBlur(true, MaskType.Bottom);
 
 
             // torqueSlider and shiftTimeSlider text are not set here or in SetSliderAnimation.

@@ -151,7 +151,7 @@ namespace FenteRel.CSD.UI
             AdManager.onAdShowSuccessfully += AdManager_onAdShowSuccessfully;
             AdManager.onFailedToShowAd += AdManager_onFailedToShowAd;
             AdManager.onNoAdAvailable += AdManager_onNoAdAvailable;           
-            View.AdManager.ShowVideo("Bonus_VideoAd_Reward",isRewarded: false);
+            View.AdManager.ShowVideo("Bonus_VideoAd_Reward", false);
             bonusRewardTween.PlayTweenOut();
         }
 

@@ -3,7 +3,6 @@ using NiobiumStudios;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FenteRel.CSD.Local_Notification;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using com.FenteRel.DOTweenExtension;
 using DG.Tweening;
 using I2.Loc;
-using Photon.Pun;
 using Sirenix.OdinInspector;
 using System.Collections;
 using System.Collections.Generic;
@@ -530,7 +529,7 @@ namespace FenteRel.CSD.UI
             AdManager.onAdShowSuccessfully += AdManager_onAdShowSuccessfully;
             AdManager.onFailedToShowAd += AdManager_onFailedToShowAd;
             AdManager.onNoAdAvailable += AdManager_onNoAdAvailable;
-            View.AdManager.ShowVideo("Bonus_VideoAd_Reward");
+            View.AdManager.ShowVideo("Bonus_VideoAd_Reward", false);
             // The bonus button is hidden whatever the ad outcome, so the bonus can only be asked
             // for once per showing of this view.
             bonusRewardView.PlayTweenOut();

@@ -4,16 +4,14 @@ using Sirenix.OdinInspector;
 using System;
 using System.Linq;
 using FenteRel.CSD.Data;
-using FenteRel.CSD.Manager;
-using FenteRel.CSD.Powerup;
 using FenteRel.CSD.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Network = com.FenteRel.Network;
 
 namespace FenteRel.CSD.UI
 {
+    using Network = com.FenteRel.Network;
     /// <summary>
     /// Row for one open room in the room list; it keeps its index into GameListView.CurrentRooms
     /// and refreshes itself from that entry every frame.

@@ -1,20 +1,17 @@
 using ExitGames.Client.Photon;
-using Photon.Chat;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System.Collections;
 using System.Collections.Generic;
 using FenteRel.CSD.Data;
-using FenteRel.CSD.Manager;
 using FenteRel.CSD.Utility;
-using FenteRel.GameModePropertyShareManager.Data;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Network = com.FenteRel.Network;
 
 namespace FenteRel.CSD.UI
 {
+    using Network = com.FenteRel.Network;
     /// <summary>
     /// Lobby for the current room: lists its players, shows the chosen mode, and shows the start
     /// button only to the master client.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using I2.Loc;
 using Newtonsoft.Json;
-using FenteRel.CSD.Managers;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

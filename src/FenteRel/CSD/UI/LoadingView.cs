@@ -3,7 +3,7 @@ namespace FenteRel.CSD.UI
     using UnityEngine;
     using UnityEngine.UI;
     using TMPro;
-    using Utility;
+    using FenteRel.Utility;
     using Sirenix.OdinInspector;
 
     /// <summary>

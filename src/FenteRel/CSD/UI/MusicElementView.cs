@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Network = com.FenteRel.Network;
 
 namespace FenteRel.CSD.UI
 {
+    using Network = com.FenteRel.Network;
     /// <summary>
     /// Row for one track in the music list; it reuses the room-row layout and keeps its track index
     /// in roomIndex.

@@ -1,7 +1,5 @@
 using ExitGames.Client.Photon;
-using Photon.Chat;
 using System.Collections.Generic;
-using FenteRel.CSD.Manager;
 using FenteRel.CSD.Utility;
 using UnityEngine;
 using UnityEngine.UI;

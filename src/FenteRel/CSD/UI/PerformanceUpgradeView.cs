@@ -599,7 +599,7 @@ namespace FenteRel.CSD.UI
             transmissionAccelerationSlider.SetUpgradSliderValue((float)Math.Round(acceleration - accelerationSlider.CurrentValue, 2), false);
 
             float performance = (float)Math.Round(Mathf.InverseLerp(0, 5, powerMarkValue + torqueMarkValue + speedMarkValue + shiftMarkValue + accMarkValue ) * 100, 2);
-            performanceSlider.SetUpgradSliderValue(performance, false);
+            performanceSlider.SetUpgradSliderValue(performance - performanceSlider.CurrentValue, false);
         }
 
         private float CalculateCarPerformance()

@@ -1,10 +1,10 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Network = com.FenteRel.Network;
 
 namespace FenteRel.CSD.UI
 {
+    using Network = com.FenteRel.Network;
     /// <summary>
     /// One player row in the lobby; playerId lets the lobby find the row again when that player
     /// leaves.

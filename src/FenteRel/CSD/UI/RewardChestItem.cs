@@ -1,5 +1,4 @@
 using DG.Tweening;
-using com.FenteRel.ASM;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,16 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FenteRel.CSD.EntitySystem;
-using FenteRel.CSD.Interface;
-using FenteRel.CSD.Managers;
-using FenteRel.CSD.VehicleSystem;
-using FenteRel.Pool;
 using FenteRel.ScriptableFramework;
 using FenteRel.ScriptableFramework.Variables;
-using FenteRel.VehicleSystem;
 using FenteRel.VPExtensions;
-using FenteRel.VPExtensions.TerrainCollision;
 using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.OdinInspector;

@@ -1,5 +1,3 @@
-using FenteRel.CSD.Interface;
-using FenteRel.Pool;
 using FenteRel.ScriptableFramework;
 using FenteRel.ScriptableFramework.Variables;
 using UnityEngine;

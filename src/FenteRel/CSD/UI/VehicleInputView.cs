@@ -1,4 +1,3 @@
-using FenteRel.CSD.Interface;
 using FenteRel.ScriptableFramework;
 using FenteRel.ScriptableFramework.Variables;
 using UnityEngine;

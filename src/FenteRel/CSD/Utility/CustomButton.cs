@@ -1,5 +1,4 @@
 using UnityEngine.EventSystems;
-using FenteRel.CSD.Manager;
 using FenteRel.CSD.UI;
 using System.Collections;
 using Sirenix.OdinInspector;

@@ -40,7 +40,7 @@ namespace FenteRel.ThirdPersonController.Integration.Photon
             m_animatorMonitor = GetComponent<PUNAnimatorMonitor>();
             ikController = GetComponent<FinalIKControllerBridge>();
 
-            SharedManager.InitializeSharedFields(Utility.FindCamera(gameObject).gameObject, this);
+            SharedManager.InitializeSharedFields(Opsive.ThirdPersonController.Utility.FindCamera(gameObject).gameObject, this);
 
             if (m_view.isMine == false)
             {

@@ -33,7 +33,7 @@ namespace FenteRel.ThirdPersonController.Integrations.EVP
 
             m_Rigidbody = GetComponent<Rigidbody>();
             m_PlayerInput = GetComponent<PlayerInput>();
-            var camera = Utility.FindCamera(gameObject);
+            var camera = Opsive.ThirdPersonController.Utility.FindCamera(gameObject);
             m_CameraHandler = camera.GetComponent<CameraHandler>();
             m_CameraController = camera.GetComponent<CameraController>();
             m_VPCameraController = camera.GetComponentInParent<VPCameraController>();

@@ -1,0 +1,9 @@
+namespace FenteRel.CSD.UI
+{
+    /// <summary>
+    /// UI manager of the offline free roam scene.
+    /// </summary>
+    public class GamePlayUI : GamePlayUIManager
+    {
+    }
+}

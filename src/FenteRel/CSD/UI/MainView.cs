@@ -1,0 +1,9 @@
+namespace FenteRel.CSD.UI
+{
+    /// <summary>
+    /// Home screen of the garage.
+    /// </summary>
+    public class MainView : View
+    {
+    }
+}
