@@ -46,6 +46,13 @@ namespace UnityEngine.Hosting
             SceneLoader.LoadNow(i, SceneManagement.LoadSceneMode.Single);
         }
 
+        // Applies the serialized-field defaults to every script under root, inactive ones too, as Unity's loader does when
+        // a scene loads; a scene builder calls it after setting its references and before activating its objects.
+        public static void LoadSerializedDefaults(GameObject root)
+        {
+            foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true)) if (!mb.m_Awoken) Defaults.Apply(mb);
+        }
+
         public static IEnumerable<GameObject> AllGameObjects { get { return World.LiveGameObjects(); } }
 
         public static void RunFrames(int count) { for (int i = 0; i < count && !QuitRequested; i++) RunFrame(); }

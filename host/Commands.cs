@@ -1,0 +1,76 @@
+// The typed commands: what a player's taps on the scene's buttons do, plus waiting and looking at the screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using FenteRel.CSD.UI;
+using UnityEngine;
+using UnityEngine.Hosting;
+
+namespace Host
+{
+    public static class Commands
+    {
+        public static bool Run(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            Console.WriteLine("> " + line.Trim());
+            try
+            {
+                switch (words[0])
+                {
+                    case "quit": return false;
+                    case "wait": UnityHost.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture), paced: true); break;
+                    case "show": Show(); break;
+                    case "tap": Tap(words[1], words[2], words.Skip(3).ToArray()); break;
+                    default: Console.WriteLine("commands: tap <object or view> <method> [args] | wait <seconds> | show | quit"); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + (e is TargetInvocationException ? e.InnerException : e).Message);
+            }
+            return true;
+        }
+
+        // The target is a view or component type name, or a GameObject name; active objects are preferred.
+        public static void Tap(string target, string method, string[] args)
+        {
+            var objects = UnityHost.AllGameObjects.OrderByDescending(g => g.activeInHierarchy).ToList();
+            foreach (var component in objects.SelectMany(g => g.GetComponents<Component>()))
+            {
+                bool byType = component.GetType().Name == target;
+                if (!byType && component.gameObject.name != target) continue;
+                var m = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= args.Length
+                        && x.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+                if (m == null) continue;
+                var ps = m.GetParameters();
+                var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+                m.Invoke(component, values);
+                return;
+            }
+            Console.WriteLine("! no " + target + " with a public " + method + "(" + args.Length + " args)");
+        }
+
+        static object Convert(string text, Type type)
+        {
+            if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type == typeof(string)) return text.Replace('_', ' ');
+            if (type == typeof(Action)) return (Action)(() => { });
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        public static void Show()
+        {
+            foreach (var view in UnityHost.AllGameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<View>()))
+            {
+                var texts = view.GetComponentsInChildren<TMPro.TMP_Text>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
+                    .Select(t => t.gameObject.name + ": " + t.text);
+                Console.WriteLine("[" + view.GetType().Name + "] " + string.Join(" | ", texts));
+            }
+        }
+    }
+}

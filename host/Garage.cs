@@ -1,0 +1,1 @@
+namespace Host { public static class Garage { public static void Build() { Host.Build.Activate(); } } }
