@@ -31,6 +31,7 @@ namespace Host
             game.androidVersion = "1";
             game.iosVersion = "1";
             game.dragRaceAiConfig = new FenteRel.CSD.AI.DragRaceAiConfig();
+            game.isDragRaceAIEnabled = true;
 
             var data = Make<DataManager>(root);
             data.carContainer = Resources.Load<CarContainer>("CarContainer");
@@ -54,7 +55,7 @@ namespace Host
             profiles.saveDataWebAPILink = "https://appservices.example/csd/profile/save";
 
             Make<FenteRel.CSD.SceneManager>(root);
-            Make<TimeManager>(root);
+            Make<TimeManager>(root).fixedTimeData = new Dictionary<TimeSample, float> { { TimeSample.SLOW, 0.02f }, { TimeSample.FAST, 0.01f } };
             var sound = Make<SoundManager>(root);
             sound.garageMusic = Resources.Load<FmodSoundEvent>("Sound/GarageMusic");
             sound.selectButton = Resources.Load<FmodSoundSequence>("Sound/SelectButton");
@@ -67,7 +68,7 @@ namespace Host
                 { AdProvider.Admob, new Admob() },
             };
             Make<RemoteSettingsManager>(root);
-            Make<NetworkInitializer>(root, "Network").networkSource = NetworkSource.PUN;
+            Make<NetworkInitializer>(root, "Network").With<NetworkInitializer>(n => { n.networkSource = NetworkSource.PUN; n.settings = Resources.Load<PUNSettings>("Network/PUN Settings"); });
             Make<UnityAnalyticsManager>(root);
             Make<UnityIAPManager>(root);
             var notifications = Make<LocalNotificationManager>(root);
@@ -82,9 +83,14 @@ namespace Host
             Make<EveryPlayManager>(root);
 
             var ui = Make<GlobalUIManager>(root, "GlobalUI");
-            ui.localizeFont = new Dictionary<string, TMPro.TMP_FontAsset>();
-            var loading = Make<LoadingView>(ui.transform, active: false);
+            ui.localizeFont = new Dictionary<string, TMPro.TMP_FontAsset>
+            {
+                { "en", ScriptableObject.CreateInstance<TMPro.TMP_FontAsset>() },
+                { "ar", ScriptableObject.CreateInstance<TMPro.TMP_FontAsset>() },
+            };
+            var loading = Make<LoadingView>(ui.transform); // awake at load (StartSceneLoader needs its Awake), then hidden
             loading.hintsDatabase = Resources.Load<GameHintsDatabase>("GameHints");
+            loading.backGroundImage = Make<UnityEngine.UI.Image>(loading.transform, "Background"); loading.backGroundImage.With<UnityEngine.UI.AspectRatioFitter>();
             Make<IntroView>(ui.transform, active: false);
             Make<GameLoginView>(ui.transform, active: false);
             Make<MessageView>(ui.transform, active: false);
@@ -93,7 +99,26 @@ namespace Host
             Make<TopBar>(ui.transform, active: false);
             Make<LoadingPopupView>(ui.transform, active: false);
             Make<BetaInfoView>(ui.transform, active: false);
+
+            // Services (issue 8): the cloud-save field names, the store's products, the six special offer slots and the
+            // speed-hack check (an internal class of the game's, set by its serialized field names as the scene file does).
+            profiles.profiles[ProfileType.GameCenter].apiFieldID = "gamecenter_id";
+            profiles.profiles[ProfileType.GameService].apiFieldID = "gameservice_id";
+            var store = root.GetComponentInChildren<UnityIAPManager>(true);
+            store.ConsumableItem = new Dictionary<string, CodeStage.AntiCheat.ObscuredTypes.ObscuredLong> { { "csd.keys.10", 10 }, { "csd.keys.50", 50 }, { "csd.coins.5000", 5000 } };
+            root.GetComponentInChildren<RemoteSettingsManager>(true).SpecialOfferDataList = new List<SpecialOfferData>
+                { new SpecialOfferData(), new SpecialOfferData(), new SpecialOfferData(), new SpecialOfferData(), new SpecialOfferData(), new SpecialOfferData() };
+            var update = ui.GetComponentInChildren<StaticMessageView>(true);
+            update.titleTextLocalize = Make<TMPro.TextMeshProUGUI>(update.transform, "Title").With<I2.Loc.Localize>();
+            update.detailTextLocalize = Make<TMPro.TextMeshProUGUI>(update.transform, "Detail").With<I2.Loc.Localize>();
+            update.sizeCopier = Make<UIRectSizeCopier>(update.transform, "Title Frame");
+            update.sizeCopier.source = (RectTransform)update.titleTextLocalize.transform;
+            update.detailSizeCopier = Make<UIRectSizeCopier>(update.transform, "Detail Frame");
+            update.detailSizeCopier.source = (RectTransform)update.detailTextLocalize.transform;
+            var speedCheck = Make<Transform>(root, "SpeedHackDetector").gameObject.AddComponent(typeof(FenteRel.CSD.GameManager).Assembly.GetType("speedhackdetector.CustomeSpeedDetector"));
+            speedCheck.GetType().GetField("apiUrl").SetValue(speedCheck, (CodeStage.AntiCheat.ObscuredTypes.ObscuredString)"https://timecheck.example/csd/speed");
             Activate();
+            loading.gameObject.SetActive(false);
         }
 
         static FenteRel.Upgrades.UpgradeText Text(string en)

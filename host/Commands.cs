@@ -45,10 +45,11 @@ namespace Host
                 if (!byType && component.gameObject.name != target) continue;
                 var m = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                     .FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= args.Length
-                        && x.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+                        && x.GetParameters().Skip(args.Length).All(p => p.IsOptional || IsPointerEvent(p.ParameterType)));
                 if (m == null) continue;
                 var ps = m.GetParameters();
-                var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+                var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
+                    : IsPointerEvent(p.ParameterType) ? Pointer("0,0") : p.DefaultValue).ToArray();
                 m.Invoke(component, values);
                 return;
             }
@@ -57,10 +58,25 @@ namespace Host
 
         static object Convert(string text, Type type)
         {
+            if (IsPointerEvent(type)) return Pointer(text);
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(string)) return text.Replace('_', ' ');
             if (type == typeof(Action)) return (Action)(() => { });
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        // A press, drag or release handler (a pedal, the steering wheel) gets the pointer's event; an argument "x,y" is
+        // the pointer's screen position.
+        static bool IsPointerEvent(Type type)
+        {
+            return typeof(UnityEngine.EventSystems.BaseEventData).IsAssignableFrom(type);
+        }
+
+        static UnityEngine.EventSystems.PointerEventData Pointer(string position)
+        {
+            var xy = position.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            var at = new Vector2(xy[0], xy.Length > 1 ? xy[1] : 0f);
+            return new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = at, pressPosition = at };
         }
 
         public static void Show()

@@ -16,6 +16,8 @@ namespace Host
         public static int Main(string[] args)
         {
             Scenes.Register();
+            // CSD_SERVERS=1: the local replacements of the game's servers answer for the code's server names.
+            if (Environment.GetEnvironmentVariable("CSD_SERVERS") == "1") Environment.SetEnvironmentVariable("CSD_HOSTS", Servers.LocalServers.Start());
             UnityHost.LoadFirstScene();
             var commands = new BlockingCollection<string>();
             new Thread(() =>

@@ -4,6 +4,7 @@
 //   var kim = PhotonHost.AddRemotePlayer(room, "Kim");          // OnPhotonPlayerConnected(kim) if we are in that room
 //   PhotonHost.RemoveRemotePlayer(kim);                         // OnPhotonPlayerDisconnected(kim) (+ OnMasterClientSwitched)
 //   PhotonHost.DeliverRpc(view, "OpponentReady_RPC", kim);      // an RPC as if a remote player had sent it
+//   PhotonHost.InstantiateRemote(kim, "Car", pos, rot);         // kim's PhotonNetwork.Instantiate as seen here
 //   PhotonHost.FailConnect = true;                              // connecting fails (error paths)
 //   PhotonHost.Reset();                                         // no rooms, disconnected, a fresh local player (tests)
 // Callbacks are raised later in the frame, as the network's would be.
@@ -42,6 +43,9 @@ namespace Photon.Hosting
         {
             var room = player.m_Room;
             if (room == null || player.IsLocal) return;
+            foreach (var go in PhotonNetwork.s_RemoteObjects.Where(o => o.Key == player).Select(o => o.Value).ToList())
+                if (go != null) UnityEngine.Object.Destroy(go);
+            PhotonNetwork.s_RemoteObjects.RemoveAll(o => o.Key == player);
             var master = room.Remove(player);
             if (room.m_Players.Count == 0) PhotonNetwork.s_Rooms.Remove(room);
             if (PhotonNetwork.room != room) return;
@@ -55,6 +59,33 @@ namespace Photon.Hosting
         public static void DeliverRpc(PhotonView view, string methodName, PhotonPlayer sender, params object[] parameters)
         {
             PhotonNetwork.ExecuteRpc(view, methodName, sender, parameters);
+        }
+
+        // A remote player's network instantiate: the prefab's PhotonViews get view IDs owned by that player (set before
+        // Awake); the objects go when the player leaves, as PUN's auto clean-up does.
+        public static UnityEngine.GameObject InstantiateRemote(PhotonPlayer owner, string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation)
+        {
+            var prefab = UnityEngine.Resources.Load<UnityEngine.GameObject>(prefabName);
+            var views = prefab.GetComponentsInChildren<PhotonView>(true);
+            var old = views.Select(v => v.m_ViewID).ToArray();
+            UnityEngine.GameObject go;
+            try
+            {
+                int n = 1;
+                foreach (var v in views)
+                {
+                    while (PhotonNetwork.FindView(owner.ID * PhotonNetwork.MaxViewIds + n) != null) n++;
+                    v.m_ViewID = owner.ID * PhotonNetwork.MaxViewIds + n++;
+                }
+                go = UnityEngine.Object.Instantiate(prefab, position, rotation);
+            }
+            finally
+            {
+                for (int i = 0; i < views.Length; i++) views[i].m_ViewID = old[i];
+            }
+            foreach (var v in go.GetComponentsInChildren<PhotonView>(true)) PhotonNetwork.Register(v);
+            PhotonNetwork.s_RemoteObjects.Add(new KeyValuePair<PhotonPlayer, UnityEngine.GameObject>(owner, go));
+            return go;
         }
 
         public static void Reset() { PhotonNetwork.Reset(); }

@@ -18,6 +18,7 @@ public static class PhotonNetwork
     static readonly Dictionary<int, PhotonView> s_Views = new Dictionary<int, PhotonView>();
     static readonly HashSet<int> s_Allocated = new HashSet<int>();
     static readonly List<GameObject> s_Instantiated = new List<GameObject>();
+    internal static readonly List<KeyValuePair<PhotonPlayer, GameObject>> s_RemoteObjects = new List<KeyValuePair<PhotonPlayer, GameObject>>();
     static PhotonPlayer s_Player = new PhotonPlayer(true, -1, "");
     static Room s_Room;
     static bool s_Hooked, s_Connecting, s_Connected, s_InLobby, s_Joining, s_Leaving, s_ListDirty;
@@ -249,6 +250,8 @@ public static class PhotonNetwork
     {
         foreach (var go in s_Instantiated) if (go != null) UnityEngine.Object.Destroy(go);
         s_Instantiated.Clear();
+        foreach (var o in s_RemoteObjects) if (o.Value != null) UnityEngine.Object.Destroy(o.Value);
+        s_RemoteObjects.Clear();
         var r = s_Room;
         s_Room = null;
         r.Remove(s_Player);
@@ -351,7 +354,7 @@ public static class PhotonNetwork
 
     internal static void Reset()
     {
-        s_Rooms.Clear(); s_Pending.Clear(); s_Views.Clear(); s_Allocated.Clear(); s_Instantiated.Clear();
+        s_Rooms.Clear(); s_Pending.Clear(); s_RemoteObjects.Clear(); s_Views.Clear(); s_Allocated.Clear(); s_Instantiated.Clear();
         s_Player = new PhotonPlayer(true, -1, "");
         s_Room = null;
         s_Connecting = s_Connected = s_InLobby = s_Joining = s_Leaving = s_ListDirty = s_FailConnect = false;

@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics (UnityEngine.Analytics): nothing is sent; events are recorded in AnalyticsHost.Events.
+// Stand-in for Unity Analytics (UnityEngine.Analytics): nothing is sent; events are logged and recorded in AnalyticsHost.Events.
 using System.Collections.Generic;
 using UnityEngine.Analytics.Hosting;
 
@@ -15,6 +15,7 @@ namespace UnityEngine.Analytics
             if (string.IsNullOrEmpty(customEventName)) return AnalyticsResult.InvalidData;
             var data = eventData != null ? new Dictionary<string, object>(eventData) : new Dictionary<string, object>();
             AnalyticsHost.Events.Add(new KeyValuePair<string, Dictionary<string, object>>(customEventName, data));
+            Debug.Log("Analytics event: " + customEventName + " " + string.Join(", ", System.Linq.Enumerable.Select(data, p => p.Key + "=" + p.Value)));
             return AnalyticsResult.Ok;
         }
     }

@@ -41,6 +41,8 @@ namespace VehiclePhysics
         public StabilityControl.Settings stabilityControl = new StabilityControl.Settings();
         public AntiSpin.Settings antiSpin = new AntiSpin.Settings();
 
+        static readonly GroundMaterial s_DefaultGround = new GroundMaterial();
+
         [NonSerialized] Engine m_Engine;
         [NonSerialized] Gearbox m_Gearbox;
         [NonSerialized] float m_Speed, m_Rpm, m_ShiftTimer, m_SinceShift, m_CutTimer, m_StartTimer;
@@ -263,6 +265,7 @@ namespace VehiclePhysics
                 RaycastHit hit;
                 ws.grounded = Physics.Raycast(wc.transform.position, -cachedTransform.up, out hit, wc.radius + wc.suspensionDistance + 0.1f);
                 wc.visualHit = hit;
+                ws.groundMaterial = ws.grounded ? s_DefaultGround : null; // no ground material manager: the default ground
                 ws.wheelVelocity = new Vector2(0f, speed);
                 ws.tireSlip = new Vector2(0f, driven ? slip * 5f : 0f);
                 ws.combinedTireSlip = Mathf.Abs(ws.tireSlip.y);

@@ -592,12 +592,12 @@ namespace FenteRel.CSD
 
         #region PrivateMethods
         /// <summary>
-        /// Only AI and local cars set themselves up on Start. Opponent and network cars wait for
+        /// AI, local and garage cars set themselves up on Start. Opponent and network cars wait for
         /// the matching Initialize call. Only the local car becomes a NavMesh obstacle.
         /// </summary>
         void InitializeCar()
         {
-            if(carType == CarType.AI || carType == CarType.Local)
+            if(carType == CarType.AI || carType == CarType.Local || carType == CarType.Garage)
             {
                 InitializeCarConfig();
                 ApplyAllPerformanceUpgrades();

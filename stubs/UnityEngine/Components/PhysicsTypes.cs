@@ -18,7 +18,8 @@ namespace UnityEngine
         public float distance { get; set; }
         public int triangleIndex { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        // As in Unity: the transform of the collider's rigidbody when it has one, else the collider's own.
+        public Transform transform { get { return collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform; } }
     }
 
     public struct ContactPoint

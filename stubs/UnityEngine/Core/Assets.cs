@@ -26,6 +26,7 @@ namespace UnityEngine
         internal Texture2D() : this(128, 128) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { m_Width = width; m_Height = height; }
+        internal Texture2D(int width, int height, Color[] pixels) : this(width, height) { m_Pixels = pixels; }
 
         public Color GetPixel(int x, int y)
         {

@@ -15,6 +15,8 @@
 //     A UnityEngine.Object value is {"ref": "Child/Grandchild"} (an object of this prefab by path from its root,
 //     "" = the root; the field's type picks the component, or name one with "component": "Type"),
 //     {"resource": "path"} or just "path" (Resources.Load of another resource), or null.
+//   <path>.json         a Mesh: its size, {"center": [x, y, z], "size": [x, y, z]} (nothing is drawn; renderer bounds use it).
+//   <path>.json         a Texture2D with its pixels as data: {"width": w, "height": h, "pixels": [[r, g, b, a], ...]}.
 //   any other <path>.<ext>  a TextAsset (text and bytes).
 //   Sprite, Texture, Material, Font, AudioClip and other art with no file: a blank placeholder named after the path.
 // Load<T> of a component type loads the prefab and returns that component of its root.
@@ -48,6 +50,16 @@ namespace UnityEngine
             {
                 var so = Get(path + "|asset", () => LoadAsset(path, type));
                 if (so != null && type.IsInstanceOfType(so)) return so;
+            }
+            if (type == typeof(Mesh))
+            {
+                var mesh = Get(path + "|mesh", () => LoadMesh(path));
+                if (mesh != null) return mesh;
+            }
+            if (type == typeof(Texture2D))
+            {
+                var texture = Get(path + "|texture", () => LoadTexture(path));
+                if (texture != null) return texture;
             }
             if (type == typeof(TextAsset) || type == typeof(Object))
             {
@@ -111,6 +123,24 @@ namespace UnityEngine
         {
             var file = FindFile(path, null);
             return file == null ? null : new TextAsset(File.ReadAllBytes(file), true) { name = Path.GetFileNameWithoutExtension(file) };
+        }
+
+        static Object LoadMesh(string path)
+        {
+            var file = FindFile(path, ".json");
+            if (file == null) return null;
+            var json = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(file), UnityJson.ParseSettings);
+            return new Mesh { name = Path.GetFileNameWithoutExtension(file), bounds = new Bounds(V3(json["center"], Vector3.zero), V3(json["size"], Vector3.zero)) };
+        }
+
+        // A texture whose pixels are data (a splat map): {"width": w, "height": h, "pixels": [[r, g, b, a], ...]}, rows from the bottom.
+        static Object LoadTexture(string path)
+        {
+            var file = FindFile(path, ".json");
+            if (file == null) return null;
+            var json = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(file), UnityJson.ParseSettings);
+            var pixels = json["pixels"].Select(p => new Color((float)p[0], (float)p[1], (float)p[2], (float)p[3])).ToArray();
+            return new Texture2D((int)json["width"], (int)json["height"], pixels) { name = Path.GetFileNameWithoutExtension(file) };
         }
 
         static Object LoadAsset(string path, Type type)

@@ -148,11 +148,18 @@ namespace UnityEngine.Hosting
         }
 
         // ---- lifecycle ----
-        // Brings every component under go in line with its active state: Awake (once), OnEnable, OnDisable.
+        // Brings every component under go in line with its active state: Awake (once), OnEnable, OnDisable. As in Unity,
+        // every script of the tree that is about to wake has its serialized defaults before the first Awake runs.
         internal static void RefreshTree(GameObject go)
         {
+            if (go.activeInHierarchy)
+                foreach (var mb in go.GetComponentsInChildren<MonoBehaviour>()) if (!mb.m_Awoken) Defaults.Apply(mb);
+            Refresh(go);
+        }
+        static void Refresh(GameObject go)
+        {
             foreach (var c in go.m_Components.ToArray()) RefreshComponent(c);
-            foreach (var ch in go.m_Transform.m_Children.ToArray()) RefreshTree(ch.m_GameObject);
+            foreach (var ch in go.m_Transform.m_Children.ToArray()) Refresh(ch.m_GameObject);
         }
         internal static void RefreshComponent(Component c)
         {

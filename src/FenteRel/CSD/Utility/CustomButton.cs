@@ -70,14 +70,15 @@ namespace FenteRel.CSD.Utility
         {
             // Input is switched off for the whole delay, and onPreClick runs before the wait
             // starts.
-            View.CurrentEventSystem.enabled = false;
+            EventSystem eventSystem = View.CurrentEventSystem;
+            eventSystem.enabled = false;
             this.onPreClick.Invoke();
             this.m_Clickable = false;
             yield return new WaitForSecondsRealtime(useCustomDelay ? invokeDelay : Delay);
             // The lock is released and input restored before the base click runs. This button then
             // stays unclickable for another 0.1 s of real time.
             isButtonPressed = isControlledByMe = false;
-            View.CurrentEventSystem.enabled = true;
+            eventSystem.enabled = true;
             base.OnPointerClick(eventData);
             yield return new WaitForSecondsRealtime(0.1f);
             this.m_Clickable = true;
