@@ -35,14 +35,14 @@ namespace Host
             return true;
         }
 
-        // The target is a view or component type name, or a GameObject name; active objects are preferred.
+        // The target is a view or component type name, or a GameObject name (`_` for a space); active objects are preferred.
         public static void Tap(string target, string method, string[] args)
         {
             var objects = UnityHost.AllGameObjects.OrderByDescending(g => g.activeInHierarchy).ToList();
             foreach (var component in objects.SelectMany(g => g.GetComponents<Component>()))
             {
                 bool byType = component.GetType().Name == target;
-                if (!byType && component.gameObject.name != target) continue;
+                if (!byType && component.gameObject.name != target.Replace('_', ' ')) continue;
                 var m = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                     .FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= args.Length
                         && x.GetParameters().Skip(args.Length).All(p => p.IsOptional || IsPointerEvent(p.ParameterType)));

@@ -19,6 +19,7 @@ using I2.Loc;
 using NiobiumStudios;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using VehiclePhysics;
@@ -172,7 +173,11 @@ namespace Host
             view.rewardPrefab = item.gameObject;
             view.rewardRectParent = Make<RectTransform>(view.transform, "Rewards");
             view.rewardData = Resources.Load<RewardChestData>("RewardChestData");
+            view.chestPlayable = Make<PlayableDirector>(view.transform, "Chest Opening");
+            view.chestPlayable.duration = 2;
+            view.chestPlayable.stopped += d => view.OnCompleteChestAnimation(); // the timeline's end reveals the rewards
             view.closeButton = Make<CustomButton>(view.transform, "Close");
+            view.closeButton.onClick.AddListener(() => view.Hide());
             view.visualChest = Make<RewardChestMaterialSetter>(view.transform, "Chest");
             view.visualChest.rewardChestMaterials = new Dictionary<ChestType, Material> { { ChestType.Metal, Resources.Load<Material>("Chests/Metal") } };
             view.visualChest.chestRendereres = new[] { Make<MeshRenderer>(view.visualChest.transform, "Chest Mesh") };

@@ -93,7 +93,7 @@ namespace Host
         }
 
         // VehicleInputManager with its mobile module (pedals and swipe steering, filled in by the HUDs) and the PC module.
-        // The mobile controls are those of the scene: pedal throttle, swipe steering; withEngine: the car arrives running.
+        // autoIgnite: the car arrives with its engine running; otherwise the driver starts it with the engine button.
         public static MobileInput Input(Transform root, bool autoIgnite)
         {
             var input = Make<VehicleInputManager>(root, "Vehicle Input");

@@ -16,17 +16,6 @@ namespace CSD.Tests
     [Collection("world")]
     public class OnlineTests : WorldTest
     {
-        public OnlineTests()
-        {
-            // A new process: the game's static events drop the handlers of earlier worlds' objects, as a domain reload does.
-            foreach (var t in typeof(Manager).Assembly.GetTypes())
-                foreach (var e in t.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
-                {
-                    var f = t.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static);
-                    if (f != null) f.SetValue(null, null);
-                }
-        }
-
         static T Shown<T>() where T : View
         {
             return Object.FindObjectsOfType<T>().FirstOrDefault(v => v.gameObject.activeInHierarchy);

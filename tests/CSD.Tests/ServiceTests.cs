@@ -24,22 +24,7 @@ namespace CSD.Tests
 
         public ServiceTests()
         {
-            OneSignalHost.Reset();
-            EveryplayHost.Reset();
-            ReloadDomain();
             UnityHost.LogWritten += OnLog;
-        }
-
-        // A new process: the game's static events drop the handlers of the managers of earlier worlds, as Unity's
-        // domain reload does.
-        static void ReloadDomain()
-        {
-            foreach (var t in typeof(Manager).Assembly.GetTypes())
-                foreach (var e in t.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
-                {
-                    var f = t.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static);
-                    if (f != null) f.SetValue(null, null);
-                }
         }
 
         public new void Dispose()
@@ -117,7 +102,6 @@ namespace CSD.Tests
         void GameServiceLogin(string device, string answer)
         {
             Environment.SetEnvironmentVariable("CSD_DATA", device);
-            ReloadDomain();
             Restart();
             Run(5f);
             Tap("GameLoginView", "OnGameService");

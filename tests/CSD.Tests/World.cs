@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine.Hosting;
 
 namespace CSD.Tests
@@ -19,6 +20,9 @@ namespace CSD.Tests
         static void Reset()
         {
             UnityHost.Reset();
+            ReloadDomain();
+            OneSignalHost.Reset();
+            EveryplayHost.Reset();
             Photon.Hosting.PhotonHost.Reset();
             FMODUnity.Hosting.FmodRecord.Reset();
             AndroidDevice.Reset();
@@ -32,6 +36,18 @@ namespace CSD.Tests
             NiobiumStudios.Hosting.WorldClockHost.Reset();
         }
 
+        // A new process: the game's static events drop the handlers of the managers of earlier worlds, as Unity's
+        // domain reload does.
+        static void ReloadDomain()
+        {
+            foreach (var t in typeof(FenteRel.CSD.Manager).Assembly.GetTypes())
+                foreach (var e in t.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+                {
+                    var f = t.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static);
+                    if (f != null) f.SetValue(null, null);
+                }
+        }
+
         // The game as the host starts it: boot scene, then the frames.
         protected static void StartGame()
         {
@@ -43,6 +59,7 @@ namespace CSD.Tests
         protected static void Restart()
         {
             UnityHost.Reset();
+            ReloadDomain();
             StartGame();
         }
 

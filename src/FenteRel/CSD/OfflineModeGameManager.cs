@@ -259,17 +259,13 @@ namespace FenteRel.CSD
         }
 
         #region Roof Car
-        /// <summary>
-        /// Handlers are attached after ShowVideo is called; a result raised synchronously during
-        /// that call would not reach them.
-        /// </summary>
         public void OnHelpButton()
         {
             // call help car 
-            Manager.AdManager.ShowVideo("Call_Help_Car", false);
             AdManager.onFailedToShowAd += AdManager_OnFailedToShowAd;
             AdManager.onAdShowSuccessfully += AdManager_OnAdShowSuccessfully;
             AdManager.onNoAdAvailable += AdManager_OnNoAdAvailable;
+            Manager.AdManager.ShowVideo("Call_Help_Car", false);
         }
         #endregion
 

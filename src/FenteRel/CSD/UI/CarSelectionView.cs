@@ -191,6 +191,7 @@ namespace FenteRel.CSD.UI
             // OnConfirmUnlockCarAndBack and OnUnlockButton do.
             View.DataManager.currencies.AddCurrency(CurrencyType.Coin, -selectedCarConfig.carConfigData.unlockPrice);
             selectedCarConfig.carConfigData.isUnlocked = true;
+            selectedCarConfig.carConfigData.SaveConfig();
             View.DataManager.SelectedCarID = selectedCarConfig.id;
             upgradeRectTween.PlayTweenIn();
             unlockRectTween.PlayTweenOut();

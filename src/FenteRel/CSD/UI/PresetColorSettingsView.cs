@@ -40,11 +40,12 @@ namespace FenteRel.CSD.UI
         public override void Hide(bool isOptionalTween = false)
         {
             base.Hide(isOptionalTween);
-            // Hide can run before any Show has set carPaintView, so the save is skipped when it is
-            // still unset.
+            // Hide can run before any Show has set carPaintView, or again once hidden; the save is
+            // skipped while it is unset, so a stale pick never overwrites a newer colour.
             if (carPaintView)
             {
                 carPaintView.SaveCarColorConfig(lastSelectedColor);
+                carPaintView = null;
             }
             ColorPalette.onColorChanged -= ColorPalette_OnColorChanged;
             ColorPalette.onColorPalettePointerUp -= ColorPalette_OnColorPalettePointerUp;

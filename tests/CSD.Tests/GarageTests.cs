@@ -1,0 +1,324 @@
+using System;
+using System.IO;
+using System.Linq;
+using FenteRel.CSD;
+using FenteRel.CSD.Data;
+using FenteRel.CSD.UI;
+using FenteRel.VPExtensions;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace CSD.Tests
+{
+    // Jobs 6-16: the garage scene, driven by taps the way its buttons call the views.
+    [Collection("world")]
+    public class GarageTests : WorldTest
+    {
+        static DataManager Data { get { return Manager.DataManager; } }
+        static CarConfigController Car { get { return Manager.GetManager<GarageCarManager>().carConfigController; } }
+        static long Coins { get { return Data.currencies.GetCurrency(CurrencyType.Coin); } }
+        static long Keys { get { return Data.currencies.GetCurrency(CurrencyType.Key); } }
+        static int HawkId { get { return Data.carContainer.carConfigs[1].id; } }
+        static T View<T>() where T : View { return UnityHost.AllGameObjects.Select(g => g.GetComponent<T>()).First(v => v != null); }
+        static bool Shown<T>() where T : View { return Object.FindObjectsOfType<T>().Any(v => v.Active); }
+
+        static void Garage()
+        {
+            StartGame();
+            Run(6f);
+        }
+
+        // Opens the car picker and scrolls to a car; the car loads once the scroll ends.
+        static void BrowseTo(int car)
+        {
+            Tap("CarSelectionView", "SetCarData");
+            Tap("CarSelectionView", "Show");
+            Run(1.5f);
+            Tap("CarSelectionView", "OnSelectItem", car.ToString());
+            Run(4f);
+        }
+
+        [Fact]
+        public void BrowsingShowsTheOtherCarsStatsButALockedCarIsNotSaved()
+        {
+            Garage();
+            int falcon = Data.SelectedCarID;
+            BrowseTo(1);
+            Assert.Equal("Hawk", Car.carConfig.carName);
+            Assert.Equal("260/544", View<CarSelectionView>().powerText.text);
+            Assert.Equal(falcon, (int)Data.SelectedCarID);
+
+            // Back on the locked car, declining the unlock brings the saved car back.
+            Tap("CarSelectionView", "OnBackButton");
+            Tap("MessageView", "OnCancelButton");
+            Run(3f);
+            Assert.Equal("Falcon", Car.carConfig.carName);
+            Assert.True(Shown<MainView>());
+        }
+
+        [Fact]
+        public void UnlockingACarPaysForItAndTheCarStaysSelectedAfterARestart()
+        {
+            Garage();
+            Data.currencies.AddCurrency(CurrencyType.Coin, 30000);
+            BrowseTo(1);
+            Tap("CarSelectionView", "OnUnlockButton");
+            Tap("MessageView", "OnOkButton");
+            Run(1f);
+            Assert.Equal(1000 + 30000 - 25000, Coins);
+            Assert.Equal(HawkId, (int)Data.SelectedCarID);
+
+            Restart();
+            Run(6f);
+            Assert.Equal("Hawk", Car.carConfig.carName);
+            Assert.True(Car.carConfigData.isUnlocked);
+            Assert.Equal(6000, Coins);
+        }
+
+        [Fact]
+        public void TooFewCoinsForACarShowTheInfoPopupAndLeavingReloadsTheSavedCar()
+        {
+            Garage();
+            BrowseTo(1);
+            Tap("CarSelectionView", "OnUnlockButton");
+            Run(0.5f);
+            Assert.Equal("INSUFFICIENT COIN", View<InfoPopup>().titleText.text);
+
+            Tap("CarSelectionView", "OnBackButton");
+            Tap("MessageView", "OnOkButton");
+            Run(3f);
+            Assert.Equal(1000, Coins);
+            Assert.Equal("Falcon", Car.carConfig.carName);
+            Assert.False(Data.carContainer.carConfigs[1].carConfigData.isUnlocked);
+        }
+
+        [Fact]
+        public void PaintColourAndMaterialAreSavedInTheCarsConfig()
+        {
+            Garage();
+            Tap("CarPaintView", "Show");
+            Tap("CarPaintView", "OnPresetButton");
+            Run(0.5f);
+            Tap("PresetColorSettingsView", "OnPresetColorButton", "2");
+            Color preset = View<PresetColorSettingsView>().presetColorList[2];
+            Tap("CarPaintView", "OnMaterialsButton");   // leaving the presets keeps the picked colour
+            Run(0.5f);
+            Assert.Equal(preset, Car.carConfigData.bodyColor);
+
+            Tap("MaterialSettingsView", "OnChromeButton");
+            Tap("MaterialSettingsView", "OnMatteButton");
+            Tap("CarPaintView", "OnPaintButton");
+            Run(0.5f);
+            Tap("ColorSettingsView", "OnSaturationSliderValueChanged", "0");
+            Tap("ColorSettingsView", "OnBrightnessSliderValueChanged", "0.5");
+            Tap("CarPaintView", "Hide");
+            Run(1f);
+
+            Restart();
+            Run(6f);
+            Assert.Equal(PaintMaterialType.Matte, Car.carConfigData.materialType);
+            Assert.Equal(0.5f, Car.carConfigData.bodyColor.r, 3);
+            Assert.Equal(0.5f, Car.carConfigData.bodyColor.b, 3);
+        }
+
+        [Fact]
+        public void ABodyPartAndATyreChangeAreSavedAndNewTyresClearTheTune()
+        {
+            Garage();
+            Tap("CarConfigController", "SetTireCamber", "FRONT", "3");
+            Tap("CarConfigController", "OnVisualUpgradeChanged", "Hoods", "1");
+            Tap("CarConfigController", "OnVisualUpgradeChanged", "Tires", "1");
+            Assert.Equal(0, Car.CamberFront);
+
+            Restart();
+            Run(6f);
+            Assert.Equal(1, Car.carConfigData.visualUpgrades[0]["Hoods"]);
+            Assert.Equal(1, Car.carConfigData.visualUpgrades[0]["Tires"]);
+        }
+
+        [Fact]
+        public void AnUpgradeIsPaidItsLevelSavedAndTheCarsPowerRises()
+        {
+            Garage();
+            Data.currencies.AddCurrency(CurrencyType.Coin, 2000);
+            Tap("PerformanceUpgradeListView", "Show");
+            Tap("PerformanceUpgradeListView", "OnEngineUpgradeButton");
+            Run(1f);
+            Tap("PerformanceUpgradeView", "OnApplyUpgrade");
+            Tap("MessageView", "OnOkButton");
+            Run(2f);
+            Assert.Equal(0, Coins);   // the street tune costs 3000
+            Assert.Equal(165, Mathf.RoundToInt(Car.CarSpecification.MaxHorsePower));
+
+            Restart();
+            Run(6f);
+            Assert.Equal(1, Car.carConfigData.engineData[0].engineUpgrade);
+            Assert.Equal(165, Mathf.RoundToInt(Car.CarSpecification.MaxHorsePower));
+        }
+
+        [Fact]
+        public void TooFewCoinsForAnUpgradeArePaidWithKeysAndTooFewKeysOpenTheKeyShop()
+        {
+            Garage();
+            Tap("PerformanceUpgradeListView", "Show");
+            Tap("PerformanceUpgradeListView", "OnEngineUpgradeButton");
+            Run(1f);
+            Tap("PerformanceUpgradeView", "OnApplyUpgrade");
+            Assert.Equal("INSUFFICIENT COIN", View<MessageView>().titleText.text);
+            Tap("MessageView", "OnOkButton");
+            Run(2f);
+            Assert.Equal(0, Coins);
+            Assert.Equal(5 - 4, Keys);   // 2000 coins short: 4 keys
+            Assert.Equal(1, Car.carConfigData.engineData[0].engineUpgrade);
+
+            Tap("PerformanceUpgradeView", "OnApplyUpgrade");
+            Tap("MessageView", "OnOkButton");
+            Run(1f);
+            Assert.True(Shown<KeyPurchesView>());
+            Assert.Equal(1, Keys);
+            Assert.Equal(1, Car.carConfigData.engineData[0].engineUpgrade);
+        }
+
+        [Fact]
+        public void RevvingStartsTheEngineSoundAndShowsTheInputView()
+        {
+            Garage();
+            Tap("GarageCarManager", "EnableEngineRavving");
+            Run(1f);
+            Assert.True(Shown<VehicleInputView>());
+            Assert.Contains(FMODUnity.Hosting.FmodRecord.Instances, i => i.Path == "event:/Vehicles/Engine I4" && i.Playing);
+
+            Tap("GarageCarManager", "DisableEngineRavving");
+            Run(1f);
+            Assert.DoesNotContain(FMODUnity.Hosting.FmodRecord.Instances, i => i.Path == "event:/Vehicles/Engine I4" && i.Playing);
+        }
+
+        [Fact]
+        public void ADailyRewardIsPaidOnceADayOnlyWhenTheClockAnswersAndTheChestPaysIntoTheWallet()
+        {
+            Garage();
+            NiobiumStudios.Hosting.WorldClockHost.Reachable = false;
+            Tap("DailyRewardView", "OnClaimButton");
+            Run(1f);
+            Assert.Equal("NO INTERNET TITLE", View<MessageView>().titleText.text);
+            Assert.Equal(1000, Coins);
+
+            Tap("MessageView", "OnOkButton");
+            NiobiumStudios.Hosting.WorldClockHost.Reachable = true;
+            Tap("DailyRewardView", "OnClaimButton");
+            Run(1f);
+            Assert.Equal(1100, Coins);
+            Assert.True(Shown<DailyRewardClaimPopup>());
+
+            // Claimed again before the next day is due: nothing is paid.
+            Tap("DailyRewardClaimPopup", "OnClose");
+            Tap("DailyRewardView", "OnClaimButton");
+            Run(1f);
+            Assert.Equal(1100, Coins);
+
+            NiobiumStudios.Hosting.WorldClockHost.Clock = () => DateTime.Now.AddDays(1);
+            Tap("DailyRewardView", "OnClaimButton");
+            Run(1f);
+            Assert.Equal(1300, Coins);
+
+            // The metal chest: every coin roll pays 200-600.
+            Tap("DailyRewardChestView", "Show");
+            Run(8f);
+            Assert.InRange(Coins, 1500, 1900);
+        }
+
+        [Fact]
+        public void EachSettingStepsIsSavedAndResetToTheDeviceDefaults()
+        {
+            Garage();
+            var defaults = Data.DefaultGameSettingData;
+            Tap("GameSettingsView", "Show");
+            Run(1f);
+            Tap("GameSettingsView", "OnSoundButton");
+            Tap("GameSettingsView", "OnPreviousSettingButton");
+            Tap("GameSettingsView", "OnPreviousSettingButton");
+            Tap("GameSettingsView", "OnLanguageButton");
+            Tap("GameSettingsView", "OnNextSettingButton");
+            Assert.Equal(8, Data.GameSettingsData["SoundSettings"]);
+            Assert.NotEqual(defaults["LanguageSettings"], Data.GameSettingsData["LanguageSettings"]);
+            Assert.NotEqual("en", I2.Loc.LocalizationManager.CurrentLanguageCode);
+
+            Tap("GameSettingsView", "OnResetGameSetting");
+            Assert.Equal(defaults, Data.GameSettingsData);
+            Assert.Equal("en", I2.Loc.LocalizationManager.CurrentLanguageCode);
+        }
+
+        [Fact]
+        public void ChosenControlsAreSavedAndHandedToTheInputManager()
+        {
+            Garage();
+            Tap("ControlsView", "Show");
+            Run(1f);
+            Tap("Mode_TOUCH", "OnClickElement");
+            Tap("SteeringControlOptionsElement", "NextOptions");
+            Tap("GearControlOptionsElement", "NextOptions");
+            Tap("ControlsView", "Hide");
+
+            var saved = Data.GameSettingsData;
+            Assert.Equal(1, saved["SelectedGameControllerMode"]);
+            Assert.Equal((int)SteerControlType.SwipeControl, saved["SelectedSteeringControl"]);
+            Assert.Equal((int)ThrottleControlType.Touch, saved["SelectedThrottleControl"]);
+            Assert.Equal((int)GearControlType.Manual, saved["SelectedGearControl"]);
+            var input = Manager.GetManager<VehicleInputManager>();
+            Assert.False(input.IsAutoShiftGear);
+            Assert.Same(input.mobileInput.steerinControls[SteerControlType.SwipeControl],
+                input.mobileInput.runningCarComponents.group.uiTweenerGroup[0].uiTween);
+        }
+
+        [Fact]
+        public void Mp3FilesOnTheDeviceAreListedAndOnePlays()
+        {
+            string music = Path.Combine(Application.persistentDataPath, "sdcard", "Music");
+            Directory.CreateDirectory(music);
+            // An MPEG-1 layer III frame header at 128 kbit/s, then silence: 10 s.
+            var mp3 = new byte[160000];
+            mp3[0] = 0xFF; mp3[1] = 0xFB; mp3[2] = 0x90;
+            File.WriteAllBytes(Path.Combine(music, "Desert Song.mp3"), mp3);
+            File.WriteAllBytes(Path.Combine(music, "Night Drive.mp3"), mp3);
+            File.WriteAllBytes(Path.Combine(music, "Too Short.mp3"), mp3.Take(1000).ToArray());
+
+            Garage();
+            Tap("MusicPlayerView", "Show");
+            Run(1f);
+            var rows = Object.FindObjectsOfType<MusicElementView>().OrderBy(r => r.serialNoText.text).ToList();
+            Assert.Equal(new[] { "Desert Song", "Night Drive" }, rows.Select(r => r.gameNameText.text));
+            rows[1].OnPlay();
+            Run(1f);
+            var player = Manager.GetManager<MusicPlayerManager>().playerAudioSource;
+            Assert.True(player.isPlaying);
+            Assert.Equal(10f, player.clip.length, 1);
+        }
+
+        [Fact]
+        public void TheFirstDragRaceOffersTheTutorialFreeRoamOpensTheRoomListAndTestDriveLoadsItsScene()
+        {
+            Garage();
+            Tap("GameModeSelectionView", "Show");
+            Tap("GameModeSelectionView", "OnDragRaceButton");
+            Assert.Equal("DRAG RACE TUROTIAL", View<MessageView>().titleText.text);
+            Tap("MessageView", "OnCancelButton");
+            Run(1f);
+            Assert.True(Data.IsTutorialPlayed);
+            Assert.Equal(GameMode.DragRace, Data.selectedGameMode);
+            Assert.True(Shown<AutoJoinRoomView>());
+
+            Tap("AutoJoinRoomView", "Hide");
+            Tap("GameModeSelectionView", "Show");
+            Tap("GameModeSelectionView", "OnFreeRoamButton");
+            Run(1f);
+            Assert.Equal(GameMode.FreeRoam, Data.selectedGameMode);
+            Assert.True(Shown<GameListView>());
+
+            Tap("CarSelectionView", "OnTestDriveButton");
+            Run(3f);
+            Assert.Equal("TestDrive", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+    }
+}
