@@ -142,7 +142,6 @@ namespace CSD.Tests
             Assert.True(RunUntil(Shown<TestDriveModeStatsView>, 40));
             Assert.Equal(3, Car.Gear);
             Assert.True(Manager.DataManager.IsTutorialPlayed);
-            DG.Tweening.DOTween.defaultTimeScaleIndependent = false;
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace CSD.Tests
         {
             UnityHost.Reset();
             ReloadDomain();
+            DG.Tweening.DOTween.defaultTimeScaleIndependent = false;
             OneSignalHost.Reset();
             EveryplayHost.Reset();
             Photon.Hosting.PhotonHost.Reset();

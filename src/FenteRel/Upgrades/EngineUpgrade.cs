@@ -40,12 +40,12 @@ namespace FenteRel.Upgrades
 
         public override void DoUpgrade(int index, object upgradable, int instanceID)
         {
-            AddPower(GetCar(upgradable), items[index].engine.horsePower, items[index].engine.speedLimit);
+            AddLevels(upgradable, index, index, 1, Level);
         }
 
         public override void DoDegrade(int index, object upgradable, int instanceID)
         {
-            AddPower(GetCar(upgradable), -items[index].engine.horsePower, -items[index].engine.speedLimit);
+            AddLevels(upgradable, index, index, -1, Level);
         }
 
         /// <summary>
@@ -53,15 +53,12 @@ namespace FenteRel.Upgrades
         /// </summary>
         public override void DoUpgradeTo(int index, object upgradable, int instanceID)
         {
-            float horsePower = 0;
-            float speedLimit = 0;
-            for (int i = 0; i <= index && i < items.Count; i++)
-            {
-                horsePower += items[i].engine.horsePower;
-                speedLimit += items[i].engine.speedLimit;
-            }
+            AddLevels(upgradable, 0, Mathf.Min(index, items.Count - 1), 1, Level);
+        }
 
-            AddPower(GetCar(upgradable), horsePower, speedLimit);
+        Settings Level(int index)
+        {
+            return items[index].engine;
         }
     }
 }
