@@ -92,7 +92,9 @@ namespace Host
             loading.hintsDatabase = Resources.Load<GameHintsDatabase>("GameHints");
             loading.backGroundImage = Make<UnityEngine.UI.Image>(loading.transform, "Background"); loading.backGroundImage.With<UnityEngine.UI.AspectRatioFitter>();
             Make<IntroView>(ui.transform, active: false);
-            Make<GameLoginView>(ui.transform, active: false);
+            var login = Make<GameLoginView>(ui.transform, active: false);
+            login.logoImage = Make<UnityEngine.UI.Image>(login.transform, "Logo");
+            login.logoImage.sprite = Resources.Load<Sprite>("CSDMain_en");
             Make<MessageView>(ui.transform, active: false);
             Make<StaticMessageView>(ui.transform, active: false);
             Make<InfoPopup>(ui.transform, active: false);

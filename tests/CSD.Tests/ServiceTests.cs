@@ -330,6 +330,7 @@ namespace CSD.Tests
             StartServers(speedCheck: true);
             StartGame();
             UnityHost.RunSeconds(5.5f, paced: true);
+            WaitFor(() => { lock (LocalServers.Requests) return LocalServers.Requests.Count(r => r == "GET /csd/speed") >= 2; });
             lock (LocalServers.Requests) Assert.Equal(2, LocalServers.Requests.Count(r => r == "GET /csd/speed"));
             Assert.Equal("Garage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Run(6f);
