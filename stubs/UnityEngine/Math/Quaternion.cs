@@ -116,7 +116,7 @@ namespace UnityEngine
             return deg >= 359.9999 ? 0f : (float)deg;
         }
 
-        static Quaternion Normalized(Quaternion q)
+        internal static Quaternion Normalized(Quaternion q)
         {
             double m = Math.Sqrt((double)q.x * q.x + (double)q.y * q.y + (double)q.z * q.z + (double)q.w * q.w);
             if (m < 1e-12) return identity;
