@@ -29,6 +29,15 @@ namespace Host
             return c;
         }
 
+        // A view whose Awake and Start the game expects at the scene's load: built active, then hidden by its own Hide
+        // once the scene's first frame has started it.
+        public static T Started<T>(Transform parent, string name = null) where T : FenteRel.CSD.UI.View
+        {
+            var view = Make<T>(parent, name);
+            HiddenAfterStart.Add(view);
+            return view;
+        }
+
         static bool IsUI(Type t)
         {
             return t.Namespace == "UnityEngine.UI" || t.Namespace == "TMPro" || (t.Namespace ?? "").StartsWith("FenteRel.CSD.UI");
@@ -36,6 +45,7 @@ namespace Host
 
         static readonly System.Collections.Generic.List<GameObject> Pending = new System.Collections.Generic.List<GameObject>();
         static readonly System.Collections.Generic.List<GameObject> Roots = new System.Collections.Generic.List<GameObject>();
+        static readonly System.Collections.Generic.List<FenteRel.CSD.UI.View> HiddenAfterStart = new System.Collections.Generic.List<FenteRel.CSD.UI.View>();
 
         // Turns on the children made active and then the roots, like a scene finishing its load.
         public static void Activate()
@@ -45,6 +55,16 @@ namespace Host
             foreach (var go in Roots) if (go != null) go.SetActive(true);
             Pending.Clear();
             Roots.Clear();
+            if (HiddenAfterStart.Count == 0) return;
+            var views = HiddenAfterStart.ToArray();
+            HiddenAfterStart.Clear();
+            Action hide = null;
+            hide = () =>
+            {
+                UnityHost.FrameUpdated -= hide;
+                foreach (var view in views) if (view != null) view.Hide();
+            };
+            UnityHost.FrameUpdated += hide;
         }
     }
 }
