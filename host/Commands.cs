@@ -25,7 +25,9 @@ namespace Host
                     case "wait": UnityHost.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture), paced: true); break;
                     case "show": Show(); break;
                     case "tap": Tap(words[1], words[2], words.Skip(3).ToArray()); break;
-                    default: Console.WriteLine("commands: tap <object or view> <method> [args] | wait <seconds> | show | quit"); break;
+                    case "pause": UnityHost.SetApplicationPause(true); break;
+                    case "resume": UnityHost.SetApplicationPause(false); break;
+                    default: Console.WriteLine("commands: tap <object or view> <method> [args] | wait <seconds> | show | pause | resume | quit"); break;
                 }
             }
             catch (Exception e)

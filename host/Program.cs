@@ -3,6 +3,7 @@
 //   tap <object or view> <method> [args]   call a public method, as a button or a scene's UnityEvent would
 //   wait <seconds>                         let the game run
 //   show                                   print the active views and the texts they show
+//   pause / resume                         the app goes to the background and comes back (OnApplicationPause)
 //   quit
 using System;
 using System.Collections.Concurrent;

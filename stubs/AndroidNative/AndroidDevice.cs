@@ -26,12 +26,9 @@ namespace UnityEngine.Hosting
         // Pending notifications (a new one with the same id and source replaces the old, as on Android).
         public static readonly List<ScheduledNotification> Notifications = new List<ScheduledNotification>();
         public static readonly List<int> CancelledIds = new List<int>();
-        public static int CancelAllCalls;
         public static readonly List<SharedContent> Shares = new List<SharedContent>();
         // Package names the Java bridge lists as installed (none by default: links open in the browser).
         public static readonly List<string> InstalledPackages = new List<string>();
-        // The external storage folder; by default "sdcard" under Application.persistentDataPath.
-        public static string ExternalStorageDirectory;
 
         internal static void Schedule(ScheduledNotification n)
         {
@@ -48,7 +45,7 @@ namespace UnityEngine.Hosting
 
         internal static string ExternalStorage()
         {
-            var dir = ExternalStorageDirectory ?? Path.Combine(Application.persistentDataPath, "sdcard");
+            var dir = Path.Combine(Application.persistentDataPath, "sdcard");
             Directory.CreateDirectory(dir);
             return dir;
         }
@@ -57,10 +54,8 @@ namespace UnityEngine.Hosting
         {
             Notifications.Clear();
             CancelledIds.Clear();
-            CancelAllCalls = 0;
             Shares.Clear();
             InstalledPackages.Clear();
-            ExternalStorageDirectory = null;
         }
     }
 }

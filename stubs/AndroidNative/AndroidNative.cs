@@ -35,10 +35,9 @@ namespace Assets.SimpleAndroidNotifications
 
     public static class NotificationManager
     {
-        // Cancels what this plugin scheduled (nothing in this game) and is recorded.
+        // Cancels what this plugin scheduled (nothing in this game).
         public static void CancelAll()
         {
-            AndroidDevice.CancelAllCalls++;
             AndroidDevice.Notifications.RemoveAll(n => n.Source == "SimpleAndroidNotifications");
         }
     }

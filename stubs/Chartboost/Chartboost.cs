@@ -1,6 +1,6 @@
 // Stand-in for the Chartboost SDK (ChartboostSDK): no network. The SDK reports itself initialized on a later frame
-// after its first use; a cache request fills on a later frame; a shown rewarded video completes and closes, unless a
-// test says otherwise through ChartboostHost.
+// after its first use; a cache request fills on a later frame; a shown rewarded video completes and closes; a test can
+// make caching fail through ChartboostHost.
 using System;
 using System.Collections.Generic;
 using ChartboostSDK.Hosting;
@@ -79,26 +79,18 @@ namespace ChartboostSDK
             });
         }
 
-        // Finished: the video completes and then closes; Skipped: it closes; Failed: it fails to show.
+        // The video completes and then closes.
         public static void showRewardedVideo(CBLocation location)
         {
             Start();
             if (!s_Videos.Remove(location)) { Later.Run(() => Raise(didFailToLoadRewardedVideo, location, CBImpressionError.NoAdFound)); return; }
             ChartboostHost.Shown.Add("rewardedVideo");
-            var outcome = ChartboostHost.VideoResult;
             Later.Run(() =>
             {
-                if (outcome == ChartboostHost.Outcome.Failed) Raise(didFailToLoadRewardedVideo, location, CBImpressionError.Internal);
-                else
-                {
-                    Raise(willDisplayVideo, location);
-                    if (outcome == ChartboostHost.Outcome.Finished)
-                    {
-                        var h = didCompleteRewardedVideo;
-                        if (h != null) h(location, ChartboostHost.RewardAmount);
-                    }
-                    Raise(didCloseRewardedVideo, location);
-                }
+                Raise(willDisplayVideo, location);
+                var h = didCompleteRewardedVideo;
+                if (h != null) h(location, 1);
+                Raise(didCloseRewardedVideo, location);
                 if (s_AutoCache) cacheRewardedVideo(location);
             });
         }
@@ -117,21 +109,16 @@ namespace ChartboostSDK
 
 namespace ChartboostSDK.Hosting
 {
-    // Test switches: whether ads load, how a rewarded video ends, and what was shown.
+    // Test switch: whether ads load; what was shown.
     public static class ChartboostHost
     {
-        public enum Outcome { Finished, Skipped, Failed }
         public static bool Ready = true;
-        public static Outcome VideoResult = Outcome.Finished;
-        public static int RewardAmount = 1;
         public static readonly List<string> Shown = new List<string>();
 
         // Back to defaults; the SDK forgets its cache and initializes again on next use (event handlers stay).
         public static void Reset()
         {
             Ready = true;
-            VideoResult = Outcome.Finished;
-            RewardAmount = 1;
             Shown.Clear();
             Chartboost.Clear();
         }

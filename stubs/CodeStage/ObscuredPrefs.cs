@@ -21,7 +21,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static long GetLong(string key, long defaultValue)
         {
             long v;
-            return PlayerPrefs.HasKey(key) && long.TryParse(PlayerPrefs.GetString(key, string.Empty), out v) ? v : defaultValue;
+            return long.TryParse(PlayerPrefs.GetString(key, string.Empty), out v) ? v : defaultValue;
         }
         public static void SetLong(string key, long value) { PlayerPrefs.SetString(key, value.ToString()); }
     }

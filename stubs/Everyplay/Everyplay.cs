@@ -17,13 +17,13 @@ public static class Everyplay
     static ReadyForRecordingDelegate s_Ready;
     internal static bool s_Recording, s_Paused;
 
-    // A new listener hears on a later frame whether recording is supported (EveryplayHost.Supported).
+    // A new listener hears on a later frame that recording is supported.
     public static event ReadyForRecordingDelegate ReadyForRecording
     {
         add
         {
             s_Ready += value;
-            Later.Run(() => { if (s_Ready != null && Array.IndexOf(s_Ready.GetInvocationList(), value) >= 0) value(EveryplayHost.Supported); });
+            Later.Run(() => { if (s_Ready != null && Array.IndexOf(s_Ready.GetInvocationList(), value) >= 0) value(true); });
         }
         remove { s_Ready -= value; }
     }
@@ -32,12 +32,12 @@ public static class Everyplay
     public static event UploadDidStartDelegate UploadDidStart;
     public static event UploadDidCompleteDelegate UploadDidComplete;
 
-    public static bool IsReadyForRecording() { return EveryplayHost.Supported; }
+    public static bool IsReadyForRecording() { return true; }
     public static bool IsRecording() { return s_Recording; }
 
     public static void StartRecording()
     {
-        if (!EveryplayHost.Supported || s_Recording) return;
+        if (s_Recording) return;
         s_Recording = true;
         s_Paused = false;
         var h = RecordingStarted; if (h != null) h();
@@ -73,7 +73,6 @@ namespace UnityEngine.Hosting
 {
     public static class EveryplayHost
     {
-        public static bool Supported = true;
         public static int Recordings, Thumbnails, Uploads;
         public static Texture2D ThumbnailTarget;
         public static readonly List<string> Actions = new List<string>();
@@ -81,7 +80,6 @@ namespace UnityEngine.Hosting
 
         public static void Reset()
         {
-            Supported = true;
             Recordings = Thumbnails = Uploads = 0;
             ThumbnailTarget = null;
             Actions.Clear();

@@ -1,5 +1,5 @@
 // Stand-in for Google Mobile Ads (AdMob): no network. A load request fills on a later frame; a shown rewarded video
-// rewards and closes on a later frame, unless a test says otherwise through AdMobHost. The event-args classes live
+// rewards and closes on a later frame; a test can make loads fail through AdMobHost. The event-args classes live
 // in src/GoogleMobileAds/Api, so these events carry plain EventArgs.
 using System;
 using System.Collections.Generic;
@@ -34,7 +34,7 @@ namespace GoogleMobileAds.Api
 
     public static class MobileAds
     {
-        public static void Initialize(string appId) { AdMobHost.AppId = appId; }
+        public static void Initialize(string appId) { }
     }
 
     // What the three ad kinds share: a load that fills on a later frame and the load events.
@@ -54,9 +54,8 @@ namespace GoogleMobileAds.Api
         }
         public bool IsLoaded() { return m_Loaded; }
         internal void Raise(EventHandler<EventArgs> h) { if (h != null) h(this, EventArgs.Empty); }
-        internal void Opening() { Raise(OnAdOpening); }
-        internal void Closed() { Raise(OnAdClosed); }
-        internal void Failed() { Raise(OnAdFailedToLoad); }
+        internal void Opening() { UnityEngine.Debug.Log("AdMob " + GetType().Name + " shown"); Raise(OnAdOpening); }
+        internal void Closed() { UnityEngine.Debug.Log("AdMob " + GetType().Name + " closed"); Raise(OnAdClosed); }
     }
 
     public class InterstitialAd : AdMobAd
@@ -82,18 +81,16 @@ namespace GoogleMobileAds.Api
         RewardBasedVideoAd() { }
 
         public void LoadAd(AdRequest request, string adUnitId) { Load(); }
-        // Finished: rewarded, then closed; Skipped: closed; Failed: fails to show.
+        // Watched to the end: rewarded, then closed.
         public void Show()
         {
             if (!m_Loaded) return;
             m_Loaded = false;
             AdMobHost.Shown.Add("rewardedVideo");
-            var outcome = AdMobHost.VideoResult;
-            if (outcome == AdMobHost.Outcome.Failed) { Later.Run(Failed); return; }
             Opening();
             Later.Run(() =>
             {
-                if (outcome == AdMobHost.Outcome.Finished) Raise(OnAdRewarded);
+                Raise(OnAdRewarded);
                 Closed();
             });
         }
@@ -108,29 +105,29 @@ namespace GoogleMobileAds.Api
         public void Show() { m_Hidden = false; Refresh(); }
         public void Hide() { m_Hidden = true; Refresh(); }
         public void Destroy() { m_Loaded = false; Refresh(); }
-        void Refresh() { AdMobHost.BannerVisible = m_Loaded && !m_Hidden; }
+        void Refresh()
+        {
+            bool visible = m_Loaded && !m_Hidden;
+            if (visible != AdMobHost.BannerVisible) UnityEngine.Debug.Log("AdMob banner " + (visible ? "shown" : "hidden"));
+            AdMobHost.BannerVisible = visible;
+        }
     }
 }
 
 namespace GoogleMobileAds.Hosting
 {
-    // Test switches: whether ads load and how a rewarded video ends; what was shown.
+    // Test switch: whether ads load; what was shown.
     public static class AdMobHost
     {
-        public enum Outcome { Finished, Skipped, Failed }
         public static bool Ready = true;
-        public static Outcome VideoResult = Outcome.Finished;
         public static readonly List<string> Shown = new List<string>();
         public static bool BannerVisible { get; internal set; }
-        public static string AppId { get; internal set; }
 
         public static void Reset()
         {
             Ready = true;
-            VideoResult = Outcome.Finished;
             Shown.Clear();
             BannerVisible = false;
-            AppId = null;
         }
     }
 }

@@ -24,7 +24,6 @@ public static class OneSignal
 
     public class Builder
     {
-        internal string m_AppId;
         internal NotificationReceived m_Received;
         internal NotificationOpened m_Opened;
         public Builder HandleNotificationReceived(NotificationReceived handler) { m_Received = handler; return this; }
@@ -41,7 +40,7 @@ public static class OneSignal
     public static event Action<OSSubscriptionStateChanges> subscriptionObserver;
     public static event Action<OSEmailSubscriptionStateChanges> emailSubscriptionObserver;
 
-    public static Builder StartInit(string appId) { return new Builder { m_AppId = appId }; }
+    public static Builder StartInit(string appId) { return new Builder(); }
 
     public static OSPermissionSubscriptionState GetPermissionSubscriptionState()
     {
@@ -51,12 +50,11 @@ public static class OneSignal
     static void Init(Builder b)
     {
         s_Init = b;
-        OneSignalHost.AppId = b.m_AppId;
         if (s_Subscription.subscribed) return;
         Later.Run(() =>
         {
             var p = new OSPermissionStateChanges { from = s_Permission, to = new OSPermissionState { status = OSNotificationPermission.Authorized } };
-            var s = new OSSubscriptionStateChanges { from = s_Subscription, to = new OSSubscriptionState { subscribed = true, userId = OneSignalHost.UserId } };
+            var s = new OSSubscriptionStateChanges { from = s_Subscription, to = new OSSubscriptionState { subscribed = true, userId = "local-onesignal-user" } };
             s_Permission = p.to;
             s_Subscription = s.to;
             var ph = permissionObserver; if (ph != null) ph(p);
@@ -69,13 +67,8 @@ namespace UnityEngine.Hosting
 {
     public static class OneSignalHost
     {
-        public static string UserId = "local-onesignal-user";
-        public static string AppId { get; internal set; }
-
         public static void Reset()
         {
-            UserId = "local-onesignal-user";
-            AppId = null;
             OneSignal.s_Init = null;
             OneSignal.s_Permission = new OSPermissionState();
             OneSignal.s_Subscription = new OSSubscriptionState();

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Social and its local user (Game Center / game services): a sign-in service on this
-// machine. Authenticate answers on a later frame; it signs in the fixed local test user when SocialHost.SignedIn
-// (the device's game-service account) is true, the default, and fails otherwise.
+// machine. Authenticate answers on a later frame and signs in the fixed local test user.
 using System;
 using UnityEngine.Hosting;
 using UnityEngine.SocialPlatforms;
@@ -34,10 +33,9 @@ namespace UnityEngine.SocialPlatforms
 
         public void Authenticate(Action<bool> callback)
         {
-            SocialHost.AuthenticateCalls++;
             Later.Run(() =>
             {
-                m_Authenticated = SocialHost.SignedIn;
+                m_Authenticated = true;
                 if (callback != null) callback(m_Authenticated);
             });
         }
@@ -48,18 +46,14 @@ namespace UnityEngine.Hosting
 {
     public static class SocialHost
     {
-        public static bool SignedIn = true;
         public static string UserName = "LocalPlayer";
         public static string UserId = "local-player-1";
-        public static int AuthenticateCalls;
 
         // Back to defaults and signed out (the next Authenticate asks again).
         public static void Reset()
         {
-            SignedIn = true;
             UserName = "LocalPlayer";
             UserId = "local-player-1";
-            AuthenticateCalls = 0;
             Social.SignOut();
         }
     }

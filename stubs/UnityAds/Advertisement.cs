@@ -24,13 +24,13 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string placementId)
         {
-            return UnityAdsHost.GameId != null && UnityAdsHost.Ready && !UnityAdsHost.NotReady.Contains(placementId);
+            return UnityAdsHost.GameId != null && UnityAdsHost.Ready;
         }
 
         // The result reaches the callback on a later frame, once the "video" is over.
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            var result = IsReady(placementId) ? UnityAdsHost.Result : ShowResult.Failed;
+            var result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;
             UnityAdsHost.Shown.Add(placementId);
             var callback = showOptions != null ? showOptions.resultCallback : null;
             Later.Run(() => { if (callback != null) callback(result); });
@@ -44,16 +44,12 @@ namespace UnityEngine.Advertisements.Hosting
     public static class UnityAdsHost
     {
         public static bool Ready = true;
-        public static ShowResult Result = ShowResult.Finished;
-        public static readonly HashSet<string> NotReady = new HashSet<string>();
         public static readonly List<string> Shown = new List<string>();
         public static string GameId { get; internal set; }
 
         public static void Reset()
         {
             Ready = true;
-            Result = ShowResult.Finished;
-            NotReady.Clear();
             Shown.Clear();
             GameId = null;
         }

@@ -96,8 +96,7 @@ namespace UnityEngine.Purchasing
             var products = builder.m_Products.Select(d => new Product(d)).ToArray();
             Later.Run(() =>
             {
-                if (!StoreHost.Available) listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
-                else if (products.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+                if (products.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
                 else { var store = new LocalStore(listener, products); listener.OnInitialized(store, store); }
             });
         }
@@ -134,17 +133,15 @@ namespace UnityEngine.Purchasing
 
 namespace UnityEngine.Purchasing.Hosting
 {
-    // The only way a purchase goes through: a test calls ApproveNextPurchase() before it. Available = false makes
-    // Initialize fail (billing unavailable).
+    // The only way a purchase goes through: a test calls ApproveNextPurchase() before it.
     public static class StoreHost
     {
         static int s_Approvals;
-        public static bool Available = true;
         public static readonly List<string> Requested = new List<string>();
 
         public static void ApproveNextPurchase() { s_Approvals++; }
         internal static bool TakeApproval() { if (s_Approvals == 0) return false; s_Approvals--; return true; }
 
-        public static void Reset() { s_Approvals = 0; Available = true; Requested.Clear(); }
+        public static void Reset() { s_Approvals = 0; Requested.Clear(); }
     }
 }

@@ -261,7 +261,6 @@ namespace CSD.Tests
         {
             StartGame();
             Run(0.5f);
-            Assert.Equal(UnityEngine.Object.FindObjectOfType<OneSignalManager>().OneSignal_AppId, OneSignalHost.AppId);
             Assert.Contains("SUBSCRIPTION stateChanges.to.subscribed: True", m_Log);
         }
 

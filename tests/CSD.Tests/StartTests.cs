@@ -51,6 +51,7 @@ namespace CSD.Tests
             Assert.Equal(ProfileType.Guest, Manager.ProfileManager.ProfileType);
             Assert.Equal("Guest", Manager.DataManager.UserName);
             Assert.False(Shown<GameLoginView>());
+            Assert.True(com.FenteRel.Network.NetworkManager.Instance.IsConnectedToPhoton()); // online on the first login
 
             Restart();
             Run(5f);

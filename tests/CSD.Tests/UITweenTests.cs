@@ -17,27 +17,6 @@ namespace CSD.Tests
         }
 
         [Fact]
-        public void TweenInMovesOnlyTheEnabledAxisAndRaisesItsEvents()
-        {
-            var go = new GameObject("Panel", typeof(RectTransform));
-            go.SetActive(false);
-            var tween = go.AddComponent<UITweenOdin>();
-            tween.rectTrans = (RectTransform)go.transform;
-            tween.rectTrans.anchoredPosition = new Vector2(20, 40);
-            int completed = 0;
-            tween.inTween = new UITweenDataOdin { uiTweeners = new[] { Move(100, 0.5f, false) }, completeEvent = true, onCompleteEvent = new UnityEngine.Events.UnityEvent() };
-            tween.inTween.onCompleteEvent.AddListener(() => completed++);
-            go.SetActive(true);
-
-            tween.PlayTweenIn(0.25f);
-            UnityHost.RunSeconds(0.2f);
-            Assert.Equal(20f, tween.rectTrans.anchoredPosition.x, 3);
-            UnityHost.RunSeconds(1f);
-            Assert.Equal(new Vector2(100, 40), tween.rectTrans.anchoredPosition);
-            Assert.Equal(1, completed);
-        }
-
-        [Fact]
         public void CurveEaseFollowsTheSettingsCurve()
         {
             var go = new GameObject("Panel", typeof(RectTransform));

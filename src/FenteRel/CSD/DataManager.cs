@@ -402,6 +402,7 @@ namespace FenteRel.CSD
 
         private void Start()
         {
+            ProfileManager.onGameProfileConnected += CheckAndLoginToNetwork;
             CheckAndLoginToNetwork();
         }
 

@@ -26,7 +26,7 @@ namespace UnityEngine
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string identifier { get { return "com.example.climbingsanddune3d1"; } }
         public static string version { get { var v = Environment.GetEnvironmentVariable("CSD_VERSION"); return string.IsNullOrEmpty(v) ? "1.0" : v; } }
-        public static SystemLanguage systemLanguage { get { return UnityHost.SystemLanguage; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static int targetFrameRate { get; set; }
         // Nothing is opened: the URL is recorded in UnityHost.OpenedUrls and logged.
         public static void OpenURL(string url)

@@ -28,16 +28,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { foreach (var c in m_Coroutines.ToArray()) if (c.m_Name == methodName) Scheduler.Stop(c); }
         public void StopAllCoroutines() { foreach (var c in m_Coroutines.ToArray()) Scheduler.Stop(c); }
 
-        public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            if (repeatRate <= 0.00001f) throw new ArgumentException("Invoke repeat rate has to be larger than 0.00001F");
-            Scheduler.AddInvoke(this, methodName, time, repeatRate);
-        }
-        public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
+        public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time); }
 
         public static void print(object message) { Debug.Log(message); }
     }

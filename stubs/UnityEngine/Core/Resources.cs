@@ -82,9 +82,7 @@ namespace UnityEngine
         }
         public static AsyncOperation UnloadUnusedAssets()
         {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
+            return new AsyncOperation { m_IsDone = true };
         }
         // Every object of the type, also inactive ones, prefab templates and assets.
         public static Object[] FindObjectsOfTypeAll(Type type) { return World.FindObjects(type, true); }

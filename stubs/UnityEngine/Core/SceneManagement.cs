@@ -38,13 +38,7 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return new Scene(World.ActiveScene); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneLoader.Request(SceneLoader.IndexOf(sceneName), sceneName, mode, false); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { SceneLoader.Request(sceneBuildIndex, "#" + sceneBuildIndex, mode, false); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return SceneLoader.Request(SceneLoader.IndexOf(sceneName), sceneName, mode, true); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return SceneLoader.Request(sceneBuildIndex, "#" + sceneBuildIndex, mode, true); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneLoader.Request(SceneLoader.IndexOf(sceneName), sceneName, mode); }
 
         internal static void RaiseLoaded(SceneData s, LoadSceneMode mode) { var h = sceneLoaded; if (h != null) h(new Scene(s), mode); }
         internal static void RaiseUnloaded(SceneData s) { var h = sceneUnloaded; if (h != null) h(new Scene(s)); }
@@ -59,39 +53,30 @@ namespace UnityEngine.Hosting
 
     internal static class SceneLoader
     {
-        sealed class Pending { internal int Index; internal LoadSceneMode Mode; internal AsyncOperation Op; internal int Frame; }
+        sealed class Pending { internal int Index; internal LoadSceneMode Mode; }
 
         internal static readonly List<KeyValuePair<string, Action>> Builders = new List<KeyValuePair<string, Action>>();
         static readonly List<Pending> s_Pending = new List<Pending>();
 
         internal static int IndexOf(string name) { return Builders.FindIndex(b => b.Key == name); }
 
-        internal static AsyncOperation Request(int index, string label, LoadSceneMode mode, bool async)
+        internal static void Request(int index, string label, LoadSceneMode mode)
         {
             if (index < 0 || index >= Builders.Count)
             {
                 Debug.LogError("Scene '" + label + "' couldn't be loaded because it has not been added to the build settings (no builder registered with UnityHost.RegisterScene).");
-                return null;
+                return;
             }
-            var p = new Pending { Index = index, Mode = mode, Frame = Time.s_FrameCount, Op = async ? new AsyncOperation() : null };
-            s_Pending.Add(p);
-            return p.Op;
+            s_Pending.Add(new Pending { Index = index, Mode = mode });
         }
 
-        // End of frame: synchronous loads now; asynchronous ones a frame later, once allowSceneActivation is true.
+        // End of frame: the requested loads.
         internal static void ProcessPending()
         {
             foreach (var p in s_Pending.ToArray())
             {
-                if (p.Op != null)
-                {
-                    if (p.Frame >= Time.s_FrameCount) continue;
-                    p.Op.m_Progress = 0.9f;
-                    if (!p.Op.allowSceneActivation) continue;
-                }
                 s_Pending.Remove(p);
                 LoadNow(p.Index, p.Mode);
-                if (p.Op != null) p.Op.Complete();
             }
         }
 

@@ -46,21 +46,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_IsDone;
-        internal float m_Progress;
-
-        public bool isDone { get { return m_IsDone; } }
-        public float progress { get { return m_Progress; } }
-        public bool allowSceneActivation { get; set; }
-        public event Action<AsyncOperation> completed;
-        internal AsyncOperation() { allowSceneActivation = true; }
+        internal AsyncOperation() { }
         internal override bool KeepWaiting { get { return !m_IsDone; } }
-
-        internal void Complete()
-        {
-            m_IsDone = true;
-            m_Progress = 1f;
-            var c = completed;
-            if (c != null) c(this);
-        }
     }
 }

@@ -8,7 +8,7 @@ namespace UnityEngine.Hosting
 {
     internal static class Scheduler
     {
-        sealed class Invocation { internal MonoBehaviour Owner; internal string Method; internal double Due; internal float Rate; internal int Frame; }
+        sealed class Invocation { internal MonoBehaviour Owner; internal string Method; internal double Due; internal int Frame; }
 
         static readonly List<Coroutine> s_Running = new List<Coroutine>();
         static readonly List<Invocation> s_Invokes = new List<Invocation>();
@@ -86,17 +86,9 @@ namespace UnityEngine.Hosting
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            s_Invokes.Add(new Invocation { Owner = owner, Method = method, Due = Time.s_Time + Math.Max(0f, time), Rate = rate, Frame = Time.s_FrameCount });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Any(i => i.Owner == (object)owner && (method == null || i.Method == method));
+            s_Invokes.Add(new Invocation { Owner = owner, Method = method, Due = Time.s_Time + Math.Max(0f, time), Frame = Time.s_FrameCount });
         }
         internal static void RunInvokes()
         {
@@ -104,7 +96,7 @@ namespace UnityEngine.Hosting
             {
                 if (inv.Owner.m_Destroyed) { s_Invokes.Remove(inv); continue; }
                 if (inv.Frame >= Time.s_FrameCount || inv.Due > Time.s_Time + 1e-9) continue;
-                if (inv.Rate > 0) inv.Due += inv.Rate; else s_Invokes.Remove(inv);
+                s_Invokes.Remove(inv);
                 if (!World.Send(inv.Owner, inv.Method))
                     Debug.LogError("Trying to Invoke method: " + inv.Owner.GetType().Name + "." + inv.Method + " couldn't be called.");
             }
@@ -116,7 +108,7 @@ namespace UnityEngine.Hosting
             var mb = c as MonoBehaviour;
             if (mb == null) return;
             foreach (var co in mb.m_Coroutines.ToArray()) Stop(co);
-            CancelInvoke(mb, null);
+            s_Invokes.RemoveAll(i => i.Owner == (object)mb);
         }
         internal static void Compact() { s_Running.RemoveAll(c => c.m_Done); }
         internal static void Clear()

@@ -29,7 +29,6 @@ namespace UnityEngine.Hosting
         public static event Action<string, string> LogWritten;   // (kind: Log/Warning/Error/Exception, message)
         public static bool QuitRequested { get; private set; }
         public static readonly List<string> OpenedUrls = new List<string>();
-        public static SystemLanguage SystemLanguage = SystemLanguage.English;
         public static string ResourcesRoot = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static void RegisterScene(string name, Action builder)

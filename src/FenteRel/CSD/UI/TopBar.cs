@@ -46,22 +46,6 @@ namespace FenteRel.CSD.UI
             ShowBar(isOptionalTween);
         }
 
-        /// <summary>
-        /// The caller is asked first; when it lets the bar go back, it is hidden (which hides the
-        /// bar too) and the garage's main view comes back.
-        /// </summary>
-        public void OnBackButton()
-        {
-            if (m_Caller && m_Caller.CanIGoBack())
-            {
-                m_Caller.Hide();
-                if (GarageUIManager)
-                {
-                    GarageUIManager.ShowView<MainView>();
-                }
-            }
-        }
-
         public void OnWatchAdButton()
         {
             // Removed first so that a second press does not add the handlers twice.
