@@ -104,7 +104,7 @@ namespace Host
 
         static void CarSelection(GarageUIManager ui)
         {
-            var view = View<CarSelectionView>(ui);
+            var view = Started<CarSelectionView>(ui.transform); // its Start subscribes to the car's load
             var element = Make<SelectableCarElement>(view.transform, "Car Element", false);
             element.downloadStatusText = Make<TextMeshProUGUI>(element.transform, "Download Status").With<Localize>();
             element.selectableAnimation = Make<SelectableAnimation>(element.transform);
@@ -126,6 +126,7 @@ namespace Host
             element.selectableAnimation = Make<SelectableAnimation>(element.transform);
             view.upgradeElementGO = element.gameObject;
             view.scrollSnap = Snap(view);
+            view.scrollSnap.OnSelectionPageChangedEvent.AddListener(view.OnUpgradeSelected); // the card paged to is the one selected
             view.powerSlider = Make<PerformanceUpgradeSliderItem>(view.transform, "Power");
             view.torqueSlider = Make<PerformanceUpgradeSliderItem>(view.transform, "Torque");
             view.performanceSlider = Make<PerformanceUpgradeSliderItem>(view.transform, "Performance");
@@ -138,6 +139,8 @@ namespace Host
             view.disableUpgradeTween = Tween(view, "Disable Upgrade");
             view.upgradeButton = Make<CustomButton>(view.transform, "Upgrade");
             view.unlockButton = Make<CustomButton>(view.transform, "Unlock");
+            view.upgradeButton.onClick.AddListener(view.OnApplyUpgrade);
+            view.unlockButton.onClick.AddListener(view.OnUnlockUpgrade);
             view.gearBoxDrawer = Make<GearboxDrawer>(view.transform);
             view.gearBoxDrawer.gearBars = Many<Image>(view.gearBoxDrawer, "Gear Bar", 6);
             view.gearBoxDrawer.gearSpeedTexts = Many<TextMeshProUGUI>(view.gearBoxDrawer, "Gear Speed", 6).Cast<TMP_Text>().ToList();
@@ -165,7 +168,7 @@ namespace Host
             return view;
         }
 
-        static void DailyRewardChest(GarageUIManager ui, View goBack)
+        static void DailyRewardChest(GarageUIManager ui, DailyRewardView goBack)
         {
             var view = View<DailyRewardChestView>(ui);
             var item = Make<RewardChestItem>(view.transform, "Reward Item", false);
@@ -182,11 +185,17 @@ namespace Host
             view.visualChest.rewardChestMaterials = new Dictionary<ChestType, Material> { { ChestType.Metal, Resources.Load<Material>("Chests/Metal") } };
             view.visualChest.chestRendereres = new[] { Make<MeshRenderer>(view.visualChest.transform, "Chest Mesh") };
             view.goBackView = goBack;
+            // The chest day's claimed tween opens the chest when it ends.
+            foreach (var day in goBack.dailyRewardItems.Where(d => goBack.dailyRewards.GetReward(d.day).csdReward.RewardType == FenteRel.Rewards.RewardType.Chest))
+            {
+                day.cliamedRewardLayerTween.inTween = new UITweenDataOdin { completeEvent = true, onCompleteEvent = new UnityEngine.Events.UnityEvent() };
+                day.cliamedRewardLayerTween.inTween.onCompleteEvent.AddListener(view.Show);
+            }
         }
 
         static void GameSettings(GarageUIManager ui)
         {
-            var view = View<GameSettingsView>(ui);
+            var view = Started<GameSettingsView>(ui.transform); // its Start applies the saved settings
             view.selectableObjectList = Many<SelectedObjectHighlighter>(view, "Setting", 7);
             view.settingElementNameText = Localized(view, "Setting Name");
             view.environmentSettingText = Localized(view, "Environment");

@@ -21,6 +21,7 @@ namespace CSD.Tests
         static long Coins { get { return Data.currencies.GetCurrency(CurrencyType.Coin); } }
         static long Keys { get { return Data.currencies.GetCurrency(CurrencyType.Key); } }
         static int HawkId { get { return Data.carContainer.carConfigs[1].id; } }
+        static int Hp { get { return Mathf.RoundToInt(Car.CarSpecification.MaxHorsePower); } }
         static T View<T>() where T : View { return UnityHost.AllGameObjects.Select(g => g.GetComponent<T>()).First(v => v != null); }
         static bool Shown<T>() where T : View { return Object.FindObjectsOfType<T>().Any(v => v.Active); }
 
@@ -28,6 +29,15 @@ namespace CSD.Tests
         {
             StartGame();
             Run(6f);
+        }
+
+        // The car's power is worked out in the background and lands on a later frame, however few simulated seconds that
+        // took: frames run until the check holds, for up to 10 s of real time.
+        static bool RunUntil(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 10) Run(0.1f);
+            return done();
         }
 
         // Opens the car picker and scrolls to a car; the car loads once the scroll ends.
@@ -56,6 +66,22 @@ namespace CSD.Tests
             Run(3f);
             Assert.Equal("Falcon", Car.carConfig.carName);
             Assert.True(Shown<MainView>());
+        }
+
+        [Fact]
+        public void TheCarPickerShowsTheCarsStatsOnItsFirstOpenAndBackBeforeBrowsingLeavesIt()
+        {
+            Garage();
+            Assert.True(RunUntil(() => Hp == 150));
+            Tap("CarSelectionView", "SetCarData");
+            Tap("CarSelectionView", "Show");
+            Run(1.5f);
+            Assert.Equal("150/366", View<CarSelectionView>().powerText.text);
+
+            Tap("CarSelectionView", "OnBackButton");
+            Run(1f);
+            Assert.True(Shown<MainView>());
+            Assert.False(Shown<CarSelectionView>());
         }
 
         [Fact]
@@ -128,7 +154,8 @@ namespace CSD.Tests
         {
             Garage();
             Tap("CarConfigController", "SetTireCamber", "FRONT", "3");
-            Tap("CarConfigController", "OnVisualUpgradeChanged", "Hoods", "1");
+            Tap("CarConfigController", "SetTrackWidth", "FRONT", "4");
+            Tap("CarConfigController", "OnVisualUpgradeChanged", "Hoods", "1");   // saved with the tune
             Tap("CarConfigController", "OnVisualUpgradeChanged", "Tires", "1");
             Assert.Equal(0, Car.CamberFront);
 
@@ -136,6 +163,8 @@ namespace CSD.Tests
             Run(6f);
             Assert.Equal(1, Car.carConfigData.visualUpgrades[0]["Hoods"]);
             Assert.Equal(1, Car.carConfigData.visualUpgrades[0]["Tires"]);
+            Assert.Equal(0, Car.CamberFront);
+            Assert.Equal(0, Car.TrackWidthFront);
         }
 
         [Fact]
@@ -150,12 +179,57 @@ namespace CSD.Tests
             Tap("MessageView", "OnOkButton");
             Run(2f);
             Assert.Equal(0, Coins);   // the street tune costs 3000
-            Assert.Equal(165, Mathf.RoundToInt(Car.CarSpecification.MaxHorsePower));
+            Assert.True(RunUntil(() => Hp == 165));
 
             Restart();
             Run(6f);
             Assert.Equal(1, Car.carConfigData.engineData[0].engineUpgrade);
-            Assert.Equal(165, Mathf.RoundToInt(Car.CarSpecification.MaxHorsePower));
+            Assert.True(RunUntil(() => Hp == 165));
+        }
+
+        [Fact]
+        public void TheTappedCardIsTheOneShownPaidAndInstalled()
+        {
+            Garage();
+            Data.currencies.AddCurrency(CurrencyType.Coin, 1000);
+            var view = View<PerformanceUpgradeView>();
+            Tap("PerformanceUpgradeListView", "Show");
+            Tap("PerformanceUpgradeListView", "OnTurboUpgradeButton");
+            Run(1f);
+            Tap("PerformanceUpgradeView", "OnSelectUpgradeItem", "2");   // the race turbo: locked
+            Assert.Equal("8000", view.upgradePriceText.text);
+            Assert.False(view.upgradeButton.interactable);
+            Tap("PerformanceUpgradeView", "OnSelectUpgradeItem", "1");
+            Assert.Equal("4000", view.upgradePriceText.text);
+            Tap("Upgrade", "OnPointerClick");
+            Run(0.5f);
+            Tap("MessageView", "OnOkButton");   // 2000 coins short: 4 keys
+            Run(2f);
+            Assert.Equal(0, Coins);
+            Assert.Equal(1, Keys);
+            Assert.Equal(1, Car.carConfigData.engineData[0].turboUpgrade);
+
+            // The V6, unlocked and installed; then the owned I4 card goes back in, free.
+            Data.currencies.AddCurrency(CurrencyType.Coin, 100000);
+            Tap("PerformanceUpgradeView", "Hide");
+            Tap("PerformanceUpgradeListView", "OnInstallNewEngineButton");
+            Run(1f);
+            Tap("PerformanceUpgradeView", "OnUnlockUpgrade");
+            Tap("MessageView", "OnOkButton");
+            Run(1f);
+            Tap("PerformanceUpgradeView", "OnApplyUpgrade");
+            Tap("MessageView", "OnOkButton");
+            Run(2f);
+            Assert.Equal(1, Car.carConfigData.installedEngineIndex);
+            Assert.True(RunUntil(() => Hp == 260));
+            long coins = Coins;
+            Tap("PerformanceUpgradeView", "OnSelectUpgradeItem", "0");
+            Tap("PerformanceUpgradeView", "OnApplyUpgrade");
+            Tap("MessageView", "OnOkButton");
+            Run(2f);
+            Assert.Equal(0, Car.carConfigData.installedEngineIndex);
+            Assert.Equal(coins, Coins);
+            Assert.True(RunUntil(() => Hp == 150));
         }
 
         [Fact]
@@ -223,14 +297,35 @@ namespace CSD.Tests
             Run(1f);
             Assert.Equal(1300, Coins);
 
-            // The metal chest: every coin roll pays 200-600.
-            Tap("DailyRewardChestView", "Show");
-            Run(8f);
-            Assert.InRange(Coins, 1500, 1900);
+            // Days 3-6, then the day-7 chest: its claimed tween opens the chest, which pays what it shows, once.
+            for (int day = 3; day <= 7; day++)
+            {
+                int passed = day - 1;
+                NiobiumStudios.Hosting.WorldClockHost.Clock = () => DateTime.Now.AddDays(passed);
+                Tap("DailyRewardClaimPopup", "OnClose");
+                Tap("DailyRewardView", "OnClaimButton");
+                Run(1f);
+            }
+            Assert.True(Shown<DailyRewardChestView>());
+            Run(15f);
+            Assert.True(View<DailyRewardChestView>().closeButton.interactable);
+            var shown = Object.FindObjectsOfType<RewardChestItem>();
+            Assert.Equal(2500 + shown.Where(r => r.type == ChestRewards.Coin).Sum(r => r.rewardAmount), Coins);
+            Assert.Equal(8 + shown.Where(r => r.type == ChestRewards.Key).Sum(r => r.rewardAmount), Keys);
+            long coins = Coins, keys = Keys;
+
+            Tap("Close", "OnPointerClick");
+            Run(1f);
+            Assert.False(Shown<DailyRewardChestView>());
+            Assert.True(Shown<DailyRewardView>());
+            Tap("DailyRewardView", "OnClaimButton");
+            Run(3f);
+            Assert.Equal(coins, Coins);
+            Assert.Equal(keys, Keys);
         }
 
         [Fact]
-        public void EachSettingStepsIsSavedAndResetToTheDeviceDefaults()
+        public void EachSettingStepIsSavedInForceAtTheNextStartAndResetToTheDeviceDefaults()
         {
             Garage();
             var defaults = Data.DefaultGameSettingData;
@@ -245,6 +340,17 @@ namespace CSD.Tests
             Assert.NotEqual(defaults["LanguageSettings"], Data.GameSettingsData["LanguageSettings"]);
             Assert.NotEqual("en", I2.Loc.LocalizationManager.CurrentLanguageCode);
 
+            // In force at the next start, before the view is opened (a new process starts in English at full volume).
+            Tap("GameSettingsView", "Hide");
+            I2.Loc.LocalizationManager.CurrentLanguage = "English";
+            FMODUnity.Hosting.FmodRecord.Reset();
+            Restart();
+            Run(6f);
+            Assert.NotEqual("en", I2.Loc.LocalizationManager.CurrentLanguageCode);
+            Assert.Equal(0.8f, FMODUnity.Hosting.FmodRecord.BusVolume("bus:/Master/SFX"), 3);
+
+            Tap("GameSettingsView", "Show");
+            Run(1f);
             Tap("GameSettingsView", "OnResetGameSetting");
             Assert.Equal(defaults, Data.GameSettingsData);
             Assert.Equal("en", I2.Loc.LocalizationManager.CurrentLanguageCode);

@@ -353,10 +353,10 @@ namespace FenteRel.CSD
             else
                 carConfigData.visualUpgrades[BodyIndex][visualUpgradeKey] = index;
             
-            carConfigData.SaveConfig();
-
             if (visualUpgradeKey.Equals("Tires"))
                 ResetTuneSettings();
+
+            carConfigData.SaveConfig();
         }
 
 		public void OnCarPaintValueChanged(Color color, string materialName)

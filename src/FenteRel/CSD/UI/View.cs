@@ -30,11 +30,23 @@ namespace FenteRel.CSD.UI
         private GarageUIManager m_GarageUIManager;
         private bool m_Hiding;
         private Coroutine m_HideRoutine;
+        private static EventSystem m_EventSystem;
 
         #region Shortcuts
+        /// <summary>
+        /// The event system found first, kept while it exists, so it is still there to turn back
+        /// on after it was disabled (EventSystem.current is null then).
+        /// </summary>
         public static EventSystem CurrentEventSystem
         {
-            get { return EventSystem.current; }
+            get
+            {
+                if (!m_EventSystem)
+                {
+                    m_EventSystem = EventSystem.current;
+                }
+                return m_EventSystem;
+            }
         }
 
         public static DataManager DataManager

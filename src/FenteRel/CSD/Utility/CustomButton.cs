@@ -70,15 +70,14 @@ namespace FenteRel.CSD.Utility
         {
             // Input is switched off for the whole delay, and onPreClick runs before the wait
             // starts.
-            EventSystem eventSystem = View.CurrentEventSystem;
-            eventSystem.enabled = false;
+            View.CurrentEventSystem.enabled = false;
             this.onPreClick.Invoke();
             this.m_Clickable = false;
             yield return new WaitForSecondsRealtime(useCustomDelay ? invokeDelay : Delay);
             // The lock is released and input restored before the base click runs. This button then
             // stays unclickable for another 0.1 s of real time.
             isButtonPressed = isControlledByMe = false;
-            eventSystem.enabled = true;
+            View.CurrentEventSystem.enabled = true;
             base.OnPointerClick(eventData);
             yield return new WaitForSecondsRealtime(0.1f);
             this.m_Clickable = true;
