@@ -25,7 +25,8 @@ namespace Host
                     case "wait": UnityHost.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture), paced: true); break;
                     case "show": Show(); break;
                     case "tap": Tap(words[1], words[2], words.Skip(3).ToArray()); break;
-                    default: Console.WriteLine("commands: tap <object or view> <method> [args] | wait <seconds> | show | quit"); break;
+                    case "press": Press(words[1]); break;
+                    default: Console.WriteLine("commands: tap <object or view> <method> [args] | press <input button or KeyCode> | wait <seconds> | show | quit"); break;
                 }
             }
             catch (Exception e)
@@ -35,7 +36,15 @@ namespace Host
             return true;
         }
 
+        // The device's input for the next frame: a key when the name is a KeyCode, else a button of the input settings.
+        public static void Press(string name)
+        {
+            KeyCode key;
+            if (Enum.TryParse(name, out key)) HostInput.TapKey(key); else HostInput.TapButton(name);
+        }
+
         // The target is a view or component type name, or a GameObject name (`_` for a space); active objects are preferred.
+        // A vector argument is written x,y,z; what the method answers is printed after "= ".
         public static void Tap(string target, string method, string[] args)
         {
             var objects = UnityHost.AllGameObjects.OrderByDescending(g => g.activeInHierarchy).ToList();
@@ -50,7 +59,8 @@ namespace Host
                 var ps = m.GetParameters();
                 var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
                     : IsPointerEvent(p.ParameterType) ? Pointer("0,0") : p.DefaultValue).ToArray();
-                m.Invoke(component, values);
+                var result = m.Invoke(component, values);
+                if (result != null) Console.WriteLine("= " + result);
                 return;
             }
             Console.WriteLine("! no " + target + " with a public " + method + "(" + args.Length + " args)");
@@ -62,6 +72,11 @@ namespace Host
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(string)) return text.Replace('_', ' ');
             if (type == typeof(Action)) return (Action)(() => { });
+            if (type == typeof(Vector3))
+            {
+                var xyz = text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                return new Vector3(xyz[0], xyz[1], xyz[2]);
+            }
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 

@@ -27,6 +27,7 @@ namespace Host
             game.finishLine = Point(track, "Finish Line", new Vector3(0, 0, 402));
             game.testDriveReplayAsset = Resources.Load<VPReplayAsset>("Garage/Car In Replay");
             game.gameplayCar = GameplayCar;
+            game.raceCameraSet = Resources.Load<FenteRel.ProCamera.CameraSet>("Cameras/Race Camera Set");
 
             Input(root);
             var cameras = Make<CutSceneCameraController>(root, "Cut Scene Cameras");

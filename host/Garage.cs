@@ -63,7 +63,7 @@ namespace Host
             inputView.gearUpShifterTween = Tween(inputView, "Gear Up");
             inputView.gearDownShifterTween = Tween(inputView, "Gear Down");
             var input = Make<VehicleInputManager>(null);
-            input.mobileInput = MobileControls(inputView);
+            input.mobileInput = inputView.With<MobileInput>(m => MobileControls(m, inputView));
             input.pcInput = inputView.With<PCInput>(p =>
             {
                 p.runningCarComponents = Make<UITweenGroupOdin>(inputView.transform, "PC Running Car");
@@ -209,10 +209,11 @@ namespace Host
         }
 
         // Two control layouts, each with the steering, throttle and gear choices it offers; the option elements report
-        // a change to the view, as the scene's events do.
-        static void Controls(GarageUIManager ui)
+        // a change to the view, as the scene's events do. Every scene with driving controls holds this view under its UI,
+        // started at the scene's load: its Start hands the saved controls to VehicleInputManager.
+        public static void Controls(UIManager ui)
         {
-            var view = View<ControlsView>(ui);
+            var view = Started<ControlsView>(ui.transform);
             var options = Make<ControlsElementOptions>(view.transform, "Options");
             options.tween = Tween(options, "Options");
             options.titleTextLocalize = Localized(options, "Title").GetComponent<Localize>();
@@ -234,7 +235,7 @@ namespace Host
             view.controlOptions = options;
             view.controlModes = new[]
             {
-                Mode(view, 0, "BUTTONS", new[] { SteerControlType.SimpleSteer, SteerControlType.ArrowButtons, SteerControlType.Wheel },
+                Mode(view, 0, "BUTTONS", new[] { SteerControlType.SimpleSteer, SteerControlType.ArrowButtons },
                     new[] { ThrottleControlType.None, ThrottleControlType.Button }),
                 Mode(view, 1, "TOUCH", new[] { SteerControlType.Touch, SteerControlType.SwipeControl, SteerControlType.Tilt },
                     new[] { ThrottleControlType.Touch, ThrottleControlType.Button }),
@@ -258,18 +259,15 @@ namespace Host
             return mode;
         }
 
-        // The on-screen driving controls: a tween for each steering and throttle control, the gearbox, and the groups
-        // shown while the engine runs or is off.
-        static MobileInput MobileControls(VehicleInputView view)
+        // The on-screen driving controls of a mobile input, under view: a tween for each steering and throttle control,
+        // the gearbox, and the groups shown while the engine runs or is off.
+        public static void MobileControls(MobileInput m, Component view)
         {
-            return view.With<MobileInput>(m =>
-            {
-                m.steerinControls = Tweens<SteerControlType>(view, "Steer ");
-                m.throttleControls = Tweens<ThrottleControlType>(view, "Throttle ");
-                m.gearBoxTween = Tween(view, "Gearbox");
-                m.runningCarComponents = Make<UITweenGroupOdin>(view.transform, "Running Car");
-                m.stopCarComponents = Make<UITweenGroupOdin>(view.transform, "Stopped Car");
-            });
+            m.steerinControls = Tweens<SteerControlType>(view, "Steer ");
+            m.throttleControls = Tweens<ThrottleControlType>(view, "Throttle ");
+            m.gearBoxTween = Tween(view, "Gearbox");
+            m.runningCarComponents = Make<UITweenGroupOdin>(view.transform, "Running Car");
+            m.stopCarComponents = Make<UITweenGroupOdin>(view.transform, "Stopped Car");
         }
 
         static void MusicPlayer(GarageUIManager ui)

@@ -80,6 +80,7 @@ namespace Host
             Make<Button>(buttons, "ReleaseChainButton").onClick.AddListener(game.RemoveChain);
             Make<Button>(buttons, "CameraButton").onClick.AddListener(game.cameraController.NextCameraMode);
             RewardChest(ui, game);
+            Garage.Controls(ui);
             Activate();
         }
 

@@ -62,7 +62,8 @@ namespace Host
             return view;
         }
 
-        // VehicleInputManager with its mobile and PC modules; the pedals and gear buttons of the mobile one.
+        // VehicleInputManager with its mobile and PC modules; the pedals, steering buttons and wheel, gear buttons and the
+        // controls of the mobile one.
         public static VehicleInputManager Input(Transform root)
         {
             var input = Make<VehicleInputManager>(root, "Vehicle Input");
@@ -75,13 +76,12 @@ namespace Host
             mobile.leftButton = new[] { Make<ControlButtonView>(input.transform, "Steer Left") };
             mobile.rightButton = new[] { Make<ControlButtonView>(input.transform, "Steer Right") };
             mobile.handBrakeButton = new[] { Make<ControlButtonView>(input.transform, "Handbrake") };
-            mobile.runningCarComponents = Make<UITweenGroupOdin>(input.transform, "Running Car Controls");
-            mobile.stopCarComponents = Make<UITweenGroupOdin>(input.transform, "Stopped Car Controls");
-            mobile.gearBoxTween = Tween(input.transform, "Gear Box");
-            mobile.steerinControls = System.Enum.GetValues(typeof(SteerControlType)).Cast<SteerControlType>().Distinct()
-                .ToDictionary(t => t, t => Tween(input.transform, "Steer " + t));
-            mobile.throttleControls = System.Enum.GetValues(typeof(ThrottleControlType)).Cast<ThrottleControlType>().Distinct()
-                .ToDictionary(t => t, t => Tween(input.transform, "Throttle " + t));
+            var wheel = Make<SwipeSteerControl>(input.transform, "Steering Wheel");
+            wheel.steeringImage = Make<UnityEngine.UI.Image>(wheel.transform, "Wheel Image");
+            mobile.swipeSteerWheel = mobile.steerWheel = wheel;
+            Make<UnityEngine.UI.Button>(input.transform, "GearUp").onClick.AddListener(mobile.OnGearUpButton);
+            Make<UnityEngine.UI.Button>(input.transform, "GearDown").onClick.AddListener(mobile.OnGearDownButton);
+            Garage.MobileControls(mobile, input);
             return input;
         }
 
@@ -123,6 +123,7 @@ namespace Host
             Tweens(play);
             View<PauseView>(ui);
             View<ChattingView>(ui);
+            Garage.Controls(ui);
             return ui;
         }
 

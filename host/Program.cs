@@ -1,6 +1,7 @@
 // The host: plays Unity's part. It registers the scene builders, loads the boot scene, then runs the player loop
 // paced to the clock and reads typed commands from standard input:
 //   tap <object or view> <method> [args]   call a public method, as a button or a scene's UnityEvent would
+//   press <input button or KeyCode>        the device's button or key, down for one frame
 //   wait <seconds>                         let the game run
 //   show                                   print the active views and the texts they show
 //   quit

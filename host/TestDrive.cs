@@ -62,6 +62,9 @@ namespace Host
             Trigger(root, "Finish Line", 800, game.OnCarTriggerAtFinishLine);
 
             var mobile = Input(root, true);
+            // The run is driven by the game's external inputs (the countdown's throttle, the finish line's brake; the
+            // tutorial hands the player's pedal on to them); the saved gear choice and the player's shifts still apply.
+            mobile.GetComponent<VehicleInputManager>().overrideExternalInputs = true;
 
             var audio = Make<TestDriveAudioManager>(root, "Test Drive Audio");
             audio.raceMusic = Sound("Race Music");
@@ -72,7 +75,9 @@ namespace Host
 
             var ui = Make<TestDriveModeUI>(root, "Test Drive UI");
             var inGame = Hud(ui.transform, mobile, false, true);
-            View<TestDriveModeStatsView>(ui);
+            var stats = View<TestDriveModeStatsView>(ui);
+            Make<Button>(stats.transform, "Back").onClick.AddListener(stats.OnBack);
+            Garage.Controls(ui);
             var tutorialView = View<DragRaceTurotialView>(ui);
             tutorialView.step1Group = Group(tutorialView.transform, "Step 1 Throttle");
             tutorialView.step2Group = Group(tutorialView.transform, "Step 2 Shift");
@@ -92,20 +97,16 @@ namespace Host
             game.offlineCar = null;
         }
 
-        // VehicleInputManager with its mobile module (pedals and swipe steering, filled in by the HUDs) and the PC module.
-        // autoIgnite: the car arrives with its engine running; otherwise the driver starts it with the engine button.
+        // VehicleInputManager with its mobile module (its controls; pedals and steering filled in by the HUDs) and the PC
+        // module. autoIgnite: the car arrives with its engine running; otherwise the driver starts it with the engine button.
         public static MobileInput Input(Transform root, bool autoIgnite)
         {
             var input = Make<VehicleInputManager>(root, "Vehicle Input");
             input.isAutoIgnite = autoIgnite;
             var mobile = input.mobileInput = input.With<MobileInput>();
             input.pcInput = input.With<PCInput>();
-            mobile.currentSteeringType = SteerControlType.Swipe;
-            mobile.currentThrottleType = ThrottleControlType.Button;
             mobile.wantStartEngine = !autoIgnite;
-            mobile.runningCarComponents = Group(input.transform, "Running Car Controls");
-            mobile.stopCarComponents = Group(input.transform, "Stopped Car Controls");
-            mobile.gearBoxTween = Tween(input.transform, "Gear Box");
+            Garage.MobileControls(mobile, input);
             mobile.throttleButton = new ControlButtonView[0];
             mobile.brakeButton = new ControlButtonView[0];
             mobile.handBrakeButton = new ControlButtonView[0];

@@ -39,11 +39,15 @@ namespace CSD.Tests
             Tap(pedal, "OnPointerUp");
         }
 
-        // Free roam outside a Photon room is the offline free roam; the engine is started with its button.
+        // Free roam outside a Photon room is the offline free roam, driven with the pedals the player chose in the garage
+        // (the saved default is auto-throttle); the engine is started with its button.
         static void StartFreeRoam(bool engine = true)
         {
             StartGame();
             Run(3);
+            var settings = Manager.DataManager.GameSettingsData;
+            settings["SelectedThrottleControl"] = (int)ThrottleControlType.Button;
+            Manager.DataManager.GameSettingsData = settings;
             Tap("SceneManager", "LoadOnlineScene");
             Run(4);
             if (engine) Tap("EngineStart", "OnPointerClick");
@@ -80,6 +84,41 @@ namespace CSD.Tests
             Assert.Contains(FmodRecord.OneShots, s => s.Key == "event:/Vehicles/Backfire");
         }
 
+        // Manual gears, steering buttons and pedals chosen in the garage: the free roam car shifts only on the gear
+        // buttons and steers with the steer buttons.
+        [Fact]
+        public void ControlsSavedInTheGarageDriveTheFreeRoamCar()
+        {
+            StartGame();
+            Run(3);
+            Tap("ControlsView", "Show");
+            Tap("Mode_BUTTONS", "OnClickElement");
+            Tap("SteeringControlOptionsElement", "NextOptions");
+            Tap("ThrottleControlOptionsElement", "NextOptions");
+            Tap("GearControlOptionsElement", "NextOptions");
+            Tap("ControlsView", "Hide");
+            Tap("SceneManager", "LoadOnlineScene");
+            Run(4);
+            Tap("EngineStart", "OnPointerClick");
+            Run(2);
+            var input = Manager.GetManager<VehicleInputManager>();
+            Assert.False(input.IsAutoShiftGear);
+            Assert.Equal(SteerControlType.ArrowButtons, input.mobileInput.currentSteeringType);
+
+            Tap("Throttle", "OnPointerDown");
+            Run(4);
+            int gear = Car.Gear;
+            Assert.True(Car.SpeedKPH > 20);
+            Run(4);
+            Assert.Equal(gear, Car.Gear);
+            Tap("GearUp", "OnPointerClick");
+            Run(1);
+            Assert.Equal(gear + 1, Car.Gear);
+            Tap("SteerLeft", "OnPointerDown");
+            Run(1);
+            Assert.True(Car.transform.position.x < -1);
+        }
+
         [Fact]
         public void TheCarStaysUntilItsEngineIsStarted()
         {
@@ -101,9 +140,10 @@ namespace CSD.Tests
             Run(3);
             Tap("SceneManager", "LoadTestDriveScene");
             Assert.True(RunUntil(() => Car != null && Car.SpeedKPH > 20, 20));
+            int gear = Car.ManualGear;
             Tap("GearUp", "OnPointerClick");   // the gearbox shifts by itself here: the button does nothing
             Run(0.5f);
-            Assert.Equal(3, Car.ManualGear);
+            Assert.Equal(gear, Car.ManualGear);
 
             Assert.True(RunUntil(Shown<TestDriveModeStatsView>, 40));
             var stats = Active<TestDriveModeStatsView>();
@@ -115,6 +155,10 @@ namespace CSD.Tests
             Run(1);
             Assert.Contains(FmodRecord.Instances, e => e.Path == "event:/Music/Race Over" && e.Playing);
             Assert.False(Manager.DataManager.IsTutorialPlayed);
+
+            Tap("Back", "OnPointerClick");   // the stats view's button leads back to the garage
+            Run(1);
+            Assert.Equal("Garage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
 
         [Fact]
@@ -138,10 +182,12 @@ namespace CSD.Tests
             Assert.Equal(2, Car.ManualGear);
 
             Assert.True(RunUntil(() => Time.timeScale < 0.001f, 20));
-            Tap("GearUp", "OnPointerClick");
+            Host.Commands.Press("M");   // the game's key for the shift
             Assert.True(RunUntil(Shown<TestDriveModeStatsView>, 40));
             Assert.Equal(3, Car.Gear);
             Assert.True(Manager.DataManager.IsTutorialPlayed);
+            Run(1);
+            Assert.False(Shown<DragRaceTurotialView>());   // the stats are shown alone
         }
 
         [Fact]

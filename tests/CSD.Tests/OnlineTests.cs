@@ -162,9 +162,15 @@ namespace CSD.Tests
             Assert.Equal("DragRace", Scene);
             var race = Manager.GetManager<DragRaceGameManager>();
             Assert.Equal(Manager.GameManager.dragRaceAiConfig.playerName, race.opponentState.playerName);
+            var exceptions = new System.Collections.Generic.List<string>();
+            System.Action<string, string> onLog = (kind, message) => { if (kind == "Exception") exceptions.Add(message); };
+            UnityHost.LogWritten += onLog;
             Run(60f);
+            UnityHost.LogWritten -= onLog;
             Assert.True(race.opponentState.crossedFinishLine);
             Assert.NotNull(Shown<DragRaceStatesView>());
+            Assert.IsType<FenteRel.ProCamera.SideTrackDollyDragRace>(FenteRel.ProCamera.ProCameraController.Instance.CurrentCameraMode);   // the race camera set
+            Assert.Empty(exceptions);
         }
 
         // Three players take turns: mine to the GameFinish trigger, then Lee's and Bo's runs by RPC; the ranking and
@@ -208,6 +214,8 @@ namespace CSD.Tests
             Tap("GameStatView", "OnStartGame");
             Run(4f);
             Assert.Equal("FreeRoam", Scene);
+            Run(3f);
+            Assert.Null(Shown<LoadingView>());
             var game = Manager.GetManager<FreeRoamGameManager>();
             Assert.Same(game.myCarController.linkedCar, game.miniMap.m_Target);
             Tap("Remote", "Spawn", "Lee", "NetworkFreeRoamCarController", "1", "-6");
@@ -243,15 +251,11 @@ namespace CSD.Tests
             Assert.True(car.paused);
             character.transform.position = car.transform.position + new Vector3(0, 0, -3.5f);
             Run(0.5f);
-            HostInput.SetButton("Action", true);
-            Run(0.1f);
-            HostInput.SetButton("Action", false);
+            Host.Commands.Run("press Action");
             Run(0.5f);
             Assert.Same(car.transform, character.transform.parent);
             Assert.False(car.paused);
-            HostInput.SetButton("Action", true);
-            Run(0.1f);
-            HostInput.SetButton("Action", false);
+            Host.Commands.Run("press Action");
             Run(0.5f);
             Assert.Null(character.transform.parent);
             Assert.True(car.paused);

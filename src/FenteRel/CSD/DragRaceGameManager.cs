@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using FenteRel.CSD.Network;
 using FenteRel.CSD.UI;
+using FenteRel.ProCamera;
 using FenteRel.ScriptableFramework.Variables;
 using FenteRel.VPExtensions;
 using Newtonsoft.Json;
@@ -34,6 +35,7 @@ namespace FenteRel.CSD
         public Transform finishLine;
         public VPReplayAsset testDriveReplayAsset;
         public GameObjectVariableRuntime gameplayCar;
+        public CameraSet raceCameraSet;
         public DragRaceRewardConfig rewardConfig = new DragRaceRewardConfig();
         /// <summary>
         /// Seconds to wait, once I have finished, for the opponent to finish before the results
@@ -133,6 +135,7 @@ namespace FenteRel.CSD
         {
             myCarController = PhotonNetwork.Instantiate("NetworkDragRaceCarController", spawnTargets[0].position, spawnTargets[0].rotation, 0).GetComponent<NetworkDragRaceCarController>();
             myCarController.Initialize(this);
+            myCarController.linkedCar.GetComponent<CameraTargetSetup>().cameraSet = raceCameraSet;
             gameplayCar.Value = myCarController.linkedCar;
 
             myState = new DragRacePlayerState();

@@ -505,6 +505,7 @@ namespace FenteRel.CSD
             if (DragRaceTutorialManager)
             {
                 DragRaceTutorialManager.inGameView.Hide(false);
+                Manager.GetManager<TestDriveModeUI>().HideView<DragRaceTurotialView>();
                 DataManager.IsTutorialPlayed = true;
             }
         }

@@ -6,7 +6,7 @@ namespace FenteRel.VPExtensions
     public enum SteerControlType
     {
         None, SimpleSteer, DoubleSteer, JoyStickSteer, ArrowButtons, SwipeControl,
-        Touch, Wheel, Tilt, Button = ArrowButtons, Swipe = SwipeControl
+        Touch, Tilt, Wheel = SimpleSteer, Button = ArrowButtons, Swipe = SwipeControl
     }
 
     public enum ThrottleControlType

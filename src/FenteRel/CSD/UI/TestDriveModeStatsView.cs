@@ -33,6 +33,11 @@ namespace FenteRel.CSD.UI
             base.Show(isOptionalTween);
         }
 
+        public void OnBack()
+        {
+            Manager.GetManager<SceneManager>().LoadGarageScene();
+        }
+
         /// <summary>
         /// Zero means the point was not reached, shown as a dash; 12.3456 shows as "12.346s".
         /// </summary>
