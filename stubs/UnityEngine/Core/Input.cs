@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: keys, buttons, axes, mouse, touches and tilt, as set by the host (HostInput).
+// Stand-in for UnityEngine.Input: keys and buttons as the host presses them (HostInput); no axes, touches or tilt.
 using UnityEngine.Hosting;
 
 namespace UnityEngine
@@ -27,19 +27,12 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) { return HostInput.Keys.Held(key); }
         public static bool GetKeyDown(KeyCode key) { return HostInput.Keys.Down(key); }
-        public static bool GetKeyUp(KeyCode key) { return HostInput.Keys.Up(key); }
         public static bool GetButton(string buttonName) { return HostInput.Buttons.Held(buttonName); }
         public static bool GetButtonDown(string buttonName) { return HostInput.Buttons.Down(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return HostInput.Buttons.Up(buttonName); }
-        public static float GetAxis(string axisName) { return HostInput.Axis(axisName); }
-        public static float GetAxisRaw(string axisName) { return HostInput.Axis(axisName); }
-        public static bool GetMouseButton(int button) { return HostInput.Mouse.Held(button); }
-        public static bool GetMouseButtonDown(int button) { return HostInput.Mouse.Down(button); }
-        public static bool GetMouseButtonUp(int button) { return HostInput.Mouse.Up(button); }
-        public static Vector3 mousePosition { get { return HostInput.MousePosition; } }
-        public static int touchCount { get { return HostInput.s_Touches.Length; } }
-        public static Touch GetTouch(int index) { return HostInput.s_Touches[index]; }
-        public static Touch[] touches { get { return (Touch[])HostInput.s_Touches.Clone(); } }
-        public static Vector3 acceleration { get { return HostInput.Acceleration; } }
+        public static float GetAxis(string axisName) { return 0f; }
+        public static float GetAxisRaw(string axisName) { return 0f; }
+        public static int touchCount { get { return 0; } }
+        public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
+        public static Vector3 acceleration { get { return Vector3.zero; } }
     }
 }

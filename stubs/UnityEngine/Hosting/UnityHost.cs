@@ -3,7 +3,7 @@
 //   UnityHost.RegisterScene("Garage", BuildGarage);   // a builder makes the scene's objects (build index = order)
 //   UnityHost.LoadFirstScene();                        // loads build index 0 now (UnityHost.LoadScene(name) for another)
 //   UnityHost.RunFrame(); RunFrames(n); RunSeconds(s, paced: true)  // paced sleeps to keep up with the wall clock
-//   HostInput.SetKey(KeyCode.R, true); HostInput.TapButton("Submit"); HostInput.SetTouches(...)
+//   HostInput.TapKey(KeyCode.M); HostInput.TapButton("Action")  // down for the next frame
 //   UnityHost.AllGameObjects                           // live objects in loaded scenes (DontDestroyOnLoad ones too)
 //   UnityHost.Reset()                                  // destroys everything, clears time, input, caches (tests)
 //   Placeholders.TypeNames / Namespaces                // which unassigned engine references get a placeholder
