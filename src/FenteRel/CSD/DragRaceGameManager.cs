@@ -66,29 +66,19 @@ namespace FenteRel.CSD
             }
         }
 
-        private ChallengeModeUI m_ChallengeModeUI;
         public ChallengeModeUI ChallengeModeUI
         {
             get
             {
-                if (!m_ChallengeModeUI)
-                {
-                    m_ChallengeModeUI = GetManager<ChallengeModeUI>();
-                }
-                return m_ChallengeModeUI;
+                return GetManager<ChallengeModeUI>();
             }
         }
 
-        private PhotonView m_PhotonView;
         public PhotonView PhotonView
         {
             get
             {
-                if (!m_PhotonView)
-                {
-                    m_PhotonView = GetComponent<PhotonView>();
-                }
-                return m_PhotonView;
+                return GetComponent<PhotonView>();
             }
         }
 

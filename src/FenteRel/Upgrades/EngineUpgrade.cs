@@ -8,7 +8,7 @@ namespace FenteRel.Upgrades
     /// levels add up; level 0 is the stock state.
     /// </summary>
     [CreateAssetMenu(menuName = "Upgrades/Engine Upgrade")]
-    public class EngineUpgrade : PerformanceUpgrade
+    public class EngineUpgrade : PowerUpgrade
     {
         [System.Serializable]
         public class Settings
@@ -38,25 +38,7 @@ namespace FenteRel.Upgrades
             get { return items; }
         }
 
-        public override void DoUpgrade(int index, object upgradable, int instanceID)
-        {
-            AddLevels(upgradable, index, index, 1, Level);
-        }
-
-        public override void DoDegrade(int index, object upgradable, int instanceID)
-        {
-            AddLevels(upgradable, index, index, -1, Level);
-        }
-
-        /// <summary>
-        /// Adds every level up to index at once.
-        /// </summary>
-        public override void DoUpgradeTo(int index, object upgradable, int instanceID)
-        {
-            AddLevels(upgradable, 0, Mathf.Min(index, items.Count - 1), 1, Level);
-        }
-
-        Settings Level(int index)
+        protected override Settings Level(int index)
         {
             return items[index].engine;
         }

@@ -8,7 +8,7 @@ namespace FenteRel.Upgrades
     /// the car; level 0 is the stock state.
     /// </summary>
     [CreateAssetMenu(menuName = "Upgrades/Intake Upgrade")]
-    public class IntakeUpgrade : PerformanceUpgrade
+    public class IntakeUpgrade : PowerUpgrade
     {
         [System.Serializable]
         public class Item : UpgradeItem
@@ -28,25 +28,7 @@ namespace FenteRel.Upgrades
             get { return items; }
         }
 
-        public override void DoUpgrade(int index, object upgradable, int instanceID)
-        {
-            AddLevels(upgradable, index, index, 1, Level);
-        }
-
-        public override void DoDegrade(int index, object upgradable, int instanceID)
-        {
-            AddLevels(upgradable, index, index, -1, Level);
-        }
-
-        /// <summary>
-        /// Adds every level up to index at once.
-        /// </summary>
-        public override void DoUpgradeTo(int index, object upgradable, int instanceID)
-        {
-            AddLevels(upgradable, 0, Mathf.Min(index, items.Count - 1), 1, Level);
-        }
-
-        EngineUpgrade.Settings Level(int index)
+        protected override EngineUpgrade.Settings Level(int index)
         {
             return items[index].intake;
         }

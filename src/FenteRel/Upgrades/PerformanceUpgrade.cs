@@ -17,32 +17,6 @@ namespace FenteRel.Upgrades
             return (VPVehicleController) ((Dictionary<string, object>) upgradable)["Car"];
         }
 
-        /// <summary>
-        /// Adds horsePower to the car's current maximum power and speedLimit (km/h) to its speed
-        /// limit; negative values take them away.
-        /// </summary>
-        protected void AddPower(VPVehicleController car, float horsePower, float speedLimit)
-        {
-            car.speedControl.speedLimit += speedLimit / 3.6f;
-            SetHorsePower(car, car.GetComponent<VPVehicleSpecification>().MaxHorsePower + horsePower);
-        }
-
-        /// <summary>
-        /// Adds the horse power and speed limit of the levels first..last to the car, times sign.
-        /// </summary>
-        protected void AddLevels(object upgradable, int first, int last, int sign, System.Func<int, EngineUpgrade.Settings> level)
-        {
-            float horsePower = 0;
-            float speedLimit = 0;
-            for (int i = first; i <= last; i++)
-            {
-                horsePower += level(i).horsePower;
-                speedLimit += level(i).speedLimit;
-            }
-
-            AddPower(GetCar(upgradable), sign * horsePower, sign * speedLimit);
-        }
-
         protected void SetHorsePower(VPVehicleController car, float horsePower)
         {
             isUpgradedTo = false;
