@@ -102,6 +102,11 @@ namespace Host
             return Make<UITweenOdin>(parent, name);
         }
 
+        static UITweenerOdin Fade(float to)
+        {
+            return new UITweenerOdin { tweenType = UITweenTypeOdin.Fade, fadeTweener = new UIFadeTweenerOdin { toValue = to, settings = new UITweenerSettingsOdin { duration = 0.3f } } };
+        }
+
         // Every tween field of a script that the scene file fills with an animated child of its own.
         public static void Tweens(Component owner)
         {
@@ -120,6 +125,10 @@ namespace Host
             View<GamePlayCounterView>(ui);
             var play = View<ChallengeModeGamePlayView>(ui);
             play.speedoMeter = Speedometer(play.transform);
+            // The HUD's own panel fades in and out on game time.
+            var panel = play.With<UITweenOdin>();
+            panel.inTween = new UITweenDataOdin { uiTweeners = new[] { Fade(1) } };
+            panel.outTween = new UITweenDataOdin { uiTweeners = new[] { Fade(0) } };
             Tweens(play);
             View<PauseView>(ui);
             View<ChattingView>(ui);

@@ -78,26 +78,60 @@ namespace Opsive.ThirdPersonController
         public enum FireMode { SemiAuto, FullAuto, Burst }
         protected FireMode m_FireMode;
 
+        internal void Use() { Fire(); }
         protected virtual void Fire() { }
         protected virtual Vector3 FireDirection() { return transform.forward; }
     }
 
-    /// <summary>Using an item raises the character's OnItemUse / OnItemStopUse events.</summary>
+    /// <summary>Uses the equipped item each frame while the fire button is held, and stops when it is released: using
+    /// raises the character's OnItemUse (then the weapon fires), stopping raises OnItemStopUse.</summary>
     public class ItemHandler : MonoBehaviour
     {
+        const string UseInputName = "Fire1";
+        bool m_UsedByInput;
+
+        void Update()
+        {
+            var input = GetComponent<Input.PlayerInput>();
+            if (input != null && input.GetButton(UseInputName)) { m_UsedByInput = true; TryUseItem(typeof(Item)); }
+            else if (m_UsedByInput) { m_UsedByInput = false; TryStopUse(false); }
+        }
+
         public bool TryUseItem(Type itemType)
         {
+            var inventory = GetComponent<Inventory>();
+            var item = inventory != null ? inventory.CurrentPrimaryItem : null;
+            if (item == null) return false;
             EventHandler.ExecuteEvent(gameObject, "OnItemUse");
+            var weapon = item as ShootableWeapon;
+            if (weapon != null) weapon.Use();
             return true;
         }
 
         public void TryStopUse(bool force) { EventHandler.ExecuteEvent(gameObject, "OnItemStopUse"); }
     }
 
-    /// <summary>Loaded and unloaded counts per item type.</summary>
+    /// <summary>Loaded and unloaded counts per item type. The character's first item is equipped as its primary item
+    /// at the start (OnInventoryPrimaryItemChange).</summary>
     public class Inventory : MonoBehaviour
     {
         readonly Dictionary<ItemType, int[]> m_Counts = new Dictionary<ItemType, int[]>();
+        public Item CurrentPrimaryItem { get; private set; }
+        public int PrimaryLoadedCount { get { return Count(0); } }
+        public int PrimaryUnloadedCount { get { return Count(1); } }
+
+        void Start()
+        {
+            CurrentPrimaryItem = GetComponentInChildren<Item>();
+            EventHandler.ExecuteEvent(gameObject, "OnInventoryPrimaryItemChange", CurrentPrimaryItem);
+        }
+
+        int Count(int index)
+        {
+            int[] counts;
+            return CurrentPrimaryItem != null && CurrentPrimaryItem.ItemType != null && m_Counts.TryGetValue(CurrentPrimaryItem.ItemType, out counts) ? counts[index] : 0;
+        }
+
         public void SetItemCount(ItemType itemType, int loadedCount, int unloadedCount) { m_Counts[itemType] = new[] { loadedCount, unloadedCount }; }
     }
 

@@ -70,6 +70,9 @@ namespace VehiclePhysics
         public PhysicMaterial physicMaterial;
     }
 
+    // The vehicles step before the other scripts, so what they publish on the data bus is this step's when the scripts
+    // read it (the settings the game changed since the last step included).
+    [UnityEngine.Hosting.RunsFirst]
     public abstract class VehicleBase : MonoBehaviour
     {
         public enum WheelPos { Left, Right }

@@ -47,7 +47,7 @@ namespace CSD.Tests
             Tap("CarSelectionView", "Show");
             Run(1.5f);
             Tap("CarSelectionView", "OnSelectItem", car.ToString());
-            Run(4f);
+            Run(6f);
         }
 
         [Fact]
@@ -58,6 +58,7 @@ namespace CSD.Tests
             BrowseTo(1);
             Assert.Equal("Hawk", Car.carConfig.carName);
             Assert.Equal("260/544", View<CarSelectionView>().powerText.text);
+            Assert.Contains("260 HP", View<CarSelectionView>().carDetailText.text);   // the upgraded car's spec, on the first browse
             Assert.Equal(falcon, (int)Data.SelectedCarID);
 
             // Back on the locked car, declining the unlock brings the saved car back.
@@ -357,9 +358,13 @@ namespace CSD.Tests
         }
 
         [Fact]
-        public void ChosenControlsAreSavedAndHandedToTheInputManager()
+        public void ChosenControlsAreSavedAndHandedToTheInputManagerAndKeepTheSettings()
         {
             Garage();
+            Tap("GameSettingsView", "Show");
+            Tap("GameSettingsView", "OnSoundButton");
+            Tap("GameSettingsView", "OnPreviousSettingButton");
+            Tap("GameSettingsView", "Hide");
             Tap("ControlsView", "Show");
             Run(1f);
             Tap("Mode_TOUCH", "OnClickElement");
@@ -372,10 +377,19 @@ namespace CSD.Tests
             Assert.Equal((int)SteerControlType.SwipeControl, saved["SelectedSteeringControl"]);
             Assert.Equal((int)ThrottleControlType.Touch, saved["SelectedThrottleControl"]);
             Assert.Equal((int)GearControlType.Manual, saved["SelectedGearControl"]);
+            Assert.Equal(9, saved["SoundSettings"]);   // the settings changed before stay
             var input = Manager.GetManager<VehicleInputManager>();
             Assert.False(input.IsAutoShiftGear);
             Assert.Same(input.mobileInput.steerinControls[SteerControlType.SwipeControl],
                 input.mobileInput.runningCarComponents.group.uiTweenerGroup[0].uiTween);
+
+            // A later settings change keeps the controls.
+            Tap("GameSettingsView", "Show");
+            Tap("GameSettingsView", "OnSoundButton");
+            Tap("GameSettingsView", "OnPreviousSettingButton");
+            Tap("GameSettingsView", "Hide");
+            Assert.Equal(8, Data.GameSettingsData["SoundSettings"]);
+            Assert.Equal((int)GearControlType.Manual, Data.GameSettingsData["SelectedGearControl"]);
         }
 
         [Fact]

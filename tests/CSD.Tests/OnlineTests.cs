@@ -169,6 +169,7 @@ namespace CSD.Tests
             UnityHost.LogWritten -= onLog;
             Assert.True(race.opponentState.crossedFinishLine);
             Assert.NotNull(Shown<DragRaceStatesView>());
+            Assert.True(race.myState.timeTo60 - race.myState.raceStartTime > 1f);   // in neutral until the countdown ends
             Assert.IsType<FenteRel.ProCamera.SideTrackDollyDragRace>(FenteRel.ProCamera.ProCameraController.Instance.CurrentCameraMode);   // the race camera set
             Assert.Empty(exceptions);
         }
@@ -190,7 +191,12 @@ namespace CSD.Tests
             Run(1f);
             Assert.Equal("2. Lee", Shown<ClimbingChallengePlayersView>().playerNameTexts[1].text);
             long coins = Manager.DataManager.currencies.GetCurrency(CurrencyType.Coin);
-            Run(40f);
+            Run(10f);
+            Tap("ChallengeModeGamePlayView", "OnControlClick");   // back from the controls screen, the HUD is back
+            Tap("ControlsView", "Hide");
+            Run(1f);
+            Assert.NotNull(Shown<ChallengeModeGamePlayView>());
+            Run(29f);
             var game = Manager.GetManager<ChallengeModeGameManager>();
             Assert.True(game.gameStates[0].isPlayed);
             Assert.False(game.gameStates[0].isTimeOut);
@@ -243,8 +249,11 @@ namespace CSD.Tests
             Assert.True(character.GetComponent<PhotonView>().isMine);
             Assert.Same(character.gameObject, Object.FindObjectOfType<Opsive.ThirdPersonController.CameraController>().Character);
 
-            character.GetComponent<Opsive.ThirdPersonController.ItemHandler>().TryUseItem(typeof(object));
-            Assert.True(character.transform.Find("Weapon/Muzzle Flash").GetComponent<ParticleSystem>().isPlaying);
+            var flash = character.transform.Find("Weapon/Muzzle Flash").GetComponent<ParticleSystem>();
+            Assert.False(flash.isPlaying);
+            Host.Commands.Run("press Fire1");
+            Run(0.1f);
+            Assert.True(flash.isPlaying);
 
             var car = GameObject.Find("Parked Car").GetComponent<VehiclePhysics.VPVehicleController>();
             Run(1f);

@@ -211,11 +211,14 @@ namespace UnityEngine.Hosting
                 }
             }
         }
-        // Calls a message on every enabled, started component that has it (Update, LateUpdate, FixedUpdate...).
+        // Calls a message on every enabled, started component that has it (Update, LateUpdate, FixedUpdate...); in the
+        // script execution order, those marked RunsFirst before the others.
         internal static void Broadcast(string message)
         {
-            foreach (var c in Components.ToArray())
-                if (c.m_EnabledState && c.m_Started && !c.m_Destroyed && Messages.Has(c.GetType(), message)) Send(c, message);
+            var all = Components.ToArray();
+            foreach (bool first in new[] { true, false })
+                foreach (var c in all)
+                    if (Messages.RunsFirst(c.GetType()) == first && c.m_EnabledState && c.m_Started && !c.m_Destroyed && Messages.Has(c.GetType(), message)) Send(c, message);
         }
         internal static void BroadcastAll(string message, object arg)
         {
@@ -358,6 +361,13 @@ namespace UnityEngine.Hosting
             return byName[name] = found;
         }
         internal static bool Has(Type type, string name) { return Candidates(type, name).Length > 0; }
+        static readonly Dictionary<Type, bool> s_First = new Dictionary<Type, bool>();
+        internal static bool RunsFirst(Type type)
+        {
+            bool first;
+            if (!s_First.TryGetValue(type, out first)) s_First[type] = first = type.IsDefined(typeof(RunsFirstAttribute), true);
+            return first;
+        }
         internal static MethodInfo Find(Type type, string name, bool withArg)
         {
             var ms = Candidates(type, name);
@@ -367,4 +377,8 @@ namespace UnityEngine.Hosting
             return ms[0];
         }
     }
+
+    // Script execution order: a script marked so gets each frame and step message before the others.
+    [AttributeUsage(AttributeTargets.Class)]
+    internal sealed class RunsFirstAttribute : Attribute { }
 }

@@ -48,6 +48,7 @@ namespace FenteRel.CSD.UI
         public override void Show(bool isOptionalTween = false)
         {
             base.Show(isOptionalTween);
+            gameSettings = DataManager.GameSettingsData;
             // The default of 0 freezes gameplay while this view is shown.
             Time.timeScale = targetTimeScale;
         }

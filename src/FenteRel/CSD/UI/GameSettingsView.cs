@@ -132,6 +132,7 @@ namespace FenteRel.CSD.UI
         public override void Show(bool isOptionalTween = false)
         {
             base.Show(isOptionalTween);
+            settingsData = DataManager.GameSettingsData;
             InitSettingsData();
             nickNameInput.text = DataManager.UserName;
             SetFakeVisualText(string.Empty);
