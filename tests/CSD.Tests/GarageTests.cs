@@ -126,6 +126,8 @@ namespace CSD.Tests
         {
             Garage();
             Tap("CarPaintView", "Show");
+            Tap("CarPaintView", "OnPaintButton");   // the custom colour shown first must not win over the preset
+            Run(0.5f);
             Tap("CarPaintView", "OnPresetButton");
             Run(0.5f);
             Tap("PresetColorSettingsView", "OnPresetColorButton", "2");
@@ -390,6 +392,15 @@ namespace CSD.Tests
             Tap("GameSettingsView", "Hide");
             Assert.Equal(8, Data.GameSettingsData["SoundSettings"]);
             Assert.Equal((int)GearControlType.Manual, Data.GameSettingsData["SelectedGearControl"]);
+
+            // After a reset the controls screen opens on the saved choice and keeps it.
+            Tap("GameSettingsView", "Show");
+            Tap("GameSettingsView", "OnResetGameSetting");
+            Tap("GameSettingsView", "Hide");
+            Tap("ControlsView", "Show");
+            Assert.Equal("BUTTONS", View<ControlsView>().controlOptions.titleTextLocalize.mTerm);
+            Tap("ControlsView", "Hide");
+            Assert.Equal(0, Data.GameSettingsData["SelectedGameControllerMode"]);
         }
 
         [Fact]

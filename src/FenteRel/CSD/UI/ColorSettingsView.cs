@@ -49,6 +49,7 @@ namespace FenteRel.CSD.UI
             if(carPaintView)
             {
                 carPaintView.SaveCarColorConfig(lastSelectedColor);
+                carPaintView = null;
             }
 
             HueColorPicker.onHueValueChanged -= HueColorPicker_OnHueValueChanged;

@@ -36,10 +36,6 @@ namespace FenteRel.CSD.UI
         {
             base.Start();
             gameSettings = DataManager.GameSettingsData;
-            for (int i = 0; i < controlModes.Length; i++)
-            {
-                controlModes[i].Initialize(gameSettings["SelectedGameControllerMode"], gameSettings["SelectedSteeringControl"], gameSettings["SelectedThrottleControl"], gameSettings["SelectedGearControl"]);
-            }
             // Applies the saved controls at start, even if the view is never opened.
             Manager.GetManager<VehicleInputManager>().InitializeControl(gameSettings["SelectedGameControllerMode"], (SteerControlType)gameSettings["SelectedSteeringControl"], (ThrottleControlType)gameSettings["SelectedThrottleControl"], (GearControlType)gameSettings["SelectedGearControl"]);
         }
@@ -49,6 +45,10 @@ namespace FenteRel.CSD.UI
         {
             base.Show(isOptionalTween);
             gameSettings = DataManager.GameSettingsData;
+            for (int i = 0; i < controlModes.Length; i++)
+            {
+                controlModes[i].Initialize(gameSettings["SelectedGameControllerMode"], gameSettings["SelectedSteeringControl"], gameSettings["SelectedThrottleControl"], gameSettings["SelectedGearControl"]);
+            }
             // The default of 0 freezes gameplay while this view is shown.
             Time.timeScale = targetTimeScale;
         }
