@@ -32,6 +32,12 @@ namespace CSD.Tests
             return done();
         }
 
+        // The scene's car once its power has landed: it is worked out in the background when the scene spawns the car.
+        static void WaitForTheCar(string scene)
+        {
+            Assert.True(RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene && Powered(Car)));
+        }
+
         static void Press(string pedal, float seconds)
         {
             Tap(pedal, "OnPointerDown");
@@ -50,6 +56,7 @@ namespace CSD.Tests
             Manager.DataManager.GameSettingsData = settings;
             Tap("SceneManager", "LoadOnlineScene");
             Run(4);
+            WaitForTheCar("FreeRoam");
             if (engine) Tap("EngineStart", "OnPointerClick");
             Run(2);
         }
@@ -99,6 +106,7 @@ namespace CSD.Tests
             Tap("ControlsView", "Hide");
             Tap("SceneManager", "LoadOnlineScene");
             Run(4);
+            WaitForTheCar("FreeRoam");
             Tap("EngineStart", "OnPointerClick");
             Run(2);
             var input = Manager.GetManager<VehicleInputManager>();
@@ -139,6 +147,7 @@ namespace CSD.Tests
             StartGame();
             Run(3);
             Tap("SceneManager", "LoadTestDriveScene");
+            WaitForTheCar("TestDrive");
             Assert.True(RunUntil(() => Car != null && Car.SpeedKPH > 20, 20));
             int gear = Car.ManualGear;
             Tap("GearUp", "OnPointerClick");   // the gearbox shifts by itself here: the button does nothing
@@ -169,6 +178,7 @@ namespace CSD.Tests
             Tap("GameModeSelectionView", "OnDragRaceButton");
             Run(0.5f);
             Tap("MessageView", "OnOkButton");
+            WaitForTheCar("TestDrive");
             Assert.True(RunUntil(Shown<DragRaceTurotialView>, 20));
             Run(1);
             Tap("Throttle", "OnPointerDown");

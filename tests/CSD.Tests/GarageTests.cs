@@ -25,28 +25,25 @@ namespace CSD.Tests
         static T View<T>() where T : View { return UnityHost.AllGameObjects.Select(g => g.GetComponent<T>()).First(v => v != null); }
         static bool Shown<T>() where T : View { return Object.FindObjectsOfType<T>().Any(v => v.Active); }
 
-        static void Garage()
+        // The garage at the start (or after a restart), once its car's power has landed: a purchase before that would
+        // overlap the start-up upgrades.
+        static void Garage(bool restart = false)
         {
-            StartGame();
+            if (restart) Restart(); else StartGame();
             Run(6f);
+            Assert.True(RunUntil(() => Powered(Car)));
         }
 
-        // The car's power is worked out in the background and lands on a later frame, however few simulated seconds that
-        // took: frames run until the check holds, for up to 10 s of real time.
-        static bool RunUntil(Func<bool> done)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && clock.Elapsed.TotalSeconds < 10) Run(0.1f);
-            return done();
-        }
-
-        // Opens the car picker and scrolls to a car; the car loads once the scroll ends.
+        // Opens the car picker and scrolls to a car; the car loads once the scroll ends and drives in while its power is
+        // worked out, which its stats show at the end of the drive-in.
         static void BrowseTo(int car)
         {
             Tap("CarSelectionView", "SetCarData");
             Tap("CarSelectionView", "Show");
             Run(1.5f);
             Tap("CarSelectionView", "OnSelectItem", car.ToString());
+            int id = Data.carContainer.carConfigs[car].id;
+            Assert.True(RunUntil(() => Car.carConfig.id == id && Powered(Car), paced: true));
             Run(6f);
         }
 
@@ -97,8 +94,7 @@ namespace CSD.Tests
             Assert.Equal(1000 + 30000 - 25000, Coins);
             Assert.Equal(HawkId, (int)Data.SelectedCarID);
 
-            Restart();
-            Run(6f);
+            Garage(restart: true);
             Assert.Equal("Hawk", Car.carConfig.carName);
             Assert.True(Car.carConfigData.isUnlocked);
             Assert.Equal(6000, Coins);
@@ -145,8 +141,7 @@ namespace CSD.Tests
             Tap("CarPaintView", "Hide");
             Run(1f);
 
-            Restart();
-            Run(6f);
+            Garage(restart: true);
             Assert.Equal(PaintMaterialType.Matte, Car.carConfigData.materialType);
             Assert.Equal(0.5f, Car.carConfigData.bodyColor.r, 3);
             Assert.Equal(0.5f, Car.carConfigData.bodyColor.b, 3);
@@ -162,8 +157,7 @@ namespace CSD.Tests
             Tap("CarConfigController", "OnVisualUpgradeChanged", "Tires", "1");
             Assert.Equal(0, Car.CamberFront);
 
-            Restart();
-            Run(6f);
+            Garage(restart: true);
             Assert.Equal(1, Car.carConfigData.visualUpgrades[0]["Hoods"]);
             Assert.Equal(1, Car.carConfigData.visualUpgrades[0]["Tires"]);
             Assert.Equal(0, Car.CamberFront);
@@ -184,8 +178,7 @@ namespace CSD.Tests
             Assert.Equal(0, Coins);   // the street tune costs 3000
             Assert.True(RunUntil(() => Hp == 165));
 
-            Restart();
-            Run(6f);
+            Garage(restart: true);
             Assert.Equal(1, Car.carConfigData.engineData[0].engineUpgrade);
             Assert.True(RunUntil(() => Hp == 165));
         }
@@ -347,8 +340,7 @@ namespace CSD.Tests
             Tap("GameSettingsView", "Hide");
             I2.Loc.LocalizationManager.CurrentLanguage = "English";
             FMODUnity.Hosting.FmodRecord.Reset();
-            Restart();
-            Run(6f);
+            Garage(restart: true);
             Assert.NotEqual("en", I2.Loc.LocalizationManager.CurrentLanguageCode);
             Assert.Equal(0.8f, FMODUnity.Hosting.FmodRecord.BusVolume("bus:/Master/SFX"), 3);
 
@@ -420,10 +412,9 @@ namespace CSD.Tests
             Run(1f);
             var rows = Object.FindObjectsOfType<MusicElementView>().OrderBy(r => r.serialNoText.text).ToList();
             Assert.Equal(new[] { "Desert Song", "Night Drive" }, rows.Select(r => r.gameNameText.text));
-            rows[1].OnPlay();
-            Run(1f);
             var player = Manager.GetManager<MusicPlayerManager>().playerAudioSource;
-            Assert.True(player.isPlaying);
+            rows[1].OnPlay();
+            Assert.True(RunUntil(() => player.isPlaying));   // the song is read in the background
             Assert.Equal(10f, player.clip.length, 1);
         }
 

@@ -127,6 +127,7 @@ namespace CSD.Tests
             Run(5f);
             Assert.Equal("DragRace", Scene);
             var race = Manager.GetManager<DragRaceGameManager>();
+            Assert.True(RunUntil(() => Powered(race.myCarController.LinkedCarConfigController)));   // ready for the countdown
             Tap("Remote", "Spawn", "Kim", "NetworkDragRaceCarController", "1");
             Tap("Remote", "Rpc", "DragRaceGameManager", "OnPlayerReady_RPC", "Kim");
             Assert.NotNull(race.opponentCarController);
@@ -161,6 +162,8 @@ namespace CSD.Tests
             Run(25f);
             Assert.Equal("DragRace", Scene);
             var race = Manager.GetManager<DragRaceGameManager>();
+            Assert.True(RunUntil(() => Powered(race.myCarController.LinkedCarConfigController) && race.opponentCarController != null
+                && Powered(race.opponentCarController.LinkedCarConfigController)));
             Assert.Equal(Manager.GameManager.dragRaceAiConfig.playerName, race.opponentState.playerName);
             var exceptions = new System.Collections.Generic.List<string>();
             System.Action<string, string> onLog = (kind, message) => { if (kind == "Exception") exceptions.Add(message); };
@@ -184,6 +187,8 @@ namespace CSD.Tests
             Tap("GameStatView", "OnStartGame");
             Run(4f);
             Assert.Equal("ClimbingChallenge", Scene);
+            var game = Manager.GetManager<ChallengeModeGameManager>();
+            Assert.True(RunUntil(() => Powered(game.myCarController.LinkedCarConfigController)));   // before the turns start
             Tap("Remote", "Spawn", "Lee", "NetworkChallengeModeCarController", "1", "-2");
             Tap("Remote", "Spawn", "Bo", "NetworkChallengeModeCarController", "0", "2");
             Tap("Remote", "Rpc", "ChallengeModeGameManager", "OpponentReady_RPC", "Lee");
@@ -197,7 +202,6 @@ namespace CSD.Tests
             Run(1f);
             Assert.NotNull(Shown<ChallengeModeGamePlayView>());
             Run(29f);
-            var game = Manager.GetManager<ChallengeModeGameManager>();
             Assert.True(game.gameStates[0].isPlayed);
             Assert.False(game.gameStates[0].isTimeOut);
             Tap("Remote", "Rpc", "ChallengeModeGameManager", "OnPlayerFinishChallenge_RPC", "Lee", "2|40.5|150.0|false");

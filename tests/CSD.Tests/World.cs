@@ -66,6 +66,27 @@ namespace CSD.Tests
 
         protected static void Run(float seconds) { UnityHost.RunSeconds(seconds); }
 
+        // Work done in the background (EZThread, WWW, the local servers) lands on a later frame, however few simulated
+        // seconds that took: frames run until the check holds, for up to 10 s of real time. Paced, they keep to the clock,
+        // as on a device, where the game counts on the time that passes meanwhile (a drive-in) to cover that work.
+        protected static bool RunUntil(Func<bool> done, bool paced = false)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 10) UnityHost.RunSeconds(0.1f, paced);
+            return done();
+        }
+
+        static readonly FieldInfo s_PerformanceUpgraded =
+            typeof(FenteRel.CSD.CarConfigController).GetField("isPerformanceUpgraded", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        // The car's power, worked out in the background once it loads (CarConfigController.ApplyAllPerformanceUpgrades),
+        // has landed.
+        protected static bool Powered(UnityEngine.Component car)
+        {
+            var config = car != null ? car.GetComponent<FenteRel.CSD.CarConfigController>() : null;
+            return config != null && (bool)s_PerformanceUpgraded.GetValue(config);
+        }
+
         protected static void Tap(string target, string method, params string[] args) { Host.Commands.Tap(target, method, args); }
     }
 
