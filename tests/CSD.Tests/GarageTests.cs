@@ -70,7 +70,7 @@ namespace CSD.Tests
         public void TheCarPickerShowsTheCarsStatsOnItsFirstOpenAndBackBeforeBrowsingLeavesIt()
         {
             Garage();
-            Assert.True(RunUntil(() => Hp == 150));
+            Assert.Equal(150, Hp);
             Tap("CarSelectionView", "SetCarData");
             Tap("CarSelectionView", "Show");
             Run(1.5f);
@@ -180,7 +180,7 @@ namespace CSD.Tests
 
             Garage(restart: true);
             Assert.Equal(1, Car.carConfigData.engineData[0].engineUpgrade);
-            Assert.True(RunUntil(() => Hp == 165));
+            Assert.Equal(165, Hp);
         }
 
         [Fact]
