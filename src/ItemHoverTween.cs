@@ -33,9 +33,6 @@ public class ItemHoverTween : MonoBehaviour , IPointerEnterHandler, IPointerExit
 
 	void Start()
 	{
-		// Global DOTween setting that applies to every tween created after this call, not only
-		// this component's.
-		DOTween.defaultAutoPlay = AutoPlay.None;
 		m_RectTransform = GetComponent<RectTransform>();
 
 		if(hoverType == HoverType.TwoD)

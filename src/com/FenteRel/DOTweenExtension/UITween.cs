@@ -34,10 +34,9 @@ namespace com.FenteRel.DOTweenExtension
         /// </summary>
         public void PlayTweenIn(float delay = 0)
         {
-            // Only the reference is dropped; a sequence already playing is not killed and keeps
-            // running alongside the new one.
+            // A sequence still playing is killed, so it does not fight the new one.
             if (sequence != null)
-                sequence = null;
+                sequence.Kill();
 
             sequence = DOTween.Sequence();
             // A tweener whose type matches no case yields a null tween here, so tweenType must be
@@ -67,7 +66,7 @@ namespace com.FenteRel.DOTweenExtension
         public void PlayTweenOut(float delay = 0)
         {
             if (sequence != null)
-                sequence = null;
+                sequence.Kill();
 
             sequence = DOTween.Sequence();
             for (int i = 0; i < outTween.uiTweeners.Length; i++)

@@ -106,7 +106,7 @@ namespace com.FenteRel.DOTweenExtension {
         /// </summary>
         public void PlayTweenIn(float delay = 0.0f, bool isOptionalTween = false) {
             if (this.sequence != null) {
-                this.sequence = null;
+                this.sequence.Kill();
             }
 
             this.sequence = DOTween.Sequence();
@@ -210,7 +210,7 @@ namespace com.FenteRel.DOTweenExtension {
         /// </summary>
         public void PlayTweenOut(float delay = 0.0f, bool isOptionalTween = false) {
             if (this.sequence != null) {
-                this.sequence = null;
+                this.sequence.Kill();
             }
 
             this.sequence = DOTween.Sequence();
@@ -574,13 +574,15 @@ namespace com.FenteRel.DOTweenExtension {
 
         /// <summary>
         /// Walks the child group depth-first. A child that plays its own group is judged by that
-        /// group's result, which is returned at once. Any other child counts as done only when its
-        /// sequence is not playing. An empty array counts as complete.
+        /// group's result. Any other child counts as done only when its sequence is not playing.
+        /// The walk is complete only when every child is done; an empty array counts as complete.
         /// </summary>
         bool IsInnerGroupComplete(UITweenerGroupOdin[] innerGroup) {
             for (int i = 0; i < innerGroup.Length; i++) {
                 if (innerGroup[i].uiTween.hasTweenGroup && innerGroup[i].uiTween.playTweenGroup) {
-                    return IsInnerGroupComplete(innerGroup[i].uiTween.uiTweenGroup.group.uiTweenerGroup);
+                    if (!IsInnerGroupComplete(innerGroup[i].uiTween.uiTweenGroup.group.uiTweenerGroup)) {
+                        return false;
+                    }
                 } else {
                     // Sequence is null until that child has played once.
                     if (innerGroup[i].uiTween.Sequence.IsPlaying()) {
