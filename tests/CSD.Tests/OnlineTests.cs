@@ -90,6 +90,20 @@ namespace CSD.Tests
         }
 
         [Fact]
+        public void ConnectingReportsSuccessOnce()
+        {
+            StartGame();
+            Run(5f);
+            Manager.DataManager.UserName = "Ana";
+            Restart();
+            int connected = 0;
+            com.FenteRel.Network.NetworkListener.onConnectionSuccess += () => connected++;
+            Run(6f);
+            Assert.True(PhotonNetwork.connected);
+            Assert.Equal(1, connected);
+        }
+
+        [Fact]
         public void JoiningARoomThatIsGoneSaysSoAndAClimbWithoutOpponentIsCancelled()
         {
             StartConnected();

@@ -19,8 +19,8 @@ namespace com.FenteRel.Network
 		}
 
 		/// <summary>
-		/// Both this and OnConnectedToPhoton raise connection success, so subscribers can be called
-		/// twice per connect.
+		/// Connection success is raised here, once the master server is reached, and not from
+		/// OnConnectedToPhoton, where lobby and room calls are not yet possible.
 		/// </summary>
 		public override void OnConnectedToMaster ()
 		{
@@ -30,7 +30,6 @@ namespace com.FenteRel.Network
 
 		public override void OnConnectedToPhoton ()
 		{
-			NetworkListener.RaiseOnConnectionSuccess ();
 		}
 
 		public override void OnPhotonRandomJoinFailed (object[] codeAndMsg)
