@@ -41,11 +41,13 @@ namespace com.FenteRel.Network
 
 		void Update ()
 		{
+#if UNITY_EDITOR
 			if (Input.GetKeyDown (KeyCode.M)) {
 				NetworkPlayer player = new NetworkPlayer ();
 				player.SetFromPUNPlayer (PhotonNetwork.player);
 				NetworkListener_OnPlayerDisconnectedFromRoom (player);
 			}
+#endif
 		}
 
 		public void AddPlayer (PhotonPlayer player, List<PhotonView> views)
