@@ -184,10 +184,13 @@ namespace CSD.Tests
             Run(0.5f);
             Assert.Single(UnityEngine.Advertisements.Hosting.UnityAdsHost.Shown);
             UnityEngine.Advertisements.Hosting.UnityAdsHost.Ready = false;
+            int failed = 0;
+            AdManager.onFailedToShowAd += purpose => failed++;
             Tap("TopBar", "OnWatchAdButton");
             Run(0.5f);
             Assert.Contains("rewardedVideo", ChartboostSDK.Hosting.ChartboostHost.Shown);
             Assert.Equal(coins + 200, Coins);
+            Assert.Equal(0, failed);
 
             Tap("AdManager", "ShowInterstitial", "Drag_Race_Complete");
             Assert.Contains("interstitial", ChartboostSDK.Hosting.ChartboostHost.Shown);

@@ -10,7 +10,9 @@ namespace FenteRel.Advertisement
     /// </summary>
     public class ChartboostAds : Advertise
     {
-        public bool autoCacheEnable;
+        public bool autoCacheEnable = true;
+
+        bool rewardedVideoCompleted;
 
         public ChartboostAds()
         {
@@ -24,9 +26,6 @@ namespace FenteRel.Advertisement
         {
             RegisterDelegates();
             Chartboost.setAutoCacheAds(autoCacheEnable);
-            // This second call overrides the inspector flag, so auto-caching ends up on whatever
-            // autoCacheEnable holds.
-            Chartboost.setAutoCacheAds(true);
         }
 
         public bool IsBannerAvailable()
@@ -166,13 +165,15 @@ namespace FenteRel.Advertisement
         }
 
         /// <summary>
-        /// Closing a rewarded video is reported as a failure; a completed view has already sent
-        /// OnVideoAdFinished from didCompleteRewardedVideo, so the manager may receive both.
+        /// Closing a rewarded video before it completes is reported as a failure; a completed view
+        /// has already sent OnVideoAdFinished from didCompleteRewardedVideo.
         /// </summary>
         void didCloseRewardedVideo(CBLocation location)
         {
             UnityEngine.Debug.Log("didCloseRewardedVideo: " + location);
-            Manager.AdManager.OnFailedToDisplayAd(AdProvider.Chartboost);
+            if (!rewardedVideoCompleted)
+                Manager.AdManager.OnFailedToDisplayAd(AdProvider.Chartboost);
+            rewardedVideoCompleted = false;
         }
 
         void didCacheRewardedVideo(CBLocation location)
@@ -186,6 +187,7 @@ namespace FenteRel.Advertisement
         void didCompleteRewardedVideo(CBLocation location, int reward)
         {
             UnityEngine.Debug.Log(string.Format("didCompleteRewardedVideo: reward {0} at location {1}", reward, location));
+            rewardedVideoCompleted = true;
             Manager.AdManager.OnVideoAdFinished(AdProvider.Chartboost);
         }
 
