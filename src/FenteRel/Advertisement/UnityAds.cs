@@ -22,9 +22,9 @@ namespace FenteRel.Advertisement
 
         public void InitializeAd()
         {
-            // Initialises with the Android game ID on every platform, and the false argument turns
+            // Initialises with the game ID of the platform it runs on, and the false argument turns
             // test mode off.
-            UnityEngine.Advertisements.Advertisement.Initialize(androidAppID, false);
+            UnityEngine.Advertisements.Advertisement.Initialize(Application.platform == RuntimePlatform.IPhonePlayer ? iOSAppID : androidAppID, false);
         }
 
         public bool IsBannerAvailable()
@@ -38,15 +38,15 @@ namespace FenteRel.Advertisement
         }
 
         /// <summary>
-        /// Returns true as soon as any placement in the Android list is ready; the iOS list is
-        /// never consulted.
+        /// Returns true as soon as any placement in the list of the platform it runs on is ready.
         /// </summary>
         public bool IsVideoAvailable()
         {
-            Debug.Log("Count : " + androidPlacementIdList.Count + " - : " + androidPlacementIdList.ToArray());
-            for (int i = 0; i < androidPlacementIdList.Count; i++)
+            List<string> placementIdList = Application.platform == RuntimePlatform.IPhonePlayer ? iOSPlacementIdList : androidPlacementIdList;
+            Debug.Log("Count : " + placementIdList.Count + " - : " + placementIdList.ToArray());
+            for (int i = 0; i < placementIdList.Count; i++)
             {
-                if (UnityEngine.Advertisements.Advertisement.IsReady(androidPlacementIdList[i]))
+                if (UnityEngine.Advertisements.Advertisement.IsReady(placementIdList[i]))
                     return true;
             }
             return false;
@@ -72,11 +72,12 @@ namespace FenteRel.Advertisement
         {
             bool found = false;
             var options = new ShowOptions { resultCallback = HandleShowResult };
-            for (int i = 0; i < androidPlacementIdList.Count; i++)
+            List<string> placementIdList = Application.platform == RuntimePlatform.IPhonePlayer ? iOSPlacementIdList : androidPlacementIdList;
+            for (int i = 0; i < placementIdList.Count; i++)
             {
-                if (UnityEngine.Advertisements.Advertisement.IsReady(androidPlacementIdList[i]))
+                if (UnityEngine.Advertisements.Advertisement.IsReady(placementIdList[i]))
                 {
-                    UnityEngine.Advertisements.Advertisement.Show(androidPlacementIdList[i], options);
+                    UnityEngine.Advertisements.Advertisement.Show(placementIdList[i], options);
                     // OnVideoAdStart follows Show here, the reverse of the Chartboost order.
                     FenteRel.CSD.Manager.AdManager.OnVideoAdStart();
                     found = true;
