@@ -320,6 +320,23 @@ namespace CSD.Tests
             Assert.Equal(keys, Keys);
         }
 
+        // A chest's part is a locked part of an unlocked car, also when an earlier car has every part unlocked.
+        [Fact]
+        public void AChestPartIsALockedPartOfTheUnlockedCarThatHasOne()
+        {
+            StartGame();
+            Run(1f);
+            var falcon = Data.carContainer.carConfigs[0].carConfigData;
+            falcon.unlockedVisualUpgrades[0]["Hoods"] = falcon.unlockedVisualUpgrades[0]["Tires"] = "0,1";
+            falcon.SaveConfig();
+            Data.carContainer.carConfigs[1].carConfigData.isUnlocked = true;
+            Data.carContainer.carConfigs[1].carConfigData.SaveConfig();
+            Garage(restart: true);
+            var part = Data.GetRandomLockedVisualPart();
+            Assert.Equal(1, part.carId);
+            Assert.StartsWith("Hawk/", part.partSpritePath);
+        }
+
         [Fact]
         public void EachSettingStepIsSavedInForceAtTheNextStartAndResetToTheDeviceDefaults()
         {

@@ -168,7 +168,8 @@ namespace FenteRel.CSD
                 if (carData.isUnlocked)
                 {
                     // loop each part
-                    lockVisuleParts.Add(new LockPartsDetail());
+                    LockPartsDetail carLockParts = new LockPartsDetail { carIndex = i };
+                    lockVisuleParts.Add(carLockParts);
                     for (int j = 0; j < carConfig.bodyUpgrade.parts.Length; j++)
                     {
                         // Each body part is cast to VehicleBodyUpgrade; a part of another type
@@ -186,7 +187,7 @@ namespace FenteRel.CSD
                             List<int> lockedParts =CreateNumberList(vehiclePart.visualUpgrades[key].parts.Length, partsIndexes);
                             // A visual upgrade name already recorded for this car keeps its first
                             // entry, so a later body part with the same name adds nothing.
-                            if (lockedParts.Count>0 && !lockVisuleParts[i].lockpart.ContainsKey(partName))
+                            if (lockedParts.Count>0 && !carLockParts.lockpart.ContainsKey(partName))
                             {
                                 List<LoackPartsDetailHelper> perPartHelper = new List<LoackPartsDetailHelper>();
                                 for (int n = 0; n < lockedParts.Count; n++)
@@ -195,7 +196,7 @@ namespace FenteRel.CSD
                                     // so the reward can be traced back to where it is stored.
                                     perPartHelper.Add(new LoackPartsDetailHelper { partId = lockedParts[n], partName= vehiclePart.visualUpgrades[key].parts[lockedParts[n]].name, carBodyId = j,dataConfigKey=key});
                                 }
-                                lockVisuleParts[i].lockpart.Add(partName, perPartHelper);
+                                carLockParts.lockpart.Add(partName, perPartHelper);
 
                             }                            
                         }
@@ -203,9 +204,9 @@ namespace FenteRel.CSD
                     }
                     // A car with nothing left to unlock is dropped, so every car in the list has
                     // at least one locked part.
-                    if (lockVisuleParts[i].lockpart.Count==0)
+                    if (carLockParts.lockpart.Count==0)
                     {
-                        lockVisuleParts.RemoveAt(i);
+                        lockVisuleParts.Remove(carLockParts);
                     }
                 }                 
             }
@@ -223,12 +224,13 @@ namespace FenteRel.CSD
                 return null;
             }
             LockPartData partData = new LockPartData();
-            partData.carId = UnityEngine.Random.Range(0, lockVisuleParts.Count-1);
-            int partDataCount = UnityEngine.Random.Range(0, lockVisuleParts[partData.carId].lockpart.Count - 1);
-            partData.partKey =lockVisuleParts[partData.carId].lockpart.ElementAt(partDataCount).Key;
+            int lockIndex = UnityEngine.Random.Range(0, lockVisuleParts.Count);
+            partData.carId = lockVisuleParts[lockIndex].carIndex;
+            int partDataCount = UnityEngine.Random.Range(0, lockVisuleParts[lockIndex].lockpart.Count);
+            partData.partKey =lockVisuleParts[lockIndex].lockpart.ElementAt(partDataCount).Key;
 
-            var partDataValue = lockVisuleParts[partData.carId].lockpart.ElementAt(partDataCount).Value;
-            int randomPartId = UnityEngine.Random.Range(0, partDataValue.Count - 1);
+            var partDataValue = lockVisuleParts[lockIndex].lockpart.ElementAt(partDataCount).Value;
+            int randomPartId = UnityEngine.Random.Range(0, partDataValue.Count);
             partData.partID = partDataValue[randomPartId].partId;
             partData.details = partDataValue[randomPartId];
 
@@ -236,7 +238,7 @@ namespace FenteRel.CSD
             partData.partSpritePath = carContainer.carConfigs[partData.carId].carName + "/V - Upgrades/" + partData.partKey + "/Renders/"+ partData.details.partName;
             partData.partName = partData.partKey;
             
-            RemovePartFormLockList(partData.carId, partData.partKey, partData.details);
+            RemovePartFormLockList(lockIndex, partData.partKey, partData.details);
             return partData;
         }
 
@@ -248,15 +250,15 @@ namespace FenteRel.CSD
         public LockPartData GetRandomPart()
         {
             LockPartData partData = new LockPartData();
-            partData.carId = UnityEngine.Random.Range(0, carContainer.carConfigs.Count-1);
+            partData.carId = UnityEngine.Random.Range(0, carContainer.carConfigs.Count);
             CarConfig carConfig = carContainer.carConfigs[partData.carId];
             CarConfigData carData = carConfig.carConfigData.GetConfig(true);
 
-            int bodyId = UnityEngine.Random.Range(0, carConfig.bodyUpgrade.parts.Length - 1);
+            int bodyId = UnityEngine.Random.Range(0, carConfig.bodyUpgrade.parts.Length);
 
             VehicleBodyUpgrade vehiclePart = (VehicleBodyUpgrade)carConfig.bodyUpgrade.parts[bodyId];
-            partData.partKey = vehiclePart.visualUpgrades.ElementAt(UnityEngine.Random.Range(0, vehiclePart.visualUpgrades.Count-1)).Key;
-            partData.partID = UnityEngine.Random.Range(1,vehiclePart.visualUpgrades[partData.partKey].parts.Length - 1);
+            partData.partKey = vehiclePart.visualUpgrades.ElementAt(UnityEngine.Random.Range(0, vehiclePart.visualUpgrades.Count)).Key;
+            partData.partID = UnityEngine.Random.Range(1,vehiclePart.visualUpgrades[partData.partKey].parts.Length);
             partData.partSpritePath = carContainer.carConfigs[partData.carId].carName + "/V - Upgrades/" + vehiclePart.visualUpgrades[partData.partKey].name + "/Renders/"+ vehiclePart.visualUpgrades[partData.partKey].parts[partData.partID].name;
             partData.partName = partData.partKey;
 
@@ -415,6 +417,7 @@ namespace FenteRel.CSD
     }
     public class LockPartsDetail
     {
+        public int carIndex;
         public Dictionary<string, List<LoackPartsDetailHelper>> lockpart = new Dictionary<string, List<LoackPartsDetailHelper>>();
     }
     public class LoackPartsDetailHelper
