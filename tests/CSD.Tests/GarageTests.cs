@@ -413,6 +413,18 @@ namespace CSD.Tests
         }
 
         [Fact]
+        public void ASavedMusicLibraryIsListed()
+        {
+            string song = Path.Combine(Application.persistentDataPath, "Saved Song.mp3");
+            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("MusicData", Newtonsoft.Json.JsonConvert.SerializeObject(
+                new { searchedMusicNames = new[] { "Saved Song.mp3" }, searchedMusicsPaths = new[] { song } }));
+            Garage();
+            Tap("MusicPlayerView", "Show");
+            Run(1f);
+            Assert.Equal("Saved Song", Object.FindObjectOfType<MusicElementView>().gameNameText.text);
+        }
+
+        [Fact]
         public void Mp3FilesOnTheDeviceAreListedAndOnePlays()
         {
             string music = Path.Combine(Application.persistentDataPath, "sdcard", "Music");

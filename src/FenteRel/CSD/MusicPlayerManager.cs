@@ -61,6 +61,11 @@ namespace FenteRel.CSD
             {
                 AddMusicsFromStorage();
             }
+            else
+            {
+                _curMusicNames = musicLibary.searchedMusicNames;
+                _curMusicPaths = musicLibary.searchedMusicsPaths;
+            }
         }
 
         IEnumerator LoadAndPlayMusic(string url)
@@ -70,6 +75,8 @@ namespace FenteRel.CSD
             
             while (clip.loadState != AudioDataLoadState.Loaded)
             {
+                if (clip.loadState == AudioDataLoadState.Failed)
+                    yield break;
                 yield return www;
             }
             Destroy(playerAudioSource.clip);

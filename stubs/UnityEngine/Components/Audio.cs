@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's AudioSource, AudioClip and AudioDataLoadState: no sound, but play state follows the clip's length.
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2 }
+    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
 
     public class AudioClip : Object
     {

@@ -65,7 +65,8 @@ namespace UnityEngine
         public string text { get { return m_Done ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
         internal override bool KeepWaiting { get { return !m_Done; } }
 
-        // An AudioClip named after the file: Loading until the download ends, then Loaded with the length of its mp3 data.
+        // An AudioClip named after the file: Loading until the download ends, then Loaded with the length of its mp3 data
+        // (Failed when the download failed).
         public AudioClip GetAudioClip(bool threeD)
         {
             lock (m_Lock)
@@ -147,7 +148,7 @@ namespace UnityEngine
 
         void FillClip()
         {
-            if (!string.IsNullOrEmpty(m_Error)) { m_Clip.loadState = AudioDataLoadState.Unloaded; return; }
+            if (!string.IsNullOrEmpty(m_Error)) { m_Clip.loadState = AudioDataLoadState.Failed; return; }
             m_Clip.length = Mp3.Seconds(m_Bytes);
             m_Clip.loadState = AudioDataLoadState.Loaded;
         }
