@@ -135,6 +135,20 @@ namespace CSD.Tests
             Assert.Equal(coins, Coins);
         }
 
+        // A cloud copy saved before a car was added loads all it holds; the new car keeps what this device has.
+        [Fact]
+        public void ACloudCopyWithoutACarOfThisVersionLoads()
+        {
+            StartServers();
+            string falcon = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Falcon", "CarConfigData.json"));
+            var copy = new JObject { ["currencies"] = new JObject { ["Coin"] = 4321, ["Key"] = 9 }, ["carDatas"] = new JObject { ["0"] = falcon }, ["dataVersion"] = 1f };
+            File.WriteAllText(Path.Combine(LocalServers.Folder, "server-profiles.json"), new JObject { ["gameservice_id:" + SocialHost.UserId] = copy.ToString() }.ToString());
+            GameServiceLogin(Environment.GetEnvironmentVariable("CSD_DATA"), "Profile -> : NeedToUpdateData");
+            Tap("MessageView", "OnOkButton");
+            Assert.Equal(4321, Coins);
+            Assert.Equal(1f, (float)Manager.DataManager.GameDataVersion);
+        }
+
         [Fact]
         public void AnOlderCloudCopyIsOverwrittenWithoutAsking()
         {
@@ -152,6 +166,17 @@ namespace CSD.Tests
             Assert.False(Shown<MessageView>());
             Assert.True((float)CloudCopy()["dataVersion"] > saved);
             Assert.Equal(Coins, (long)CloudCopy()["currencies"]["Coin"]);
+        }
+
+        // A fetch that failed tells nothing of the cloud copy: going to the background uploads nothing over it.
+        [Fact]
+        public void AfterAFailedCloudFetchNothingIsUploaded()
+        {
+            GameServiceLogin(Environment.GetEnvironmentVariable("CSD_DATA"),
+                "Profile -> : Data fetching failed : Cannot resolve destination host: appservices.example (no CSD_HOSTS mapping)");
+            Manager.DataManager.currencies.AddCurrency(CurrencyType.Coin, 50);
+            UnityHost.SetApplicationPause(true);
+            Assert.DoesNotContain("Profile -> : Saving Profile", m_Log);
         }
 
         [Fact]

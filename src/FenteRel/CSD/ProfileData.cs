@@ -54,15 +54,20 @@ namespace FenteRel.CSD
             //Load Currency Value
             foreach (KeyValuePair<CurrencyType, ScriptableFramework.Variables.LongVariableSecure> item in dataManager.currencies.currenciesData)
             {
-                // Throws if the downloaded data lacks any currency or car id that exists locally.
-                item.Value.Value = currencies[item.Key];
+                // A currency or car id that the downloaded data lacks (one added since it was
+                // saved) keeps its local value.
+                long value;
+                if (currencies.TryGetValue(item.Key, out value))
+                    item.Value.Value = value;
             }
 
             //Load Car Data
             foreach (CarConfig item in dataManager.carContainer.carConfigs)
             {
                 CarConfigData carConfigData = item.carConfigData.GetConfig(true);
-                item.carConfigData.SaveConfig(carDatas[item.id]);
+                string carData;
+                if (carDatas.TryGetValue(item.id, out carData))
+                    item.carConfigData.SaveConfig(carData);
             }
 
             dataManager.DragRaceWinCount = dragRaceWinCount;

@@ -360,16 +360,20 @@ namespace FenteRel.CSD
                 }
                 catch(Exception e)
                 {
-                    // A malformed response is treated the same as no saved data.
+                    // A malformed response is reported as no saved data, but it tells nothing of
+                    // the cloud copy's version: as after a network error, nothing is uploaded over
+                    // it until a later load succeeds.
                     RaiseOnNoProfileData();
+                    currentProfile.profileDataVerison = float.MaxValue;
 
                     Debug.Log("Profile -> : Exception in Data : " + e);
                 }
             }
             else
             {
-                // On a network error no event is raised, so the profile version stays at its
-                // default until a later load.
+                // On a network error no event is raised; the cloud copy's version is unknown, so
+                // SaveProfile uploads nothing over it until a later load succeeds.
+                currentProfile.profileDataVerison = float.MaxValue;
                 Debug.Log("Profile -> : Data fetching failed : " + w.error);
             }
         }
