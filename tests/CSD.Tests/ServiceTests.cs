@@ -239,6 +239,14 @@ namespace CSD.Tests
             Tap("MessageView", "OnOkButton");
             Run(0.5f);
             Assert.Equal(coins + 100, Coins);
+
+            // A plain interstitial asked for afterwards is no video when it closes.
+            int videos = 0;
+            AdManager.onAdShowSuccessfully += (type, provider, purpose) => videos++;
+            Tap("AdManager", "ShowChartboostIntertitialAd", "Drag_Race_Complete");
+            Run(0.5f);
+            Assert.Equal(2, ChartboostSDK.Hosting.ChartboostHost.Shown.Count(s => s == "interstitial"));
+            Assert.Equal(0, videos);
         }
 
         [Fact]

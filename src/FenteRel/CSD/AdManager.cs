@@ -261,6 +261,7 @@ namespace FenteRel.CSD
         public void ShowAdmobInterstitial (string adPurposeToShow)
         {
             this.adPurposeToShow = adPurposeToShow;
+            isInterstitialInstedVideo = false;
             Admob admob = null;
             
             foreach(var item in advertisements)
@@ -311,6 +312,7 @@ namespace FenteRel.CSD
         public void ShowChartboostIntertitialAd (string adPurposeToShow)
         {
             this.adPurposeToShow = adPurposeToShow;
+            isInterstitialInstedVideo = false;
             ChartboostAds chartboostAds = null;
             foreach (var item in advertisements)
             {
