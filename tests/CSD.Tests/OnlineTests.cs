@@ -240,6 +240,23 @@ namespace CSD.Tests
             Assert.Empty(names.connectedPlayersNames);
         }
 
+        // A player already in the room gets the other's car before its spawn message: its engine sound starts once it is made.
+        [Fact]
+        public void AnotherPlayersCarThatArrivesBeforeItsSpawnStartsItsEngine()
+        {
+            StartConnected();
+            HostRoom("OnFreeRoamButton", "Lee");
+            Tap("GameStatView", "OnStartGame");
+            Run(7f);
+            var lee = PhotonNetwork.playerList.First(p => p.NickName == "Lee");
+            var car = Photon.Hosting.PhotonHost.InstantiateRemote(lee, "NetworkFreeRoamCarController", new Vector3(-6, 0, 0), Quaternion.identity);
+            car.GetComponent<FenteRel.CSD.Network.NetworkCarController>().linkedCar = null;   // unset in the prefab (the stand-in fills it)
+            Run(0.5f);
+            Photon.Hosting.PhotonHost.DeliverRpc(car.GetComponent<PhotonView>(), "SpawnNetworkCar", lee, 1);
+            Run(0.5f);
+            Assert.Contains(FMODUnity.Hosting.FmodRecord.Instances, i => i.Path == "event:/Vehicles/Engine V6" && i.Playing);
+        }
+
         // The character spawns with the camera on it, shoots (the weapon's effects play), gets into the parked car and
         // out again.
         [Fact]

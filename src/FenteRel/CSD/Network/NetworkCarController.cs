@@ -1,3 +1,4 @@
+using System.Collections;
 using FenteRel.CSD.Data;
 using FenteRel.VPExtensions;
 using UnityEngine;
@@ -89,9 +90,18 @@ namespace FenteRel.CSD.Network
             else
             {
                 // The owner branch goes through initialisation; remote copies only start their
-                // engine sound here.
-                LinkedCarConfigController.GetComponentInChildren<VPEngineAudioFmod>().StartEngine();
+                // engine sound here, once the owner's spawn RPC has made their car.
+                StartCoroutine(StartEngineOnceSpawned());
             }
+        }
+
+        IEnumerator StartEngineOnceSpawned()
+        {
+            while (linkedCar == null)
+            {
+                yield return 0;
+            }
+            LinkedCarConfigController.GetComponentInChildren<VPEngineAudioFmod>().StartEngine();
         }
 
         public virtual void OnDestroy()
