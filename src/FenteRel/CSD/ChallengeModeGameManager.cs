@@ -546,7 +546,7 @@ namespace FenteRel.CSD
 							Manager.GlobalUIManager.GetView<InfoPopup> ().Show ("OPPONET DISSCONNECTED DETAIL", "DISSCONNECTED", 2.0f);
 
 							if (state.isGameRunning) {
-								OnPlayerTurnOverOrFinish (int.Parse (player.Id), 0, 0, true);
+								OnPlayerTurnOverOrFinish (int.Parse (player.Id), gameTimeLimit, 0, true);
 							} else {
 								UpdateGameStatus ();
 							}

@@ -222,6 +222,7 @@ namespace FenteRel.CSD
             {
                 AndroidJavaObject app     = list.Call<AndroidJavaObject>("get", i);
                 string            appName = app.Get<string>("packageName");
+                app.Dispose();
                 // Exact, case-sensitive match against the package name.
                 if (appName.CompareTo(package) == 0)
                 {

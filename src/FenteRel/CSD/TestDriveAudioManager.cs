@@ -15,6 +15,8 @@ namespace FenteRel.CSD
         public FmodSoundEvent raceOverMusic;
         public FmodSoundEvent perfectShift;
 
+        Tween raceOverDelay;
+
 
         private void Start()
         {
@@ -32,6 +34,7 @@ namespace FenteRel.CSD
             // Every looping event is stopped when the manager goes, so music does not keep playing
             // after the scene unloads.
             ambientMusic.StopEvent();
+            raceOverDelay.Kill();
             StopRaceMusic();
             StopRaceOverMusic();
         }
@@ -67,9 +70,8 @@ namespace FenteRel.CSD
 
         public void PlayRaceOverMusic(float delay)
         {
-            // The delayed call still runs if this manager is destroyed first, unless the tween is
-            // killed.
-            DOVirtual.DelayedCall(delay, ()=> {
+            // OnDestroy kills the delayed call, so it never runs after this manager is gone.
+            raceOverDelay = DOVirtual.DelayedCall(delay, ()=> {
                 raceOverMusic.PlayEvent(transform);
             });
         }

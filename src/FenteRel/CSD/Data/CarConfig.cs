@@ -75,7 +75,7 @@ namespace FenteRel.CSD.Data
         public static string EditorSerialize(CarConfig carConfig)
         {
             string serializedData;
-            CarConfig cfg = ScriptableObject.CreateInstance<CarConfig> ();
+            CarConfig cfg = carConfig;
             serializedData = JsonUtility.ToJson (cfg);
 
             return serializedData;

@@ -21,14 +21,14 @@ namespace FenteRel.CSD.Data
 
         /// <summary>
         /// Number of key-currency units needed to cover the coin shortfall, at 500 coins each,
-        /// rounded up. For a price of 1200 with 100 coins: 1100/500 gives 3. A non-negative
-        /// shortfall gives 0.
+        /// rounded up. For a price of 1200 with 100 coins: 1100/500 gives 3. Coins that cover the
+        /// price give 0.
         /// </summary>
         public int GetKeyCurrencyForInSufficientCoin(long value)
         {
             long num = value - GetCurrency(CurrencyType.Coin);
             Debug.Log(num);
-            return Mathf.CeilToInt(num/ 500f);
+            return Mathf.Max(0, Mathf.CeilToInt(num/ 500f));
         }
 
         public void SetCurrency(CurrencyType type, long value)

@@ -144,8 +144,12 @@ namespace FenteRel.CSD.Portals
             {
                 m_deactivatePortalOnSafe = false;
                 CheckActivePortalPrecise();
-                CheckCorner();
-                CheckCornerChange();
+                // Until the actor is inside some portal there is no corner to check.
+                if (ActivePortalIndex >= 0)
+                {
+                    CheckCorner();
+                    CheckCornerChange();
+                }
             }
             else
             {
@@ -248,8 +252,8 @@ namespace FenteRel.CSD.Portals
                     ActivePortalIndex = i;
                     if (!m_activatedPortals.Contains(ActivePortalIndex))
                     {
-                        // Later Update steps index portals with ActivePortalIndex, so it must be
-                        // valid (not -1) by then.
+                        // Later Update steps index portals with ActivePortalIndex once it is valid
+                        // (not -1).
                         m_activatedPortals.Add(ActivePortalIndex);
                     }
                     break;
