@@ -39,8 +39,8 @@ namespace FenteRel
         }
 
         /// <summary>
-        /// If any camel is on screen, the return stops the whole loop, leaving that camel and those
-        /// after it in place.
+        /// A camel on screen is left in place, so the player never sees it jump; the others are
+        /// still moved.
         /// </summary>
         public void RepositionAndSetNewTarget(Transform newTraget)
         {
@@ -48,7 +48,7 @@ namespace FenteRel
             foreach (CamelController camel in camels)
             {
                 if (camel.isVisibleInCamera)
-                    return;
+                    continue;
                 camel.transform.position = newTraget.position;
                 camel.agentTarget = newCamelTarget;
                 camel.camelRagdollController.ResetCamel();

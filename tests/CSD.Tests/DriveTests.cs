@@ -226,6 +226,19 @@ namespace CSD.Tests
             Assert.True(ProCameraController.Instance.enabled);
         }
 
+        // The herd is sent to the section the car drives into; a camel in view stays where it is, the others go.
+        [Fact]
+        public void HerdMovesToANewSectionExceptTheCamelInView()
+        {
+            StartFreeRoam(engine: false);
+            var herd = UnityEngine.Object.FindObjectOfType<CamelGroupController>();
+            herd.camels[0].isVisibleInCamera = true;
+            Vector3 place = herd.camels[0].transform.position;
+            FenteRel.CSD.Portals.PortalsManager.RaiseOnPortalChanged(7);   // the section north of the start
+            Assert.Equal(place, herd.camels[0].transform.position);
+            Assert.True(herd.camels[1].transform.position.z > 300);
+        }
+
         // Backwards into the patch of ultra-soft sand behind the start, where the car gets stuck.
         static void GetStuck()
         {
