@@ -91,6 +91,26 @@ namespace CSD.Tests
             Assert.Contains(FmodRecord.OneShots, s => s.Key == "event:/Vehicles/Backfire");
         }
 
+        // The top-down view while the controls screen stops time: the camera keeps its place and follows on after.
+        [Fact]
+        public void TopDownCameraKeepsItsPlaceWhileTheControlsScreenStopsTime()
+        {
+            StartFreeRoam();
+            Press("Throttle", 2);
+            Tap("CameraButton", "OnPointerClick");
+            Tap("CameraButton", "OnPointerClick");
+            Run(0.5f);
+            Assert.Equal("Top Down", ProCameraController.Instance.CurrentCameraName);
+            var camera = ProCameraController.Instance.transform;
+            Vector3 place = camera.position;
+            Tap("ControlsView", "Show");
+            Run(0.5f);
+            Assert.Equal(place, camera.position);
+            Tap("ControlsView", "Hide");
+            Run(0.5f);
+            Assert.False(float.IsNaN(camera.position.x));
+        }
+
         // Manual gears, steering buttons and pedals chosen in the garage: the free roam car shifts only on the gear
         // buttons and steers with the steer buttons.
         [Fact]

@@ -124,6 +124,8 @@ namespace FenteRel.ProCamera
 			// The clamp returns the larger of 0.5 and speed, so faster motion makes the lag decay
 			// quicker.
 			var f = Time.deltaTime * delta;
+			// Paused (time scale 0): no time passes, so the camera keeps its last place.
+			if( f == 0 ) return pastPosition;
 			var v = ( targetPosition - pastTargetPosition ) / f;
 			var p = pastPosition - pastTargetPosition + v;
 			// The lag behind a steadily moving target decays by exp(-f). With f = 1, about 37% of
