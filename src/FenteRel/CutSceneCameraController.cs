@@ -155,8 +155,8 @@ namespace FenteRel
 				{
 					counter++;
 					// Wraps to 1, not 0, so the first start camera is shown only once. With 3
-					// cameras the order is 0,1,2,1,2.
-					counter = counter >= startCutSceneCameras.Length ? 1 : counter;
+					// cameras the order is 0,1,2,1,2; a single camera stays on 0.
+					counter = counter >= startCutSceneCameras.Length ? Mathf.Min(1, startCutSceneCameras.Length - 1) : counter;
 				}
 				else counter = Random.Range(0, startCutSceneCameras.Length);
 				startCutSceneCameras[counter].gameObject.SetActive(true);

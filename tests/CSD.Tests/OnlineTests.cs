@@ -153,6 +153,23 @@ namespace CSD.Tests
             Assert.Equal(keys + 1, Manager.DataManager.currencies.GetCurrency(CurrencyType.Key));
         }
 
+        // The start trigger's intro shots with a single start camera: each switch comes back to that camera.
+        [Fact]
+        public void DragRaceIntroWithOneStartCameraStaysOnIt()
+        {
+            StartConnected();
+            Tap("GameModeSelectionView", "OnDragRaceButton");
+            Run(1f);
+            Tap("Remote", "Join", "Kim", "1");
+            Run(5f);
+            Assert.Equal("DragRace", Scene);
+            var cameras = FenteRel.CutSceneCameraController.Instance;
+            cameras.startCutSceneCameras = new[] { cameras.startCutSceneCameras[0] };
+            cameras.OnStartTrigger(Manager.GetManager<DragRaceGameManager>().myCarController.linkedCar.GetComponentInChildren<Collider>());
+            Run(7f);   // past two shots; Kim is not ready, so the countdown does not start
+            Assert.True(cameras.startCutSceneCameras[0].gameObject.activeSelf);
+        }
+
         // With nobody joining the quick match in time, the race is run against the AI opponent.
         [Fact]
         public void DragRaceAloneIsRunAgainstTheAI()
