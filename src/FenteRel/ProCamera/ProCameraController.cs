@@ -128,8 +128,9 @@ namespace FenteRel.ProCamera
 				if( mode >= m_cameraModes.Length ) mode = 0;
 			}
 
-			// Compares with the last applied mode; m_PrevMode only catches up in LateUpdate.
-			if( m_PrevMode != mode ) cameraModeChange.Invoke( CurrentCameraMode, target.GetInstanceID() );
+			// Compares with the last applied mode; m_PrevMode only catches up in LateUpdate. With no
+			// target the id is 0, which no object has.
+			if( m_PrevMode != mode ) cameraModeChange.Invoke( CurrentCameraMode, target != null ? target.GetInstanceID() : 0 );
 		}
 
 		public void ResetCamera()
@@ -188,8 +189,9 @@ namespace FenteRel.ProCamera
 		private void InitializeTargetSetup()
 		{
 			m_TargetConfig = target.GetComponent<CameraTargetSetup>();
-			// The modes come from the target's camera set. Initialize resets mode to 0.
-			m_cameraModes = m_TargetConfig.cameraSet.cameraModes;
+			// The modes come from the target's camera set; a target without one keeps the current
+			// modes. Initialize resets mode to 0.
+			if( m_TargetConfig != null ) m_cameraModes = m_TargetConfig.cameraSet.cameraModes;
 			Initialize();
 
 			if( m_TargetConfig != null )
