@@ -21,9 +21,11 @@ namespace FenteRel
         {
             if (lineRenderer)
             {
-                // SetPositions does not change positionCount, so the renderer's count has to match
-                // the points returned.
-                lineRenderer.SetPositions(GetPoints());
+                // SetPositions does not change positionCount, so the renderer's count is set to
+                // the points returned first.
+                Vector3[] points = GetPoints();
+                lineRenderer.positionCount = points.Length;
+                lineRenderer.SetPositions(points);
             }
         }
 

@@ -64,6 +64,8 @@ namespace UnityEngine
     {
         Vector3[] m_Positions = new Vector3[0];
 
+        public int positionCount { get { return m_Positions.Length; } set { System.Array.Resize(ref m_Positions, value); } }
+
         public void SetPositions(Vector3[] positions) { m_Positions = (Vector3[])positions.Clone(); }
     }
 
