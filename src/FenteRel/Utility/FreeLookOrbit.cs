@@ -43,6 +43,8 @@ namespace FenteRel.Utility
 
         private void OnEnable()
         {
+            // OnEnable runs before Start, so the camera is looked up here as well.
+            freeLookCamera = GetComponent<CinemachineFreeLook>();
             // Inspector deceleration values, restored on disable and when a drag begins.
             m_PreviousXDecelTime = freeLookCamera.m_XAxis.m_DecelTime;
             m_PreviousYDecelTime = freeLookCamera.m_YAxis.m_DecelTime;
@@ -104,11 +106,11 @@ namespace FenteRel.Utility
                     float magnitudeDistance = (touchZero.position - touchOne.position).magnitude;
 
                     // Positive when fingers move together, so pinching in raises m_Zoom and widens
-                    // the orbit. Example: 300 to 280 pixels apart gives 20, times 0.5 adds 10
-                    // before clamping.
+                    // the orbit. Divided by screen height like a drag: 300 to 280 pixels apart on a
+                    // 1080 high screen gives 20 / 1080, times 0.5 adds about 0.01.
                     float deltaMagnitude = prevMagnitudeDistance - magnitudeDistance;
 
-                    m_Zoom = Mathf.Clamp(m_Zoom + deltaMagnitude * touchZoomSpeed, zoomScale.x, zoomScale.y);
+                    m_Zoom = Mathf.Clamp(m_Zoom + deltaMagnitude / Screen.height * touchZoomSpeed, zoomScale.x, zoomScale.y);
                 }
             }
 
