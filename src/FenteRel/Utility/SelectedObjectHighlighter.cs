@@ -45,10 +45,12 @@ namespace FenteRel.Utility
         }
 
         /// <summary>
-        /// Applies both colours instantly with no fade, and leaves any text fade running.
+        /// Applies both colours instantly with no fade, and stops any running text fade so it
+        /// cannot overwrite the new colour.
         /// </summary>
         public void SetImageAndTextColor(Color32 selectedImageColor, Color32 selectedTextColor)
         {
+            StopAllCoroutines();
             for (int i = 0; i < selectedObjectImageList.Count; ++i)
             {
                 if (selectedObjectImageList[i])
