@@ -118,7 +118,7 @@ namespace FenteRel.Utility
 
                 if (m_PathPosition < 0)
                 {
-                    m_PathPosition = m_PathLength - m_PathPosition;
+                    m_PathPosition = m_PathLength + m_PathPosition;
 
                     m_TrackedDolly.m_PathPosition = m_PathPosition;
                 }
