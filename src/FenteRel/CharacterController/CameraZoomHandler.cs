@@ -22,7 +22,10 @@ namespace FenteRel.CharacterController {
         private void Start() {
             SharedManager.InitializeSharedFields(gameObject, this);
             m_cameraController = this.GetComponent<CameraController>();
-            m_input = m_cameraController.Character.GetComponent<PlayerInput>();
+            // The character may be given to the camera after this Start (e.g. manual network
+            // instantiation); Update then looks its input up.
+            if (m_cameraController.Character != null)
+                m_input = m_cameraController.Character.GetComponent<PlayerInput>();
 
             // An empty name leaves m_ZoomState null, and Update then skips all zoom handling.
             if (!string.IsNullOrEmpty(m_ZoomStateName)) {
@@ -34,6 +37,11 @@ namespace FenteRel.CharacterController {
         private void Update() {
             if (m_ZoomState == null) {
                 return;
+            }
+            if (m_input == null) {
+                if (m_cameraController.Character == null)
+                    return;
+                m_input = m_cameraController.Character.GetComponent<PlayerInput>();
             }
 
             ProcessZoom();
