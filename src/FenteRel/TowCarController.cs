@@ -124,6 +124,8 @@ namespace FenteRel
         {
             OfflineModeGameManager.VehicleInput.enabled = true;
 
+            // The end point SetLineRenderer put on the towed car.
+            Destroy(lineRendererController.linePoints[1].gameObject);
             lineRendererController.linePoints = new List<Transform>();
             lineRendererController.enabled = false;
             Destroy(targetJoint);

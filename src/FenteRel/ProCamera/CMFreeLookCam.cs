@@ -67,7 +67,9 @@ namespace FenteRel.ProCamera
 
         public override void UpdateMode(Transform self, Transform target)
         {
-            RespectColider(self);
+            // Without a config or brain no freelook camera was set, and the error is already logged.
+            if (m_freelookCam)
+                RespectColider(self);
         }
 
         public override void OnEnableMode(Transform self)

@@ -47,6 +47,7 @@ namespace FenteRel.ProCamera
         private Cinemachine.CinemachineVirtualCamera m_virtualCam;
         private Cinemachine.CinemachineTrackedDolly m_trackedDolly;
         private Cinemachine.CinemachineBasicMultiChannelPerlin m_noiseSettings;
+        private Cinemachine.NoiseSettings m_DefaultNoiseProfile;
 
         private Vector3 m_pathOffset;
 
@@ -68,6 +69,8 @@ namespace FenteRel.ProCamera
             m_virtualCam = m_cinemachineBrain.ActiveVirtualCamera as Cinemachine.CinemachineVirtualCamera;
             m_trackedDolly = m_virtualCam.GetCinemachineComponent<Cinemachine.CinemachineTrackedDolly>();
             m_noiseSettings = m_virtualCam.GetCinemachineComponent<Cinemachine.CinemachineBasicMultiChannelPerlin>();
+            // The authored noise profile, put back above the speed threshold after slip noise.
+            m_DefaultNoiseProfile = m_noiseSettings.m_NoiseProfile;
 
             // Snapshot of the authored path offset, used as the resting position.
             m_pathOffset = m_trackedDolly.m_PathOffset;
@@ -147,6 +150,7 @@ namespace FenteRel.ProCamera
                 // Apply vibration only when speed is greater than the threshold
                 if (speed > vibrationSpeedThreshold)
                 {
+                    m_noiseSettings.m_NoiseProfile = m_DefaultNoiseProfile;
                     var noisePosition = Mathf.InverseLerp(speedRangeForNoise.x, speedRangeForNoise.y, speed);
                     noisePosition = noiseCurve.Evaluate(noisePosition);
 
@@ -158,7 +162,7 @@ namespace FenteRel.ProCamera
                     float slip = (float)blackboard.data["ForwardAvgSlip"];
 
                     // Switching the profile also forces frequency to 25; above the threshold the
-                    // profile is never set back, so only the gains change.
+                    // authored profile is set back and the gains follow speed.
                     if (m_noiseSettings.m_NoiseProfile != slipNoiseSettings)
                     {
                         m_noiseSettings.m_NoiseProfile = slipNoiseSettings;

@@ -28,6 +28,8 @@ namespace FenteRel.ThirdPersonController.Integration.FMod
         {
             if (!soundEvent.Equals(string.Empty))
             {
+                // A retrigger stops and frees the instance still held.
+                Stop();
                 instance = RuntimeManager.CreateInstance(soundEvent);
                 if (instance.isValid())
                 {
@@ -41,6 +43,8 @@ namespace FenteRel.ThirdPersonController.Integration.FMod
         {
             if (!soundEvent.Equals(string.Empty))
             {
+                // A retrigger stops and frees the instance still held.
+                Stop();
                 instance = RuntimeManager.CreateInstance(soundEvent);
                 if (instance.isValid())
                 {
