@@ -91,6 +91,26 @@ namespace CSD.Tests
             Assert.Contains(FmodRecord.OneShots, s => s.Key == "event:/Vehicles/Backfire");
         }
 
+        // The top-down view while the controls screen stops time: the camera keeps its place and follows on after.
+        [Fact]
+        public void TopDownCameraKeepsItsPlaceWhileTheControlsScreenStopsTime()
+        {
+            StartFreeRoam();
+            Press("Throttle", 2);
+            Tap("CameraButton", "OnPointerClick");
+            Tap("CameraButton", "OnPointerClick");
+            Run(0.5f);
+            Assert.Equal("Top Down", ProCameraController.Instance.CurrentCameraName);
+            var camera = ProCameraController.Instance.transform;
+            Vector3 place = camera.position;
+            Tap("ControlsView", "Show");
+            Run(0.5f);
+            Assert.Equal(place, camera.position);
+            Tap("ControlsView", "Hide");
+            Run(0.5f);
+            Assert.False(float.IsNaN(camera.position.x));
+        }
+
         // Manual gears, steering buttons and pedals chosen in the garage: the free roam car shifts only on the gear
         // buttons and steers with the steer buttons.
         [Fact]
@@ -224,6 +244,19 @@ namespace CSD.Tests
             Assert.False(Shown<DailyRewardChestView>());
             Assert.True(Shown<InGameView>());
             Assert.True(ProCameraController.Instance.enabled);
+        }
+
+        // The herd is sent to the section the car drives into; a camel in view stays where it is, the others go.
+        [Fact]
+        public void HerdMovesToANewSectionExceptTheCamelInView()
+        {
+            StartFreeRoam(engine: false);
+            var herd = UnityEngine.Object.FindObjectOfType<CamelGroupController>();
+            herd.camels[0].isVisibleInCamera = true;
+            Vector3 place = herd.camels[0].transform.position;
+            FenteRel.CSD.Portals.PortalsManager.RaiseOnPortalChanged(7);   // the section north of the start
+            Assert.Equal(place, herd.camels[0].transform.position);
+            Assert.True(herd.camels[1].transform.position.z > 300);
         }
 
         // Backwards into the patch of ultra-soft sand behind the start, where the car gets stuck.
