@@ -14,7 +14,10 @@ namespace FenteRel.Upgrades
 		[BoxGroup("Visual Upgrades")]
 		public Dictionary<string, VehicleVisualUpgrade> visualUpgrades;
 
-		GameObject m_InstantiatedObject;
+		/// <summary>
+		/// The spawned body of each car this asset is applied to, by car instance ID.
+		/// </summary>
+		Dictionary<int, GameObject> m_InstantiatedObject = new Dictionary<int, GameObject>();
 		Transform m_Parent;
 		
 		public override int ItemCount
@@ -52,7 +55,7 @@ namespace FenteRel.Upgrades
 			
 			if (prefab && m_Parent)
 			{
-				m_InstantiatedObject = Instantiate(prefab, m_Parent);
+				m_InstantiatedObject[instanceID] = Instantiate(prefab, m_Parent);
 			}
 
 			// "BodyPartsData" and "InstalledBodyPartsIndex" are required, and every body part key
@@ -89,9 +92,11 @@ namespace FenteRel.Upgrades
 				}
 			}
 
-			if (m_InstantiatedObject)
+			GameObject body;
+			if (m_InstantiatedObject.TryGetValue(instanceID, out body))
 			{
-				Destroy(m_InstantiatedObject);
+				Destroy(body);
+				m_InstantiatedObject.Remove(instanceID);
 			}
 		}
 		

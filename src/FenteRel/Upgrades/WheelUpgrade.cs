@@ -43,10 +43,12 @@ namespace FenteRel.Upgrades
 		private VPVehicleController m_TargetCar;
 
 		/// <summary>
-		/// Collects wheels for every car this asset is applied to and is never cleared, so a
-		/// degrade also destroys wheels on other cars and keeps the destroyed references.
+		/// The wheels placed on the car being set up. One asset serves several cars, so each car's
+		/// own car and wheels are kept by its instance ID until that car is degraded.
 		/// </summary>
 		private List<GameObject> m_InstantiatedObject = new List<GameObject>();
+		private Dictionary<int, VPVehicleController> m_TargetCars = new Dictionary<int, VPVehicleController>();
+		private Dictionary<int, List<GameObject>> m_InstantiatedObjects = new Dictionary<int, List<GameObject>>();
 		private string InitialTitle => hasAxelBaseSettings ? "Front Axel" : "All Axels";
 		
 		public override int ItemCount
@@ -65,6 +67,9 @@ namespace FenteRel.Upgrades
 
 		public override void DoUpgrade(int index, object upgradable, int instanceID)
 		{
+			if (!m_InstantiatedObjects.TryGetValue(instanceID, out m_InstantiatedObject))
+				m_InstantiatedObjects[instanceID] = m_InstantiatedObject = new List<GameObject>();
+
 			if (!hasAxelBaseSettings)
 			{
 				SetAllAxelsWheels((Dictionary<string, object>) upgradable);
@@ -74,37 +79,45 @@ namespace FenteRel.Upgrades
 				SetAxelBasedWheel((Dictionary<string, object>) upgradable);
 			}
 
+			m_TargetCars[instanceID] = m_TargetCar;
 			isPlaced = true;
 		}
 
 		public override void DoDegrade(int index, object upgradable, int instanceID)
 		{
-			Vector3 position = Vector3.zero;
+			m_TargetCars.TryGetValue(instanceID, out m_TargetCar);
 			
 			if (m_TargetCar)
 			{
+				// Only the track-width offset the upgrade added is taken off, so the wheels keep
+				// their own offsets from the body.
 				if (hasAxelBaseSettings)
 				{
-					// Resets only axles 0 and 1; any further axles keep their track-width offset.
-					m_TargetCar.axles[0].leftWheel.cachedTransform.localPosition = position;
-					m_TargetCar.axles[0].rightWheel.cachedTransform.localPosition = position;
-					m_TargetCar.axles[1].leftWheel.cachedTransform.localPosition = position;
-					m_TargetCar.axles[1].rightWheel.cachedTransform.localPosition = position;
+					// Axles 0 and 1 are the only ones the upgrade moved in this mode.
+					m_TargetCar.axles[0].leftWheel.cachedTransform.localPosition -= Vector3.left * additiveTrackWidth;
+					m_TargetCar.axles[0].rightWheel.cachedTransform.localPosition -= Vector3.right * additiveTrackWidth;
+					m_TargetCar.axles[1].leftWheel.cachedTransform.localPosition -= Vector3.left * additiveTrackWidthRear;
+					m_TargetCar.axles[1].rightWheel.cachedTransform.localPosition -= Vector3.right * additiveTrackWidthRear;
 				}
 				else
 				{
 					foreach (VPAxle axle in m_TargetCar.axles)
 					{
-						axle.leftWheel.cachedTransform.localPosition = position;
-						axle.rightWheel.cachedTransform.localPosition = position;
+						axle.leftWheel.cachedTransform.localPosition -= Vector3.left * additiveTrackWidth;
+						axle.rightWheel.cachedTransform.localPosition -= Vector3.right * additiveTrackWidth;
 					}
 				}
 			}
 			
-			foreach (GameObject item in m_InstantiatedObject)
+			if (m_InstantiatedObjects.TryGetValue(instanceID, out m_InstantiatedObject))
 			{
-				Destroy(item);
+				foreach (GameObject item in m_InstantiatedObject)
+				{
+					Destroy(item);
+				}
+				m_InstantiatedObjects.Remove(instanceID);
 			}
+			m_TargetCars.Remove(instanceID);
 		}
 
 		public override T GetUpgradeDetails<T>()
@@ -140,9 +153,9 @@ namespace FenteRel.Upgrades
 
 			GameObject wheel = Resources.Load<GameObject>(prefix + "/" + (differentWheel ? differentWheelName : name));
 			
-			// The radius is half the Tire mesh's world-space bounds height, taken from the
-			// unscaled prefab. The prefab must have a child named "Tire".
-			float radius = ((MeshRenderer)wheel.transform.Find("Tire").GetComponent<MeshRenderer>()).bounds.extents.y;
+			// The radius is the part's own unscaled tire radius: the renderer bounds of a prefab
+			// that is not in the scene are empty.
+			float radius = wheelRadius;
 
 			foreach (VPAxle axle in m_TargetCar.axles)
 			{
@@ -170,7 +183,7 @@ namespace FenteRel.Upgrades
 			// Front
 			GameObject wheel = Resources.Load<GameObject>(prefix + "/" + (differentWheel ? differentWheelName : name));
 			
-			float radius = ((MeshRenderer)wheel.transform.Find("Tire").GetComponent<MeshRenderer>()).bounds.extents.y;
+			float radius = wheelRadius;
 			
 			// Per-axle mode needs at least two axles.
 			SetAxelWheel(m_TargetCar.axles[0], wheel, position, rotation, radius, suspensionDistance, additiveTrackWidth, scale, anchor);
@@ -178,7 +191,7 @@ namespace FenteRel.Upgrades
 			// Rear
 			wheel = Resources.Load<GameObject>(prefix + "/" + (differentWheelRear ? differentWheelNameRear : name));
 			
-			radius = ((MeshRenderer)wheel.transform.Find("Tire").GetComponent<MeshRenderer>()).bounds.extents.y;
+			radius = wheelRadiusRear;
 			
 			SetAxelWheel(m_TargetCar.axles[1], wheel, position, rotation, radius, suspensionDistanceRear, additiveTrackWidthRear, scaleRear, anchorRear);
 		}
