@@ -205,11 +205,12 @@ namespace FenteRel.Upgrades
 
         private void OnReachAtMiddleOut()
         {
-            // Mutates the shared field, so each degrade flips the sign. A start x of 2 becomes -2,
-            // and the next degrade or upgrade uses -2.
-            startPosition.x = -startPosition.x;
+            // Exits past the start point mirrored in x, e.g. a start x of 2 exits at -2; the start
+            // point itself is kept for the next upgrade or degrade.
+            Vector3 exitPosition = startPosition;
+            exitPosition.x = -exitPosition.x;
             animatedInstantiatedObject.transform
-                                      .DOLocalMove(startPosition, 0.25f, false).SetEase(Ease.InFlash)
+                                      .DOLocalMove(exitPosition, 0.25f, false).SetEase(Ease.InFlash)
                                       .OnComplete(DestroyObject);
         }
 

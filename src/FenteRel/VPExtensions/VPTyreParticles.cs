@@ -273,12 +273,12 @@ namespace FenteRel.VPExtensions
                 if (groundBasedParticles[i].material == material)
                 {
                     var parameters = m_GroundManager.GetParticleConfig(material);
-                    Ground.slipDust_StartColor = parameters.slipDustStartColor;
-                    Ground.dustSpread_StartColor = parameters.sandSpreadStartColor;
-                    Ground.dust_StartColor = parameters.dustStartColor;
                     // The first matching entry wins, so a duplicate material lower in the array is
                     // never used. When nothing matches, Ground keeps the entry it already had.
                     Ground = groundBasedParticles[i];
+                    Ground.slipDust_StartColor = parameters.slipDustStartColor;
+                    Ground.dustSpread_StartColor = parameters.sandSpreadStartColor;
+                    Ground.dust_StartColor = parameters.dustStartColor;
                     break;
                 }
             }
