@@ -112,7 +112,9 @@ namespace CSD.Tests
             var input = Manager.GetManager<VehicleInputManager>();
             Assert.False(input.IsAutoShiftGear);
             Assert.Equal(SteerControlType.ArrowButtons, input.mobileInput.currentSteeringType);
+            Assert.Equal(0, Car.ManualGear);   // the manual gearbox starts in neutral
 
+            Tap("GearUp", "OnPointerClick");
             Tap("Throttle", "OnPointerDown");
             Run(4);
             int gear = Car.Gear;
@@ -125,6 +127,28 @@ namespace CSD.Tests
             Tap("SteerLeft", "OnPointerDown");
             Run(1);
             Assert.True(Car.transform.position.x < -1);
+        }
+
+        // Tilt steering with the device held level: the car keeps straight on.
+        [Fact]
+        public void TiltSteeringOnALevelDeviceKeepsTheCarStraight()
+        {
+            StartGame();
+            Run(3);
+            Tap("ControlsView", "Show");
+            Tap("Mode_TOUCH", "OnClickElement");
+            Tap("SteeringControlOptionsElement", "NextOptions");
+            Tap("SteeringControlOptionsElement", "NextOptions");
+            Tap("ControlsView", "Hide");
+            Tap("SceneManager", "LoadOnlineScene");
+            Run(4);
+            WaitForTheCar("FreeRoam");
+            Tap("EngineStart", "OnPointerClick");
+            Run(2);
+            Assert.Equal(SteerControlType.Tilt, Manager.GetManager<VehicleInputManager>().mobileInput.currentSteeringType);
+            Press("Throttle", 3);
+            Assert.True(Car.SpeedKPH > 20);
+            Assert.True(Car.transform.position.z > 10 && Mathf.Abs(Car.transform.position.x) < 0.5f);
         }
 
         [Fact]

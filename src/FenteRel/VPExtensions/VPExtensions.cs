@@ -159,9 +159,9 @@ namespace FenteRel.VPExtensions
 			get {
 				if(vehicle)
 				{
-					// The slot holds throttle times 10000, so it is scaled back up by the same
-					// factor here; a stored 2500 becomes 25000000.
-					return vehicle.data.Get(ChannelInput, InputThrottle) * 10000f;
+					// The slot holds throttle times 10000, so it is divided by the same factor
+					// here; a stored 2500 becomes 0.25.
+					return vehicle.data.Get(ChannelInput, InputThrottle) / 10000f;
 				}
 				return 0;
 			}
@@ -254,8 +254,8 @@ namespace FenteRel.VPExtensions
             {
 				vehicle.gearbox.autoShift = IsAutoShiftGear;
 				int[] inputs = vehicle.data.Get(ChannelInput);
-				// The manual gear slot is set to 3, while the automatic selector goes to neutral.
-				inputs[InputManualGear] = 3;
+				// Both the manual gear slot and the automatic selector go to neutral.
+				inputs[InputManualGear] = 0;
 				inputs[InputAutomaticGear] = AutoGearNeutral;
 			}
 		}
@@ -754,7 +754,7 @@ namespace FenteRel.VPExtensions
 		public KeyCode reverseGear = KeyCode.R;
 		[FoldoutGroup("Control Options")]
 		[Tooltip("Mobile UI Controls")]
-		public AnimationCurve tiltValueCurve = AnimationCurve.Linear(0, 1, 0, 1);
+		public AnimationCurve tiltValueCurve = AnimationCurve.Linear(0, 0, 1, 1);
 		[FoldoutGroup("Control Options")]
 		public bool wantStartEngine=true;
         public override bool GetKey(KeyCode keyCode)
