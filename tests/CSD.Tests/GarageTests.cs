@@ -75,6 +75,7 @@ namespace CSD.Tests
             Tap("CarSelectionView", "Show");
             Run(1.5f);
             Assert.Equal("150/366", View<CarSelectionView>().powerText.text);
+            Assert.Equal("1.54/3.75", View<CarSelectionView>().accelerationText.text);   // from first gear's top speed in mph
 
             Tap("CarSelectionView", "OnBackButton");
             Run(1f);

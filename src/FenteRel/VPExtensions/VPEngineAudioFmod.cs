@@ -156,7 +156,7 @@ namespace FenteRel.VPExtensions
 
             if (!m_EngineLimiterActive)
             {
-                if(!m_VehicleSpecification.EngineLimiter)
+                if(m_VehicleSpecification.EngineLimiter)
                 {
                     // Entering the limiter state restarts m_Limiter at 0 and loops it every
                     // m_LimiterTime seconds. Any earlier loop is killed first, so two tweens never

@@ -215,10 +215,10 @@ namespace FenteRel.VPExtensions
             get
             {
                 // 375 converts hp to lb-ft/s when divided by mph; Force is in pounds using first
-                // gear's top speed.
+                // gear's top speed, which comes in km/h and is turned into mph.
                 float horsepowerTTToUs = 375f;
 
-                float upperGearTopSpeedMPH = GetTopSpeedOfGear(0);
+                float upperGearTopSpeedMPH = GetTopSpeedOfGear(0) / 1.609344f;
 
                 float force = horsepowerTTToUs * (MaxHorsePower / upperGearTopSpeedMPH);
 
@@ -369,11 +369,15 @@ namespace FenteRel.VPExtensions
             return Mathf.CeilToInt(speedKPH);
         }
 
+        /// <summary>
+        /// speed is a top speed in km/h, as the GetTopSpeed methods give it; the 375 formula takes
+        /// it in mph.
+        /// </summary>
         public float GetAccelerationAt(float hp, float speed)
         {
             float horsepowerTtToUs = 375f;
 
-            float force = horsepowerTtToUs * (hp / speed);
+            float force = horsepowerTtToUs * (hp / (speed / 1.609344f));
 
             return (force / (vehicle.cachedRigidbody.mass * 2.20462f)) / 0.3048f;
         }
@@ -686,7 +690,7 @@ namespace FenteRel.VPExtensions
         {
             // Raises the event once on entering the limiter at near-full throttle, and once more
             // when the throttle drops below 0.99; leaving the limiter alone does not clear it.
-            if (!m_EngineLimiterActive && !EngineLimiter && Throttle > 0.99f)
+            if (!m_EngineLimiterActive && EngineLimiter && Throttle > 0.99f)
             {
                 m_EngineLimiterActive = true;
 
