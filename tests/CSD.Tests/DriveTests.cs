@@ -158,6 +158,7 @@ namespace CSD.Tests
             Press("Throttle", 2);
             Assert.Equal(0, Car.SpeedKPH);
             Assert.Equal(0f, Car.RPM);
+            Assert.Contains(FmodRecord.Instances, e => e.Path == "event:/Vehicles/Tire Roll" && e.Playing && e.Parameters["Volume"] == 0f);   // no rolling sound at a standstill
 
             Tap("EngineStart", "OnPointerClick");
             Run(2);

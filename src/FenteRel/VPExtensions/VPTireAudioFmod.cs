@@ -96,20 +96,23 @@ namespace FenteRel.VPExtensions
            // level down: one wheel fully skidding on a four-wheel car gives 0.25.
            skid  /= vehicle.wheelCount;
             float valueTemp;
-            // Below minSpeed the volume ramps from offroadCutoutSpeed up to minSpeed, so it
-            // reaches minVolume only at minSpeed and falls to zero near standstill.
+            float volume;
+            // Below minSpeed the volume ramps from zero at offroadCutoutSpeed up to minVolume at
+            // minSpeed, and from there up to maxVolume at maxSpeed.
             if (m_offroadSpeed < tire.minSpeed)
             {
                 valueTemp = Mathf.InverseLerp(offroadCutoutSpeed, tire.minSpeed, m_offroadSpeed);
+                volume = Mathf.Lerp(0f, tire.minVolume, valueTemp);
             }
             else
             {
                 valueTemp = Mathf.InverseLerp(tire.minSpeed, tire.maxSpeed, m_offroadSpeed);
+                volume = Mathf.Lerp(tire.minVolume, tire.maxVolume, valueTemp);
             }
 
             if (tire.tireEvent.Event.isValid())
             {
-                tire.tireEvent.Event.setParameterValue("Volume", Mathf.Lerp(tire.minVolume, tire.maxVolume, valueTemp));
+                tire.tireEvent.Event.setParameterValue("Volume", volume);
             }
             if (tire.tireSkidEvent.Event.isValid())
             {
