@@ -59,7 +59,7 @@ namespace FenteRel.VPExtensions
 			}
 		}
 
-		public override void OnDisableComponent()
+		public override void OnDisableVehicle()
 		{
 			if (m_VpBackFire)
 			{

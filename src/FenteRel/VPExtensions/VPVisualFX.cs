@@ -185,10 +185,9 @@ namespace FenteRel.VPExtensions
 
         private void ProcessEngineVibration()
         {
-            // Sets only the quaternion x from deltaTime, so the tilt follows the frame time rather
-            // than elapsed time.
-            engineLocalRotation.x = Mathf.Sin(Time.deltaTime * engineShakeIntensity);
-            engine.localRotation = engineLocalRotation;
+            // Tilts the engine about x from its rest rotation, swinging up to engineShakeIntensity
+            // degrees each way about six times a second.
+            engine.localRotation = engineLocalRotation * Quaternion.Euler(Mathf.Sin(Time.time * 40f) * engineShakeIntensity, 0f, 0f);
         }
 
         private void ProcessEngineFanRotation()
@@ -198,11 +197,11 @@ namespace FenteRel.VPExtensions
 
         private void ProcessEngineBeltRotatio()
         {
+            // The offset moves on by speed per second, once a frame for every belt, so the
+            // textures scroll together.
+            beltOffset += speed * Time.deltaTime;
             for (int i = 0; i < beltRenderers.Length; i++)
             {
-                // Offset is speed times this frame's deltaTime, so the texture position tracks
-                // frame time and does not accumulate.
-                beltOffset = speed * Time.deltaTime;
                 beltRenderers[i].material.SetTextureOffset("_MainTex", beltOffset);
 
 

@@ -66,9 +66,10 @@ namespace FenteRel.VPExtensions
                 if (vpWheelCollider.visualHit.collider != null)
                 {
                     meshCollider = (vpWheelCollider.visualHit.collider as MeshCollider);
-                    // Only mesh colliders expose triangles to sample; other colliders leave the
-                    // previous colour and position unchanged.
-                    if (meshCollider == null || meshCollider.sharedMesh==null)
+                    // Only mesh colliders expose triangles to sample, and a convex one reports no
+                    // triangle (index -1); other hits leave the previous colour and position
+                    // unchanged.
+                    if (meshCollider == null || meshCollider.sharedMesh==null || vpWheelCollider.visualHit.triangleIndex < 0)
                         return;
                     
                     // Mesh arrays are copied out only when the hit mesh changes, since each Unity
@@ -94,7 +95,9 @@ namespace FenteRel.VPExtensions
                     nearVertexPos = vertices[triangles[vpWheelCollider.visualHit.triangleIndex * 3 + closestIndex]];
                     nearVertexPos = vpWheelCollider.visualHit.collider.transform.TransformPoint(nearVertexPos);
 
-                    nearVertexColor = colors[triangles[vpWheelCollider.visualHit.triangleIndex * 3 + closestIndex]];
+                    // A mesh without vertex colours leaves the previous colour.
+                    if (colors.Length > 0)
+                        nearVertexColor = colors[triangles[vpWheelCollider.visualHit.triangleIndex * 3 + closestIndex]];
                 }
             }
             else
