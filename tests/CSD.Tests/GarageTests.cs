@@ -75,6 +75,8 @@ namespace CSD.Tests
             Tap("CarSelectionView", "Show");
             Run(1.5f);
             Assert.Equal("150/366", View<CarSelectionView>().powerText.text);
+            Assert.Equal("0/35", View<CarSelectionView>().torqueText.text);
+            Assert.Equal("0.45/0.45", View<CarSelectionView>().shiftTimeText.text);
 
             Tap("CarSelectionView", "OnBackButton");
             Run(1f);
@@ -228,6 +230,35 @@ namespace CSD.Tests
             Assert.True(RunUntil(() => Hp == 150));
         }
 
+        // A category with nothing installed yet (level -1) opens on its first card, ready to buy.
+        [Fact]
+        public void AnUpgradeWithNothingInstalledOpensOnItsFirstCard()
+        {
+            Garage();
+            Car.carConfigData.engineData[0].intakeUpgrade = -1;
+            Tap("PerformanceUpgradeListView", "Show");
+            Tap("PerformanceUpgradeListView", "OnIntakeUpgradeButton");
+            Run(1f);
+            var view = View<PerformanceUpgradeView>();
+            Assert.Equal(view.upgradeList[0].installPriceText.text, view.upgradePriceText.text);
+            Assert.True(view.upgradeButton.interactable);
+        }
+
+        // A press that closes the button's own panel (its pre-click event) stops the button's delay: input comes back.
+        [Fact]
+        public void AButtonWhosePressClosesItsPanelGivesTheInputBack()
+        {
+            Garage();
+            Tap("PerformanceUpgradeListView", "Show");
+            Tap("PerformanceUpgradeListView", "OnTurboUpgradeButton");
+            Run(1f);
+            var view = View<PerformanceUpgradeView>();
+            view.upgradeButton.onPreClick.AddListener(() => view.gameObject.SetActive(false));
+            Tap("Upgrade", "OnPointerClick");
+            Run(1f);
+            Assert.True(FenteRel.CSD.UI.View.CurrentEventSystem.enabled);
+        }
+
         [Fact]
         public void TooFewCoinsForAnUpgradeArePaidWithKeysAndTooFewKeysOpenTheKeyShop()
         {
@@ -320,6 +351,15 @@ namespace CSD.Tests
             Assert.Equal(keys, Keys);
         }
 
+        // A chest reward of percentage 0 never drops.
+        [Fact]
+        public void AChestRewardOfPercentage0NeverDrops()
+        {
+            RandomState.Seed(1);
+            var never = new RewardChestContainer { rewardPercentage = 0, rewardAmountRange = new Vector2(1, 3) };
+            Assert.All(Enumerable.Range(0, 1000), _ => Assert.Equal(0, never.GetRewardAmount()));
+        }
+
         [Fact]
         public void EachSettingStepIsSavedInForceAtTheNextStartAndResetToTheDeviceDefaults()
         {
@@ -393,6 +433,26 @@ namespace CSD.Tests
             Assert.Equal("BUTTONS", View<ControlsView>().controlOptions.titleTextLocalize.mTerm);
             Tap("ControlsView", "Hide");
             Assert.Equal(0, Data.GameSettingsData["SelectedGameControllerMode"]);
+        }
+
+        // A preset's title is its localization term as stored, line-break mark included; a preset with nothing to pick
+        // hides the pickers.
+        [Fact]
+        public void APresetsTitleTermIsKeptAndAPresetWithoutChoicesHidesItsPickers()
+        {
+            Garage();
+            var options = View<ControlsView>().controlOptions;
+            var touch = View<ControlsView>().controlModes[1];
+            touch.contentTitle = "TOUCH\\nONLY";
+            touch.supportedSteeringControls.Clear();
+            touch.supportedThrottleControls.Clear();
+            touch.supportedGearControls.Clear();
+            Tap("ControlsView", "Show");
+            Tap("Mode_TOUCH", "OnClickElement");
+            Assert.Equal("TOUCH\\nONLY", options.titleTextLocalize.mTerm);
+            Assert.False(options.steeringElement.gameObject.activeSelf);
+            Assert.False(options.throttleElement.gameObject.activeSelf);
+            Assert.False(options.gearElement.gameObject.activeSelf);
         }
 
         [Fact]

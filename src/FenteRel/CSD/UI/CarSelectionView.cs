@@ -334,14 +334,16 @@ namespace FenteRel.CSD.UI
             GarageUIManager.GetView<UIBlurImageHelper>().EnableBlur(true, MaskType.Bottom);
 
 
-            // torqueSlider and shiftTimeSlider text are not set here or in SetSliderAnimation.
             speedSlider.value = 0;
             powerSlider.value = 0;
+            torqueSlider.value = 0;
             shiftTimeSlider.value = 0;
             accelerationSlider.value = 0;
             performanceSlider.value = 0;
             speedText.text = "-/-";
             powerText.text = "-/-";
+            torqueText.text = "-/-";
+            shiftTimeText.text = "-/-";
             accelerationText.text = "-/-";
             performanceText.text = "-/-";
         }
@@ -449,6 +451,7 @@ namespace FenteRel.CSD.UI
             float rate = 2;
             float i = 0;
             float acceleration = (float)Math.Round(specs.Acceleration, 2);
+            float shiftTime = (float)Math.Round(specs.GearShiftInterval, 2);
             float performance = CalculateCarPerformance();
             int topSpeed = (int)specs.TopSpeed;
 
@@ -459,11 +462,15 @@ namespace FenteRel.CSD.UI
                 i += rate * Time.deltaTime;
                 speedSlider.value = Mathf.Lerp(0, topSpeed, i);
                 powerSlider.value = Mathf.Lerp(0, specs.MaxHorsePower, i);
+                torqueSlider.value = Mathf.Lerp(0, specs.TurboRatio, i);
+                shiftTimeSlider.value = Mathf.Lerp(0, shiftTime, i);
                 accelerationSlider.value = Mathf.Lerp(0, acceleration, i);
                 performanceSlider.value = Mathf.Lerp(0, performance, i);
 
                 speedText.text = speedSlider.value + "/" + speedSlider.maxValue;
                 powerText.text = powerSlider.value + "/" + powerSlider.maxValue;
+                torqueText.text = torqueSlider.value + "/" + torqueSlider.maxValue;
+                shiftTimeText.text = shiftTimeSlider.value.ToString("F2") + "/" + shiftTimeSlider.maxValue.ToString("F2");
 
                 accelerationText.text = accelerationSlider.value.ToString("F2") + "/" + accelerationSlider.maxValue.ToString("F2");
                 performanceText.text = performanceSlider.value.ToString("F2") + "/" + performanceSlider.maxValue;

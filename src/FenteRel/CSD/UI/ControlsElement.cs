@@ -61,9 +61,9 @@ namespace FenteRel.CSD.UI
             selectorRectTween.PlayTweenIn();
             if (elementOption != null)
             {
-                // The title term is stored with a literal backslash-n, which is turned into a real
-                // line break here.
-                elementOption.SelectThis(contentTitle.Replace("\\n", "\n"), supportedSteeringControls, supportedThrottleControls, supportedGearControls, defaultSteeringControl, defaultThrottleControl, defaultGearControl);
+                // The title is the localization term as stored, literal backslash-n included; its
+                // translation carries the line break.
+                elementOption.SelectThis(contentTitle, supportedSteeringControls, supportedThrottleControls, supportedGearControls, defaultSteeringControl, defaultThrottleControl, defaultGearControl);
             }
         }
         public void DeSelectThis()

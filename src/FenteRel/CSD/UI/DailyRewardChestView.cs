@@ -148,9 +148,8 @@ namespace FenteRel.CSD.UI
         public Vector2 rewardAmountRange;
         public int GetRewardAmount()
         {
-            // A 0 to 99 roll compared with <= means a percentage of 0 still wins 1 time in 100,
-            // and 99 or more always wins.
-            bool isTrue = UnityEngine.Random.Range(0, 100) <=  rewardPercentage;
+            // A 0 to 99 roll below the percentage wins: 0 never wins, 100 always does.
+            bool isTrue = UnityEngine.Random.Range(0, 100) <  rewardPercentage;
             if(isTrue)
             {
                 // The float Range includes its maximum and is truncated, so the result lies

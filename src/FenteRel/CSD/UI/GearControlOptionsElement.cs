@@ -41,14 +41,14 @@ namespace FenteRel.CSD.UI
             changeEvent?.Invoke(type);
         }
         /// <summary>
-        /// An empty list deactivates the object, but the code goes on and activates it again, and
-        /// Set then fails on the empty list.
+        /// An empty list deactivates the object and leaves it so: there is nothing to pick.
         /// </summary>
         public void SetSupported(List<GearControlType> types, GearControlType selected)
         {
             if (types == null || types.Count <= 0)
             {
                 this.gameObject.SetActive(false);
+                return;
             }
             // Tweens out the previous selection only while the old index is still valid for the
             // old list.

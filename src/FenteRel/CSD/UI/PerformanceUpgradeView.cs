@@ -372,10 +372,11 @@ namespace FenteRel.CSD.UI
             }
 
             SetupCarData();
-            // Reset after paging so OnUpgradeSelected deselects the previously installed card and
-            // treats the level card as a fresh selection; SetupCarData must run first so the
-            // sliders hold the installed values before the preview deltas are drawn.
-            lastSelectedIndex = currentUpgradeLevel - 1;
+            // Reset after paging so OnUpgradeSelected deselects the previously installed card (the
+            // first card when none is installed yet) and treats the level card as a fresh
+            // selection; SetupCarData must run first so the sliders hold the installed values
+            // before the preview deltas are drawn.
+            lastSelectedIndex = Mathf.Max(currentUpgradeLevel - 1, 0);
             OnUpgradeSelected(currentUpgradeLevel);
         }
 

@@ -80,14 +80,14 @@ namespace FenteRel.CSD.Utility
 		private void SetKnobPosition(PointerEventData eventData)
 		{
 			Vector2 _localCursor = Vector2.zero;
-			Vector3 _colorPaletteRectLocalPosition = colorPaletteRect.anchoredPosition;
+			Vector3 _colorPaletteRectLocalPosition = new Vector2(colorPaletteRect.rect.x, colorPaletteRect.rect.y);
 			float _horizontalLimit = colorPaletteRect.rect.width - colorPickerKnob.sizeDelta.x;
 			float _verticalLimit = colorPaletteRect.rect.height - colorPickerKnob.sizeDelta.y;
 
 			RectTransformUtility.ScreenPointToLocalPointInRectangle(colorPaletteRect, eventData.position, eventData.pressEventCamera, out _localCursor);
 
-			// Keeps the knob's whole cell inside the palette, offset by the palette's anchored
-			// position.
+			// Keeps the knob's whole cell inside the palette, from the palette's own lower-left
+			// corner (the cursor is in the palette's space, not its parent's).
 			_localCursor.x = Mathf.Clamp(_localCursor.x, _colorPaletteRectLocalPosition.x, _colorPaletteRectLocalPosition.x + _horizontalLimit);
 			_localCursor.y = Mathf.Clamp(_localCursor.y, _colorPaletteRectLocalPosition.y, _colorPaletteRectLocalPosition.y + _verticalLimit);
 

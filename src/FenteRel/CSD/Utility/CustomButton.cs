@@ -42,10 +42,12 @@ namespace FenteRel.CSD.Utility
         protected override void OnDisable()
         {
             base.OnDisable();
-            // Only the button that took the lock releases it, so disabling or destroying a button
-            // mid-delay does not leave every button blocked.
+            // Only the button that took the lock releases it, and turns input back on, so disabling
+            // or destroying a button mid-delay (its coroutine stops) does not leave every button
+            // blocked.
             if (isControlledByMe) {
                 isButtonPressed = isControlledByMe = false;
+                View.CurrentEventSystem.enabled = true;
             }
         }
 
