@@ -153,6 +153,33 @@ namespace CSD.Tests
             Assert.Equal(keys + 1, Manager.DataManager.currencies.GetCurrency(CurrencyType.Key));
         }
 
+        // Kim's faster run arrives only after my result was judged a win: a loss after all, neither counted nor paid,
+        // whatever amounts the scene's prize and key entries were saved with.
+        [Fact]
+        public void ALateFasterRivalTurnsTheWinIntoALossThatIsNeitherCountedNorPaid()
+        {
+            StartConnected();
+            long keys = Manager.DataManager.currencies.GetCurrency(CurrencyType.Key);
+            Tap("GameModeSelectionView", "OnDragRaceButton");
+            Run(1f);
+            Tap("Remote", "Join", "Kim", "1");
+            Run(5f);
+            var race = Manager.GetManager<DragRaceGameManager>();
+            Assert.True(RunUntil(() => Powered(race.myCarController.LinkedCarConfigController)));
+            Tap("Remote", "Spawn", "Kim", "NetworkDragRaceCarController", "1");
+            Tap("Remote", "Rpc", "DragRaceGameManager", "OnPlayerReady_RPC", "Kim");
+            var results = Manager.GetManager<ChallengeModeUI>().GetView<DragRaceStatesView>();
+            results.rewardConfigs[RewardType.RacePrize].totalReward = 600;
+            results.rewardConfigs[RewardType.Key].totalReward = 1;
+            Assert.True(RunUntil(() => results.gameObject.activeSelf));
+            Tap("Remote", "Rpc", "DragRaceGameManager", "OnOpponentFinished_RPC", "Kim",
+                "{\"playerName\":\"Kim\",\"raceStartTime\":0,\"raceEndTime\":1,\"raceFinishSpeed\":90,\"crossedFinishLine\":true}");
+            Run(15f);
+            Assert.Equal(0, (int)Manager.DataManager.DragRaceWinCount);
+            Assert.Equal(0, results.rewardConfigs[RewardType.RacePrize].totalReward);
+            Assert.Equal(keys, Manager.DataManager.currencies.GetCurrency(CurrencyType.Key));
+        }
+
         // With nobody joining the quick match in time, the race is run against the AI opponent.
         [Fact]
         public void DragRaceAloneIsRunAgainstTheAI()
@@ -201,6 +228,7 @@ namespace CSD.Tests
             Tap("ControlsView", "Hide");
             Run(1f);
             Assert.NotNull(Shown<ChallengeModeGamePlayView>());
+            Assert.NotEqual("", Shown<ChallengeModeGamePlayView>().speedoMeter.speedText.text);   // the HUD's gauge follows my car
             Run(29f);
             Assert.True(game.gameStates[0].isPlayed);
             Assert.False(game.gameStates[0].isTimeOut);

@@ -40,10 +40,11 @@ namespace FenteRel.CSD.UI
 
         void OnCarValueChage()
         {
-            // The variable can change to null, so the HUD is only updated when a car is present.
+            // The variable can change to null, so the HUDs are only updated when a car is present.
             if (gameplayCar.Value)
             {
                 GetView<InGameView>().SetVehicle(gameplayCar.Value.GetComponent<VPVehicleSpecification>());
+                GetView<ChallengeModeGamePlayView>().SetVehicle(gameplayCar.Value.GetComponent<VPVehicleSpecification>());
             }
         }
     }

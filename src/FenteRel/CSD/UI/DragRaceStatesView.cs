@@ -194,6 +194,11 @@ namespace FenteRel.CSD.UI
             }
             else
             {
+                // A win SetMyState already counted, before this late state, is taken back.
+                if (playerState.isWinner)
+                {
+                    DataManager.DragRaceWinCount = DataManager.DragRaceWinCount - 1;
+                }
                 playerState.isWinner = false;
                 rivalState.isWinner = true;
             }
@@ -250,10 +255,12 @@ namespace FenteRel.CSD.UI
             DragRaceRewardConfig rewardConfInManager = drManager.rewardConfig;
             if (playerState.isWinner)
             {
-                // The race prize is set only on a win; on a loss the entry keeps whatever
-                // totalReward the shared config already held, and that entry is still listed and
-                // summed.
                 rewardConfigs[RewardType.RacePrize].totalReward = rewardConfInManager.basePrice;
+            }
+            else
+            {
+                // A loss pays no prize, whatever the entry held before.
+                rewardConfigs[RewardType.RacePrize].totalReward = 0;
             }
             // Key 1 of shiftStates is treated as the start; only a Perfect start counts, which
             // gives a count of 0 or 1 for the start bonus lookup.
@@ -272,9 +279,12 @@ namespace FenteRel.CSD.UI
             rewardConfigs[RewardType.TimeBonus].totalReward = rewardConfInManager.GetTimeReward(drManager.myState.raceEndTime - drManager.myState.raceStartTime);
             if (playerState.isWinner)
             {
-                // Keys are set only on a win, like the race prize, so a loss keeps the previous
-                // value in this entry.
                 rewardConfigs[RewardType.Key].totalReward = rewardConfInManager.GetKeyRewrad(DataManager.DragRaceWinCount);
+            }
+            else
+            {
+                // Keys, like the race prize, are paid only on a win.
+                rewardConfigs[RewardType.Key].totalReward = 0;
             }
             // The rewards are listed in the dictionary's enumeration order, and RewardAnimator
             // adds them to the running totals in that order.
