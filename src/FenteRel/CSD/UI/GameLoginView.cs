@@ -29,6 +29,12 @@ namespace FenteRel.CSD.UI
             // Show loads it again from Resources.
             DOVirtual.DelayedCall(1f, () =>
             {
+                // Nothing to unload when the view was shown again meanwhile (its new logo stays)
+                // or an earlier hide already unloaded it.
+                if (gameObject.activeSelf || !logoImage.sprite)
+                {
+                    return;
+                }
                 // Keeps the reference before clearing the image, because the texture can only be
                 // reached through the sprite.
                 Sprite s = logoImage.sprite;
