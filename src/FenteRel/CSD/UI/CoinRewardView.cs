@@ -60,6 +60,9 @@ namespace FenteRel.CSD.UI
         public void ShowCoinReward(long coins)
         {
             CoinRewardItem item = GetNotRunnigItem();
+            // Resets the rotation and alpha left over from a finished tween before reuse.
+            item.transform.localEulerAngles = new Vector3(0, 90, 0);
+            item.canvasGroup.alpha = 1;
             item.SetCoins(coins);
             item.tween.PlayTweenIn();
 

@@ -95,6 +95,12 @@ namespace FenteRel.CSD.UI
 			float rate = (1.0f / duration);
 			imageSplitter.gameObject.SetActive(true);
 
+			// A wipe stopped midway leaves its images part-filled; only this wipe's two show.
+			foreach (Image image in enviromentQualityImages)
+			{
+				image.fillAmount = 0.0f;
+			}
+
 			// Opposite fill origins make the outgoing and incoming images meet at the splitter.
 			enviromentQualityImages[fillOutIndex].fillOrigin = 1;
 			enviromentQualityImages[currentEffectIndex].fillOrigin = 0;

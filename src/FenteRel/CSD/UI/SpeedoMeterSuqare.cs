@@ -274,9 +274,13 @@ namespace FenteRel.CSD.UI
 		{
 			if (gameplayCar.Value)
 			{
+				// The previous car's handler goes first, so only the current car drives the gauge,
+				// once; OnDisable removes the current spec's handler.
+				if (m_VehicleSpecification != null)
+				{
+					m_VehicleSpecification.onGearChange -= VehicleSpecification_onGearChange;
+				}
 				m_VehicleSpecification = gameplayCar.Value.GetComponent<VPVehicleSpecification>();
-				// Subscribed once per car change; OnDisable removes only the current spec's
-				// handler.
 				m_VehicleSpecification.onGearChange += VehicleSpecification_onGearChange;
 				StartCoroutine(Init());
 			}
