@@ -196,7 +196,7 @@ namespace FenteRel.CSD
         IEnumerator WaitForPerfectRPM()
         {
             // The same array is read again inside the loops, so later changes to the input channel
-            // show up at index 5.
+            // show up in its gear slot.
             int[] inputData = m_VehicleSpecification.vehicle.data.Get(Channel.Input);
 
             // Holds until the RPM reaches the start of the second perfect shift range and the
@@ -215,7 +215,7 @@ namespace FenteRel.CSD
 
             // Slow motion lasts until the input channel reports gear 2. The M key gives a keyboard
             // way to shift up.
-            while (inputData[5] != 2)
+            while (inputData[InputData.Gear] != 2)
             {
 
                 if (Input.GetKeyDown(KeyCode.M))
@@ -243,7 +243,7 @@ namespace FenteRel.CSD
             dragRaceTurotialView.step2Group.PlayTweenGroupIn(dragRaceTurotialView.step2Group.group.uiTweenerGroup[0].executionDelay);
 
             // This is the same pattern as the first shift, but it waits for gear 3.
-            while (inputData[5] != 3)
+            while (inputData[InputData.Gear] != 3)
             {
                 if (Input.GetKeyDown(KeyCode.M))
                 {

@@ -56,11 +56,11 @@ namespace FenteRel.CSD.Network
             {
                 Destroy(linkedCar.GetComponent<PhotonCarSync>());
                 VehiclePhysics.VehicleBase vehicle = linkedCar.GetComponent<VehiclePhysics.VehicleBase>();
-                int[] brake = vehicle.data.Get(0);
-                // Writes straight into vehicle data channel 0 to set the brake inputs.
-                brake[1] = 0;
-                brake[2] = 1;
-                brake[3] = 1;
+                int[] brake = vehicle.data.Get(Channel.Input);
+                // Writes straight into the vehicle's input channel to set the brake inputs.
+                brake[InputData.Throttle] = 0;
+                brake[InputData.Brake] = 1;
+                brake[InputData.Handbrake] = 1;
                 vehicle.cachedRigidbody.drag = 0.75f;
             }
         }
