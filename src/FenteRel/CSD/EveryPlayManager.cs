@@ -108,7 +108,7 @@ namespace FenteRel.CSD
         private void Everyplay_ReadyForRecording(bool enabled)
         {
             Debug.Log("Ready for recording : " + enabled);
-            this.isReadyForRecording = enabled;
+            isReadyForRecording = enabled;
 
             if (isReadyForRecording)
             {

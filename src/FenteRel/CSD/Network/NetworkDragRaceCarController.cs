@@ -110,7 +110,7 @@ namespace FenteRel.CSD.Network
             // linkedCar.
             CutSceneCameraController.Instance.SetCameraTarget(linkedCar.transform, linkedCar.transform);
 
-            this.VehicleInput.InitVehicle(linkedCar.GetComponent<VPVehicleController>());
+            VehicleInput.InitVehicle(linkedCar.GetComponent<VPVehicleController>());
             VehicleInput.externalSteer = 0;
             VehicleInput.externalClutch = 0;
             VehicleInput.externalThrottle = 0;

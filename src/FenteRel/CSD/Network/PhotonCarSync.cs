@@ -53,7 +53,7 @@ namespace FenteRel.CSD.Network
         {
             get
             {
-                return this.cachedRigidbody;
+                return cachedRigidbody;
             }
         }
 
@@ -133,8 +133,8 @@ namespace FenteRel.CSD.Network
         {
             // updateTime here is local Time.time at receipt, because this mode does not send a
             // timestamp.
-            var targetVelocity = correctPlayerPos + currentVelocity * (float)(Time.time - updateTime);
-            transform.position = Vector3.Lerp(transform.position, targetVelocity, Time.deltaTime * 4);
+            var targetPos = correctPlayerPos + currentVelocity * (float)(Time.time - updateTime);
+            transform.position = Vector3.Lerp(transform.position, targetPos, Time.deltaTime * 4);
             transform.rotation = Quaternion.Lerp(transform.rotation, correctPlayerRot, Time.deltaTime * 4);
             cachedRigidbody.velocity = currentVelocity;
         }
@@ -183,18 +183,18 @@ namespace FenteRel.CSD.Network
                 vpv[InputData.Gear] = (int)stream.ReceiveNext();
                 vpv[InputData.Handbrake] = (int)stream.ReceiveNext();
 
-                this.correctPlayerPos = (Vector3)stream.ReceiveNext();
-                this.correctPlayerRot = (Quaternion)stream.ReceiveNext();
-                this.currentVelocity = (Vector3)stream.ReceiveNext();
+                correctPlayerPos = (Vector3)stream.ReceiveNext();
+                correctPlayerRot = (Quaternion)stream.ReceiveNext();
+                currentVelocity = (Vector3)stream.ReceiveNext();
                 // Drag mode uses the sender's network time, and the other mode uses local receive
                 // time; each sync method reads the matching clock.
                 if (isDragRaceSynch)
                 {
-                    this.updateTime = (double)stream.ReceiveNext();
+                    updateTime = (double)stream.ReceiveNext();
                 }
                 else
                 {
-                    this.updateTime = Time.time;
+                    updateTime = Time.time;
                 }
 
                 if (!isDataStartedReceiving)

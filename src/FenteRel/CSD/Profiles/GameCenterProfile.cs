@@ -32,7 +32,7 @@ namespace FenteRel.CSD.Profiles
         {
             // If the user is already signed in, the prompt is skipped and connection completes at
             // once.
-            if (!UnityEngine.Social.localUser.authenticated)
+            if (!Social.localUser.authenticated)
             {
                 Social.localUser.Authenticate((bool success) =>
                 {
