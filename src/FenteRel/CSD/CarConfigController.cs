@@ -201,8 +201,7 @@ namespace FenteRel.CSD
             // The obstacle is centred on the collider's world-space bounds converted to local
             // space, and sized at twice their extents, which is the full box size.
             obs.center = transform.InverseTransformPoint(carCollider.bounds.center);
-            Vector3 size = carCollider.bounds.extents * 2.0f;
-            obs.size = size;
+            obs.size = carCollider.bounds.extents * 2.0f;
         }
 
         void Start()
@@ -673,12 +672,12 @@ namespace FenteRel.CSD
         {
             if (m_DriverIkSettings)
             {
-                GameObject modelPrefab = Instantiate(Resources.Load<GameObject>("Character/Jack Driver"));
-                m_DriverIk = modelPrefab.GetComponent<DriverIK>();
-                modelPrefab.transform.SetParent(m_DriverIkSettings.transform);
-                modelPrefab.transform.localPosition = Vector3.zero;
-                modelPrefab.transform.localRotation = Quaternion.identity;
-                modelPrefab.GetComponent<DriverIK>().Init();
+                GameObject driverModel = Instantiate(Resources.Load<GameObject>("Character/Jack Driver"));
+                m_DriverIk = driverModel.GetComponent<DriverIK>();
+                driverModel.transform.SetParent(m_DriverIkSettings.transform);
+                driverModel.transform.localPosition = Vector3.zero;
+                driverModel.transform.localRotation = Quaternion.identity;
+                driverModel.GetComponent<DriverIK>().Init();
             }
         }
 

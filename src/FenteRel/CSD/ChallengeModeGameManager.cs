@@ -133,7 +133,7 @@ namespace FenteRel.CSD
 			NetworkListener.onDisconnectFromNetwork += NetworkListener_onDisconnectFromNetwork;
 
 			if (PhotonNetwork.room.PlayerCount < 2) {
-				this.NetworkListener_onDisconnectFromNetwork ();
+				NetworkListener_onDisconnectFromNetwork ();
 			}
 		}
 
@@ -200,16 +200,16 @@ namespace FenteRel.CSD
 
 		public void SpawnPlayer(int viewID,Vector3 pos,Quaternion rotation)
 		{
-			GameObject obj = Instantiate (carObject, pos, rotation);
+			GameObject car = Instantiate (carObject, pos, rotation);
 
-			PhotonView photonView =  obj.GetComponent<PhotonView> ();
+			PhotonView photonView =  car.GetComponent<PhotonView> ();
 			photonView.viewID = viewID;
 
 			if (photonView.isMine) {
-				cameraController.target = obj.transform;
-				myCar = obj;
+				cameraController.target = car.transform;
+				myCar = car;
 			} else {
-				obj.GetComponent<VPStandardInput> ().enabled = false;
+				car.GetComponent<VPStandardInput> ().enabled = false;
 			}
 		}
 		#endregion
@@ -218,9 +218,7 @@ namespace FenteRel.CSD
 			List<PhotonPlayer> playerList = new List<PhotonPlayer>(PhotonNetwork.playerList);
 			playerList = playerList.OrderBy (p => p.ID).ToList ();
 
-			int index = playerList.IndexOf(PhotonNetwork.player);
-
-			return index;
+			return playerList.IndexOf(PhotonNetwork.player);
 		}
 
 		public PhotonPlayer GetPlayerFromId(int playerID)
@@ -638,16 +636,16 @@ namespace FenteRel.CSD
 		}
 
 		[PunRPC]
-		public void SpawnPlayer_RPC(int spawnIndex, int id1) {
+		public void SpawnPlayer_RPC(int spawnIndex, int viewID) {
 			var spawnTransform = spawnTargets [spawnIndex];
-			GameObject obj = Instantiate (carObject, spawnTransform.position, spawnTransform.rotation);
-			PhotonView photonView = obj.GetComponent<PhotonView> ();
-			photonView.viewID = id1;
+			GameObject car = Instantiate (carObject, spawnTransform.position, spawnTransform.rotation);
+			PhotonView photonView = car.GetComponent<PhotonView> ();
+			photonView.viewID = viewID;
 
 			if (photonView.isMine) {
-				cameraController.target = obj.transform;
+				cameraController.target = car.transform;
 			} else {
-				obj.GetComponent<VPStandardInput> ().enabled = false;
+				car.GetComponent<VPStandardInput> ().enabled = false;
 			}
 		}
 

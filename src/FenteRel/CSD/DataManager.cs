@@ -311,7 +311,7 @@ namespace FenteRel.CSD
         /// </summary>
         private Dictionary<string, int> GetDefaultGameSettingData()
         {
-            Dictionary<string, int> defaultSetting = new Dictionary<string, int>()
+            return new Dictionary<string, int>()
             {
                 {"EnvironmentSettings", GetQualityLevelAccordingToDeviceConfig()},
                 {"TextureQualitySettings", GetQualityLevelAccordingToDeviceConfig()},
@@ -324,7 +324,6 @@ namespace FenteRel.CSD
                 {"SelectedThrottleControl", 0},
                 {"SelectedGearControl", 0}
             };
-            return defaultSetting;
         }
 
         /// <summary>

@@ -249,10 +249,10 @@ namespace FenteRel.CSD
             // The car is created locally and given the shared view ID, so ownership follows that
             // ID. Cars owned by others have their local input turned off.
             var go = Instantiate(carObject, pos, rotation);
-            PhotonView p = go.GetComponent<PhotonView>();
-            p.viewID = viewID;
+            PhotonView photonView = go.GetComponent<PhotonView>();
+            photonView.viewID = viewID;
 
-            if (p.isMine)
+            if (photonView.isMine)
             {
                 cameraController.target = go.transform;
                 myCar = go;

@@ -128,14 +128,13 @@ namespace FenteRel.CSD
             // Only the vehicle controller is kept, so the dummy is plain physics that the replay
             // follows.
             var extraMonoBehaviour = dummyCar.GetComponents<MonoBehaviour>();
-            foreach (var t in extraMonoBehaviour)
-                if (!(t is VPVehicleController))
-                    Destroy(t);
+            foreach (var behaviour in extraMonoBehaviour)
+                if (!(behaviour is VPVehicleController))
+                    Destroy(behaviour);
 
             yield return new WaitForEndOfFrame();
             dummyCar.SetActive(true);
 
-            var cashedBody = dummyCar.GetComponent<Rigidbody>();
             // Never ends by itself: each frame it feeds the dummy's height and rotation to the
             // replay until WaitForReplayEnd stops it.
             while (true)

@@ -327,17 +327,17 @@ namespace FenteRel.CSD
             Dictionary<string, string> header = new Dictionary<string, string>();
             header.Add("Authorization", headerAuthorization.ToString());
 
-            WWW w = new WWW(fetchDataWebAPILink, form.data, header);
+            WWW www = new WWW(fetchDataWebAPILink, form.data, header);
 
-            yield return w;
+            yield return www;
 
-            if (string.IsNullOrEmpty(w.error))
+            if (string.IsNullOrEmpty(www.error))
             {
                 try
                 {
                     // The response is a JSON object whose "data" field holds the serialized
                     // ProfileData and whose optional "id" field holds the backend record id.
-                    var returnValue =  ANMiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
+                    var returnValue =  ANMiniJSON.Json.Deserialize(www.text) as Dictionary<string, object>;
 
                     if (returnValue != null && returnValue.ContainsKey("data"))
                     {
@@ -374,7 +374,7 @@ namespace FenteRel.CSD
                 // On a network error no event is raised; the cloud copy's version is unknown, so
                 // SaveProfile uploads nothing over it until a later load succeeds.
                 currentProfile.profileDataVerison = float.MaxValue;
-                Debug.Log("Profile -> : Data fetching failed : " + w.error);
+                Debug.Log("Profile -> : Data fetching failed : " + www.error);
             }
         }
 
@@ -397,18 +397,18 @@ namespace FenteRel.CSD
             Dictionary<string, string> header = new Dictionary<string, string>();
             header.Add("Authorization", headerAuthorization.ToString());
 
-            WWW w = new WWW(saveDataWebAPILink, form.data, header);
+            WWW www = new WWW(saveDataWebAPILink, form.data, header);
 
-            yield return w;
+            yield return www;
 
-            if (string.IsNullOrEmpty(w.error))
+            if (string.IsNullOrEmpty(www.error))
             {
-                Debug.Log("Profile -> : Data Saving Success : " + w.text);
+                Debug.Log("Profile -> : Data Saving Success : " + www.text);
                 RaiseOnProfileDataSaved(true);
             }
             else
             {
-                Debug.Log("Profile -> : Data Saving Error : " + w.error);
+                Debug.Log("Profile -> : Data Saving Error : " + www.error);
                 RaiseOnProfileDataSaved(false);
             }
         }

@@ -216,9 +216,9 @@ namespace FenteRel.CSD
             AndroidJavaObject ca   = up.GetStatic<AndroidJavaObject>("currentActivity");
             AndroidJavaObject pm   = ca.Call<AndroidJavaObject>("getPackageManager");
             AndroidJavaObject list = pm.Call<AndroidJavaObject>("getInstalledPackages", 0);
-            int               num  = list.Call<int>("size");
+            int               packageCount = list.Call<int>("size");
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < packageCount; i++)
             {
                 AndroidJavaObject app     = list.Call<AndroidJavaObject>("get", i);
                 string            appName = app.Get<string>("packageName");

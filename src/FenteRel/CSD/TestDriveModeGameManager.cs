@@ -306,11 +306,11 @@ namespace FenteRel.CSD
             StartCoroutine(WaitIdleReplayAndStart(carInReplay));
         }
 
-        IEnumerator WaitIdleReplayAndStart(VPReplayCustom r)
+        IEnumerator WaitIdleReplayAndStart(VPReplayCustom replay)
         {
             // The replay going back to Idle means the intro has ended; the dummy is then removed
             // and the driver gets control after one second.
-            while (r.state != VPReplayCustom.State.Idle)
+            while (replay.state != VPReplayCustom.State.Idle)
             {
                 yield return 0;
             }

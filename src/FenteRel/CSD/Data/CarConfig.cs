@@ -53,8 +53,7 @@ namespace FenteRel.CSD.Data
         {
             // This is a shallow copy: the lists, dictionaries and carConfigData stay shared with
             // the source.
-            CarConfig carConfig = (CarConfig)this.MemberwiseClone ();
-            return carConfig;
+            return (CarConfig)MemberwiseClone ();
         }
 
         /// <summary>
@@ -74,11 +73,7 @@ namespace FenteRel.CSD.Data
 
         public static string EditorSerialize(CarConfig carConfig)
         {
-            string serializedData;
-            CarConfig cfg = carConfig;
-            serializedData = JsonUtility.ToJson (cfg);
-
-            return serializedData;
+            return JsonUtility.ToJson (carConfig);
         }
     }
 }

@@ -79,8 +79,7 @@ namespace FenteRel.CSD.Data
         {
             // This is a shallow copy: the upgrade lists and dictionaries stay shared with the
             // source.
-            CarConfigData CarConfigData = (CarConfigData)this.MemberwiseClone ();
-            return CarConfigData;
+            return (CarConfigData)MemberwiseClone ();
         }
 
 
@@ -271,11 +270,7 @@ namespace FenteRel.CSD.Data
 
     public string EditorSerialize(CarConfig carConfig)
     {
-        string serializedData;
-        CarConfig cfg = carConfig;
-        serializedData = JsonUtility.ToJson (cfg);
-
-        return serializedData;
+        return JsonUtility.ToJson (carConfig);
     }
 
     public void SetDefaultData()

@@ -26,9 +26,9 @@ namespace FenteRel.CSD.Data
         /// </summary>
         public int GetKeyCurrencyForInSufficientCoin(long value)
         {
-            long num = value - GetCurrency(CurrencyType.Coin);
-            Debug.Log(num);
-            return Mathf.Max(0, Mathf.CeilToInt(num/ 500f));
+            long shortfall = value - GetCurrency(CurrencyType.Coin);
+            Debug.Log(shortfall);
+            return Mathf.Max(0, Mathf.CeilToInt(shortfall/ 500f));
         }
 
         public void SetCurrency(CurrencyType type, long value)
