@@ -202,27 +202,27 @@ namespace FenteRel.CSD.UI
         {
             currentUpgradeLevel = View.GarageCarManager.carConfigController.EngineLevel + 1;
             isFinalValue = false;
-            CarConfigData kernal = View.GarageCarManager.carConfigController.carConfigData;
+            CarConfigData carConfigData = View.GarageCarManager.carConfigController.carConfigData;
             for (int i = 0; i < engines.Length; i++)
             {
-                GameObject obj = Instantiate(upgradeElementGO);
-                obj.SetActive(true);
-                scrollSnap.AddChild(obj);
-                obj.transform.localScale = Vector3.one;
-                var card = obj.GetComponent<SelectablePerformanceUpgradeElement>();
-                PerformanceUpgradeCardCofigurations p = new PerformanceUpgradeCardCofigurations();
-                p.itemName = engines[i].engineName.text["en"];
-                p.itemDetails = engines[i].engineDetail.text["en"];
+                GameObject cardObject = Instantiate(upgradeElementGO);
+                cardObject.SetActive(true);
+                scrollSnap.AddChild(cardObject);
+                cardObject.transform.localScale = Vector3.one;
+                var card = cardObject.GetComponent<SelectablePerformanceUpgradeElement>();
+                PerformanceUpgradeCardCofigurations cardConfig = new PerformanceUpgradeCardCofigurations();
+                cardConfig.itemName = engines[i].engineName.text["en"];
+                cardConfig.itemDetails = engines[i].engineDetail.text["en"];
                 // Engines up to the last installed one are already owned, so they show an empty
                 // price.
-                p.itemPrice = kernal.lastInstalledEngineIndex >= i ? new UpgradeCurrency() : engines[i].currency;
-                p.upgrade = engines[i];
-                p.powerUpgradeValue = engines[i].thisEngineHP - View.GarageCarManager.carConfigController.CarSpecification.MaxHorsePower;
-                p.torqueUpgradeValue = 0;
-                p.shiftTimeUpgradeValue = engines[i].defaultShiftInterval;
-                p.speedUpgradeValue = engines[i].topSpeed;
-                p.itemIndex = i;
-                card.SetConfig(p, View.GarageCarManager.commonSpriteContainer.engineSprites[engines[i].name], OnSelectUpgradeItem);
+                cardConfig.itemPrice = carConfigData.lastInstalledEngineIndex >= i ? new UpgradeCurrency() : engines[i].currency;
+                cardConfig.upgrade = engines[i];
+                cardConfig.powerUpgradeValue = engines[i].thisEngineHP - View.GarageCarManager.carConfigController.CarSpecification.MaxHorsePower;
+                cardConfig.torqueUpgradeValue = 0;
+                cardConfig.shiftTimeUpgradeValue = engines[i].defaultShiftInterval;
+                cardConfig.speedUpgradeValue = engines[i].topSpeed;
+                cardConfig.itemIndex = i;
+                card.SetConfig(cardConfig, View.GarageCarManager.commonSpriteContainer.engineSprites[engines[i].name], OnSelectUpgradeItem);
                 // Engine cards from the next level onward stay Open rather than Locked, so any
                 // later engine can be selected; earlier ones are Disabled.
                 card.SetState(currentUpgradeLevel > i ? UpgradeItemState.Disabled : UpgradeItemState.Open);
@@ -236,22 +236,22 @@ namespace FenteRel.CSD.UI
             isFinalValue = false;
             for (int i = 0; i < engineUpgrade.ItemCount; i++)
             {
-                GameObject obj = Instantiate(upgradeElementGO);
-                obj.SetActive(true);
-                scrollSnap.AddChild(obj);
-                obj.transform.localScale = Vector3.one;
-                var card = obj.GetComponent<SelectablePerformanceUpgradeElement>();
-                PerformanceUpgradeCardCofigurations p = new PerformanceUpgradeCardCofigurations();
-                p.itemName = engineUpgrade.items[i].name.text["en"];
-                p.itemDetails = engineUpgrade.items[i].details.text["en"];
-                p.itemPrice = engineUpgrade.items[i].currency;
-                p.upgrade = engineUpgrade;
-                p.powerUpgradeValue = engineUpgrade.items[i].engine.horsePower;
-                p.torqueUpgradeValue = 0;
-                p.shiftTimeUpgradeValue = 0;
-                p.speedUpgradeValue = engineUpgrade.items[i].engine.speedLimit;
-                p.itemIndex = i;
-                card.SetConfig(p, View.GarageCarManager.commonSpriteContainer.engineUpgradeSprites[i], OnSelectUpgradeItem);
+                GameObject cardObject = Instantiate(upgradeElementGO);
+                cardObject.SetActive(true);
+                scrollSnap.AddChild(cardObject);
+                cardObject.transform.localScale = Vector3.one;
+                var card = cardObject.GetComponent<SelectablePerformanceUpgradeElement>();
+                PerformanceUpgradeCardCofigurations cardConfig = new PerformanceUpgradeCardCofigurations();
+                cardConfig.itemName = engineUpgrade.items[i].name.text["en"];
+                cardConfig.itemDetails = engineUpgrade.items[i].details.text["en"];
+                cardConfig.itemPrice = engineUpgrade.items[i].currency;
+                cardConfig.upgrade = engineUpgrade;
+                cardConfig.powerUpgradeValue = engineUpgrade.items[i].engine.horsePower;
+                cardConfig.torqueUpgradeValue = 0;
+                cardConfig.shiftTimeUpgradeValue = 0;
+                cardConfig.speedUpgradeValue = engineUpgrade.items[i].engine.speedLimit;
+                cardConfig.itemIndex = i;
+                card.SetConfig(cardConfig, View.GarageCarManager.commonSpriteContainer.engineUpgradeSprites[i], OnSelectUpgradeItem);
                 // Only the card right after the installed level is Open. Cards before it are
                 // Disabled, and cards after it are Locked until the previous one is bought.
                 card.SetState(currentUpgradeLevel == i ? UpgradeItemState.Open : (i < currentUpgradeLevel ? UpgradeItemState.Disabled : UpgradeItemState.Locked));
@@ -265,21 +265,21 @@ namespace FenteRel.CSD.UI
             isFinalValue = true;
             for (int i = 0; i < turboUpgrade.ItemCount; i++)
             {
-                GameObject obj = Instantiate(upgradeElementGO);
-                obj.SetActive(true);
-                scrollSnap.AddChild(obj);
-                obj.transform.localScale = Vector3.one;
-                var card = obj.GetComponent<SelectablePerformanceUpgradeElement>();
-                PerformanceUpgradeCardCofigurations p = new PerformanceUpgradeCardCofigurations();
-                p.itemName = turboUpgrade.items[i].name.text["en"];
-                p.itemDetails = turboUpgrade.items[i].details.text["en"];
-                p.itemPrice = turboUpgrade.items[i].currency;
-                p.upgrade = turboUpgrade;
-                p.powerUpgradeValue = 0;
-                p.torqueUpgradeValue = turboUpgrade.items[i].turboRatio;
-                p.shiftTimeUpgradeValue = 0;
-                p.itemIndex = i;
-                card.SetConfig(p, View.GarageCarManager.commonSpriteContainer.turboUpgradeSprites[i], OnSelectUpgradeItem);
+                GameObject cardObject = Instantiate(upgradeElementGO);
+                cardObject.SetActive(true);
+                scrollSnap.AddChild(cardObject);
+                cardObject.transform.localScale = Vector3.one;
+                var card = cardObject.GetComponent<SelectablePerformanceUpgradeElement>();
+                PerformanceUpgradeCardCofigurations cardConfig = new PerformanceUpgradeCardCofigurations();
+                cardConfig.itemName = turboUpgrade.items[i].name.text["en"];
+                cardConfig.itemDetails = turboUpgrade.items[i].details.text["en"];
+                cardConfig.itemPrice = turboUpgrade.items[i].currency;
+                cardConfig.upgrade = turboUpgrade;
+                cardConfig.powerUpgradeValue = 0;
+                cardConfig.torqueUpgradeValue = turboUpgrade.items[i].turboRatio;
+                cardConfig.shiftTimeUpgradeValue = 0;
+                cardConfig.itemIndex = i;
+                card.SetConfig(cardConfig, View.GarageCarManager.commonSpriteContainer.turboUpgradeSprites[i], OnSelectUpgradeItem);
                 card.SetState(currentUpgradeLevel == i ? UpgradeItemState.Open : (i < currentUpgradeLevel ? UpgradeItemState.Disabled : UpgradeItemState.Locked));
                 upgradeList.Add(card);
             }
@@ -291,23 +291,23 @@ namespace FenteRel.CSD.UI
             isFinalValue = true;
             for (int i = 0; i < transmissionUpgrade.ItemCount; i++)
             {
-                GameObject obj = Instantiate(upgradeElementGO);
-                obj.SetActive(true);
-                scrollSnap.AddChild(obj);
-                obj.transform.localScale = Vector3.one;
-                var card = obj.GetComponent<SelectablePerformanceUpgradeElement>();
-                PerformanceUpgradeCardCofigurations p = new PerformanceUpgradeCardCofigurations();
-                p.itemName = transmissionUpgrade.items[i].name.text["en"];
-                p.itemDetails = transmissionUpgrade.items[i].details.text["en"];
-                p.itemPrice = transmissionUpgrade.items[i].currency;
-                p.upgrade = transmissionUpgrade;
-                p.powerUpgradeValue = 0;
-                p.torqueUpgradeValue = 0;
-                p.shiftTimeUpgradeValue = transmissionUpgrade.items[i].transmission.shiftTime;
-                p.forwardGearRatios = transmissionUpgrade.items[i].transmission.forwardGearRatios;
-                p.speedUpgradeValue = 0;
-                p.itemIndex = i;
-                card.SetConfig(p, View.GarageCarManager.commonSpriteContainer.transmissionUpgradeSprites[i], OnSelectUpgradeItem);
+                GameObject cardObject = Instantiate(upgradeElementGO);
+                cardObject.SetActive(true);
+                scrollSnap.AddChild(cardObject);
+                cardObject.transform.localScale = Vector3.one;
+                var card = cardObject.GetComponent<SelectablePerformanceUpgradeElement>();
+                PerformanceUpgradeCardCofigurations cardConfig = new PerformanceUpgradeCardCofigurations();
+                cardConfig.itemName = transmissionUpgrade.items[i].name.text["en"];
+                cardConfig.itemDetails = transmissionUpgrade.items[i].details.text["en"];
+                cardConfig.itemPrice = transmissionUpgrade.items[i].currency;
+                cardConfig.upgrade = transmissionUpgrade;
+                cardConfig.powerUpgradeValue = 0;
+                cardConfig.torqueUpgradeValue = 0;
+                cardConfig.shiftTimeUpgradeValue = transmissionUpgrade.items[i].transmission.shiftTime;
+                cardConfig.forwardGearRatios = transmissionUpgrade.items[i].transmission.forwardGearRatios;
+                cardConfig.speedUpgradeValue = 0;
+                cardConfig.itemIndex = i;
+                card.SetConfig(cardConfig, View.GarageCarManager.commonSpriteContainer.transmissionUpgradeSprites[i], OnSelectUpgradeItem);
                 card.SetState(currentUpgradeLevel == i ? UpgradeItemState.Open : (i < currentUpgradeLevel ? UpgradeItemState.Disabled : UpgradeItemState.Locked));
                 upgradeList.Add(card);
             }
@@ -319,22 +319,22 @@ namespace FenteRel.CSD.UI
             isFinalValue = false;
             for (int i = 0; i < intakeUpgrade.ItemCount; i++)
             {
-                GameObject obj = Instantiate(upgradeElementGO);
-                obj.SetActive(true);
-                scrollSnap.AddChild(obj);
-                obj.transform.localScale = Vector3.one;
-                var card = obj.GetComponent<SelectablePerformanceUpgradeElement>();
-                PerformanceUpgradeCardCofigurations p = new PerformanceUpgradeCardCofigurations();
-                p.itemName = intakeUpgrade.items[i].name.text["en"];
-                p.itemDetails = intakeUpgrade.items[i].details.text["en"];
-                p.itemPrice = intakeUpgrade.items[i].currency;
-                p.upgrade = intakeUpgrade;
-                p.powerUpgradeValue = intakeUpgrade.items[i].intake.horsePower;
-                p.torqueUpgradeValue = 0;
-                p.shiftTimeUpgradeValue = 0;
-                p.speedUpgradeValue = intakeUpgrade.items[i].intake.speedLimit;
-                p.itemIndex = i;
-                card.SetConfig(p, View.GarageCarManager.commonSpriteContainer.intakeUpgradeSprites[i], OnSelectUpgradeItem);
+                GameObject cardObject = Instantiate(upgradeElementGO);
+                cardObject.SetActive(true);
+                scrollSnap.AddChild(cardObject);
+                cardObject.transform.localScale = Vector3.one;
+                var card = cardObject.GetComponent<SelectablePerformanceUpgradeElement>();
+                PerformanceUpgradeCardCofigurations cardConfig = new PerformanceUpgradeCardCofigurations();
+                cardConfig.itemName = intakeUpgrade.items[i].name.text["en"];
+                cardConfig.itemDetails = intakeUpgrade.items[i].details.text["en"];
+                cardConfig.itemPrice = intakeUpgrade.items[i].currency;
+                cardConfig.upgrade = intakeUpgrade;
+                cardConfig.powerUpgradeValue = intakeUpgrade.items[i].intake.horsePower;
+                cardConfig.torqueUpgradeValue = 0;
+                cardConfig.shiftTimeUpgradeValue = 0;
+                cardConfig.speedUpgradeValue = intakeUpgrade.items[i].intake.speedLimit;
+                cardConfig.itemIndex = i;
+                card.SetConfig(cardConfig, View.GarageCarManager.commonSpriteContainer.intakeUpgradeSprites[i], OnSelectUpgradeItem);
                 card.SetState(currentUpgradeLevel == i ? UpgradeItemState.Open : (i < currentUpgradeLevel ? UpgradeItemState.Disabled : UpgradeItemState.Locked));
                 upgradeList.Add(card);
             }
@@ -406,16 +406,16 @@ namespace FenteRel.CSD.UI
         {
             int currentCarID = (int)View.DataManager.SelectedCarID;
             CarConfig carConfig = View.GarageCarManager.carConfigController.carConfig;
-            CarConfigData kernal = View.GarageCarManager.carConfigController.carConfigData;
-            int lastInstalledEngineIndex = kernal.lastInstalledEngineIndex;
+            CarConfigData carConfigData = View.GarageCarManager.carConfigController.carConfigData;
+            int lastInstalledEngineIndex = carConfigData.lastInstalledEngineIndex;
             long requiredAmount = 0;
 
-            // Iterates carConfig.engine and kernal.engineData in parallel, so both must hold at
+            // Iterates carConfig.engine and carConfigData.engineData in parallel, so both must hold at
             // least upgradeIndex entries.
             for (int i = 0; i < upgradeIndex; i++)
             {
                 var engine = carConfig.engine[i];
-                var engineData = kernal.engineData[i];
+                var engineData = carConfigData.engineData[i];
                 if (lastInstalledEngineIndex < i)
                 {
                     UpgradeCurrency eCurrency = engine.currency;
@@ -444,16 +444,16 @@ namespace FenteRel.CSD.UI
                 
                 upgradeList[upgradeIndex].Select();
                 lastSelectedIndex = upgradeIndex;
-                CarConfigData kernal = View.GarageCarManager.carConfigController.carConfigData;
+                CarConfigData carConfigData = View.GarageCarManager.carConfigController.carConfigData;
 
                 // Engine cards that were installed before, but are not the current engine, stay
                 // selectable so the player can switch back to them.
                 if (upgradeList[upgradeIndex].state == UpgradeItemState.Open 
-                    || (selectedUpgrade is Engine && kernal.lastInstalledEngineIndex >= upgradeIndex && kernal.installedEngineIndex != upgradeIndex))
+                    || (selectedUpgrade is Engine && carConfigData.lastInstalledEngineIndex >= upgradeIndex && carConfigData.installedEngineIndex != upgradeIndex))
                 {
                     if(selectedUpgrade is Engine)
                     {
-                        var engineData = kernal.engineData[upgradeIndex];
+                        var engineData = carConfigData.engineData[upgradeIndex];
                         // An engine that is reachable but not unlocked shows only the unlock
                         // button. The early return skips the install-button setup below.
                         if (!engineData.isUnlocked)
@@ -699,12 +699,12 @@ namespace FenteRel.CSD.UI
                 // recomputed against the new HP, and owned engines lose their price.
                 if(selectedUpgrade is Engine)
                 {
-                    CarConfigData kernal = View.GarageCarManager.carConfigController.carConfigData;
+                    CarConfigData carConfigData = View.GarageCarManager.carConfigController.carConfigData;
                     for (int i = 0; i < upgradeList.Count; i++)
                     {
                         
                         upgradeList[i].cardConfig.powerUpgradeValue = engines[i].thisEngineHP - View.GarageCarManager.carConfigController.CarSpecification.MaxHorsePower;
-                        if(i <= kernal.lastInstalledEngineIndex)
+                        if(i <= carConfigData.lastInstalledEngineIndex)
                         {
                             upgradeList[i].UpdateCurrency( new UpgradeCurrency());
                         }
@@ -838,13 +838,13 @@ namespace FenteRel.CSD.UI
 
         public void UnlockEngine()
         {
-            CarConfigData kernal = View.GarageCarManager.carConfigController.carConfigData;
-            EngineData engineData = kernal.engineData[lastSelectedIndex];
+            CarConfigData carConfigData = View.GarageCarManager.carConfigController.carConfigData;
+            EngineData engineData = carConfigData.engineData[lastSelectedIndex];
             // Unlocking one engine also unlocks every engine before it, matching the price that
             // included them.
             for (int i = 0; i <= lastSelectedIndex; i++)
             {
-                kernal.engineData[i].isUnlocked = true;
+                carConfigData.engineData[i].isUnlocked = true;
             }
             this.GlobalUIManager.GetView<InfoPopup>().Show("SUCCESSFULLY UNLOCKED", "SUCCESS");
             // Refreshes the buttons so the now unlocked engine shows the install button.
