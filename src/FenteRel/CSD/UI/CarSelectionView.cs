@@ -431,8 +431,8 @@ namespace FenteRel.CSD.UI
             // Top speed uses the last engine's final transmission's top gear at the rev limit with
             // the largest tyre.
             float lastGear = maxEngine.transmissionUpgrade.items[maxEngine.transmissionUpgrade.items.Count - 1].transmission.forwardGearRatios[gearRatios - 1];
-            float averageTyreDia = View.GarageCarManager.carConfigController.GetMaxWheelRadiusFromTyreList();
-            upgradedEngineData.maxSpeed = (float)Math.Round(carSpecifications.GetTopSpeedAtRPM(maxEngine.engine.rpmLimiterMax, lastGear, averageTyreDia));
+            float maxWheelRadius = View.GarageCarManager.carConfigController.GetMaxWheelRadiusFromTyreList();
+            upgradedEngineData.maxSpeed = (float)Math.Round(carSpecifications.GetTopSpeedAtRPM(maxEngine.engine.rpmLimiterMax, lastGear, maxWheelRadius));
 
             // Acceleration ceiling uses first gear on the smallest tyre, where full power reaches
             // the wheels at the lowest speed.
