@@ -65,8 +65,8 @@ namespace FenteRel.CSD.UI
         public void OnTurboUpgradeButton()
         {
             View.UnityAnalyticsManager.LogEvent("Turbo Upgrade");
-            TurboUpgrade engineUpgrade = View.GarageCarManager.carConfigController.TurboUpgrade;
-            GarageUIManager.GetView<PerformanceUpgradeView>().SetUpgradeData(engineUpgrade);
+            TurboUpgrade turboUpgrade = View.GarageCarManager.carConfigController.TurboUpgrade;
+            GarageUIManager.GetView<PerformanceUpgradeView>().SetUpgradeData(turboUpgrade);
             Hide(false);
             GarageUIManager.ShowView<PerformanceUpgradeView>();
         }
@@ -74,8 +74,8 @@ namespace FenteRel.CSD.UI
         public void OnTransmissionUpgradeButton()
         {
             View.UnityAnalyticsManager.LogEvent("Transmission Upgrade");
-            TransmissionUpgrade engineUpgrade = View.GarageCarManager.carConfigController.TransmissionUpgrade;
-            GarageUIManager.GetView<PerformanceUpgradeView>().SetUpgradeData(engineUpgrade);
+            TransmissionUpgrade transmissionUpgrade = View.GarageCarManager.carConfigController.TransmissionUpgrade;
+            GarageUIManager.GetView<PerformanceUpgradeView>().SetUpgradeData(transmissionUpgrade);
             Hide(false);
             GarageUIManager.ShowView<PerformanceUpgradeView>();
         }
@@ -83,8 +83,8 @@ namespace FenteRel.CSD.UI
         public void OnIntakeUpgradeButton()
         {
             View.UnityAnalyticsManager.LogEvent("Intake Upgrade");
-            IntakeUpgrade engineUpgrade = View.GarageCarManager.carConfigController.IntakeUpgrade;
-            GarageUIManager.GetView<PerformanceUpgradeView>().SetUpgradeData(engineUpgrade);
+            IntakeUpgrade intakeUpgrade = View.GarageCarManager.carConfigController.IntakeUpgrade;
+            GarageUIManager.GetView<PerformanceUpgradeView>().SetUpgradeData(intakeUpgrade);
             Hide(false);
             GarageUIManager.ShowView<PerformanceUpgradeView>();
         }
