@@ -459,10 +459,10 @@ namespace FenteRel.CSD.UI
             totalKeys.text = "-";
             for (int i = 0; i < totalRewards; i++)
             {
-                RaceRewardItem go = Instantiate(rewardPrefab, rewardItemContainer).GetComponent<RaceRewardItem>();
-                go.transform.localScale = Vector3.one;
-                go.Init(rewards[i]);
-                go.Show();
+                RaceRewardItem rewardItem = Instantiate(rewardPrefab, rewardItemContainer).GetComponent<RaceRewardItem>();
+                rewardItem.transform.localScale = Vector3.one;
+                rewardItem.Init(rewards[i]);
+                rewardItem.Show();
                 rewardMainRectTween.rectTrans.DOLocalMoveZ(10, .2f).SetDelay(.2f).SetEase(Ease.InExpo);
                 rewardMainRectTween.rectTrans.DOLocalMoveZ(0, .15f).SetDelay(.4f).SetEase(Ease.OutExpo);
                 // Waits one frame so the new row is laid out before the scroll position is reset
