@@ -88,11 +88,11 @@ namespace FenteRel.CSD.UI
         /// </summary>
         private Vector3 GetUIPositionFromWordPosition(Vector3 wordPosition)
         {
-            Vector2 ViewportPosition = Camera.main.WorldToScreenPoint(wordPosition);
-            Vector2 WorldObject_ScreenPosition;
+            Vector2 screenPosition = Camera.main.WorldToScreenPoint(wordPosition);
+            Vector2 localPosition;
 
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, ViewportPosition, canvas.worldCamera, out WorldObject_ScreenPosition);
-            return canvasRect.transform.TransformPoint(WorldObject_ScreenPosition);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, screenPosition, canvas.worldCamera, out localPosition);
+            return canvasRect.transform.TransformPoint(localPosition);
         }
 
         /// <summary>
