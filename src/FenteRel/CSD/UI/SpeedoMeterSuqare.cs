@@ -258,10 +258,10 @@ namespace FenteRel.CSD.UI
 
 			if (isThreshhold)
 			{
-				var getRect = instanceObj.GetComponent<RectTransform>().sizeDelta;
+				var sizeDelta = instanceObj.GetComponent<RectTransform>().sizeDelta;
 				// Threshold ticks are 10 units taller than the plain ticks.
-				getRect.y = getRect.y + 10;
-				instanceObj.GetComponent<RectTransform>().sizeDelta = getRect;
+				sizeDelta.y = sizeDelta.y + 10;
+				instanceObj.GetComponent<RectTransform>().sizeDelta = sizeDelta;
 			}
 
 			return new RPMMeterContainer()
