@@ -6,7 +6,7 @@ namespace FenteRel.CSD.UI
     using Network = com.FenteRel.Network;
     /// <summary>
     /// Row for one track in the music list; it reuses the room-row layout and keeps its track index
-    /// in roomIndex.
+    /// in musicIndex.
     /// </summary>
     public class MusicElementView : View
     {
@@ -25,7 +25,7 @@ namespace FenteRel.CSD.UI
 
         public TMPro.TMP_Text serialNoText;
 
-        int roomIndex;
+        int musicIndex;
 
         public override void OnEnable()
         {
@@ -35,13 +35,13 @@ namespace FenteRel.CSD.UI
         private void Update()
         {
             // Once the track list is shorter than this row's index, the row goes back to the pool.
-            if (musicPlayerView.CurrentMusics.Count < roomIndex + 1)
+            if (musicPlayerView.CurrentMusics.Count < musicIndex + 1)
             {
                 ResourceManager.Instance.ReturnObjectToPool(gameObject);
             }
             else
             {
-                SetNetworkRoom(roomIndex);
+                SetNetworkRoom(musicIndex);
             }
         }
 
@@ -50,14 +50,14 @@ namespace FenteRel.CSD.UI
         {
             if (index < musicPlayerView.CurrentMusics.Count)
             {
-                roomIndex = index;
+                musicIndex = index;
 
                 gameObject.SetActive(true);
 
-                serialNoText.text = (roomIndex + 1).ToString();
+                serialNoText.text = (musicIndex + 1).ToString();
                 // Shows the stored track name without its ".mp3" part; this reads _curMusicNames
                 // at the same index used for the paths list.
-                gameNameText.text = I2.Loc.LocalizationManager.ApplyRTLfix(musicPlayerView.MusicManager._curMusicNames[roomIndex].Replace(".mp3", string.Empty));
+                gameNameText.text = I2.Loc.LocalizationManager.ApplyRTLfix(musicPlayerView.MusicManager._curMusicNames[musicIndex].Replace(".mp3", string.Empty));
             }
         }
 
@@ -70,7 +70,7 @@ namespace FenteRel.CSD.UI
         {
             // Plays the path at this row's index in _curMusicPaths, the list the scroll view
             // counts from.
-            musicPlayerView.MusicManager.PlayMusic(musicPlayerView.MusicManager._curMusicPaths[roomIndex]);
+            musicPlayerView.MusicManager.PlayMusic(musicPlayerView.MusicManager._curMusicPaths[musicIndex]);
         }
 
         public void AddToPlayList()

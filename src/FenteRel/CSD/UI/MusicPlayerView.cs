@@ -40,20 +40,20 @@ namespace FenteRel.CSD.UI
         public List<PlayerView> playerElements = new List<PlayerView>();
 
         internal List<string> CurrentMusics {
-            get => _currnetRooms;
+            get => m_CurrentMusics;
             // Setting the list also sets the scroll view's cell count, so a new list needs only
             // RefreshCells afterwards.
             set {
-                _currnetRooms = value;
-                loopScrollRect.totalCount = _currnetRooms.Count;
+                m_CurrentMusics = value;
+                loopScrollRect.totalCount = m_CurrentMusics.Count;
             }
         }
 
 
-        private List<string> _currnetRooms = new List<string>();
+        private List<string> m_CurrentMusics = new List<string>();
         private void OnEnableView()
         {
-            CurrentMusics = GetRoomList();
+            CurrentMusics = GetMusicList();
             loopScrollRect.RefreshCells();
         }
 
@@ -69,13 +69,13 @@ namespace FenteRel.CSD.UI
         public void OnSearchValueChanged()
         {
             searchText = searchInputField.text;
-            // The search text is stored, but GetRoomList returns the full path list whatever it
+            // The search text is stored, but GetMusicList returns the full path list whatever it
             // holds.
-            CurrentMusics = GetRoomList();
+            CurrentMusics = GetMusicList();
             loopScrollRect.RefreshCells();
         }
 
-        public List<string> GetRoomList()
+        public List<string> GetMusicList()
         {
             return MusicManager._curMusicPaths;
         }
