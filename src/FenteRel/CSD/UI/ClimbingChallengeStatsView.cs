@@ -132,7 +132,7 @@ namespace FenteRel.CSD.UI
             }
             // The prize coins are added here, apart from any ad bonus, which OnAdShowSuccessfully
             // adds separately.
-            View.DataManager.currencies.AddCurrency(Data.CurrencyType.Coin, (int)total);
+            View.DataManager.currencies.AddCurrency(Data.CurrencyType.Coin, total);
         }
 
         public void OnTapToContinueButton()
