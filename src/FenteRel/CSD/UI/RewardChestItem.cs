@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using com.FenteRel.DOTweenExtension;
-using DG.Tweening;
 using FenteRel.CSD.Data;
 
 namespace FenteRel.CSD.UI
