@@ -149,8 +149,8 @@ namespace FenteRel.CSD.UI
         public int GetRewardAmount()
         {
             // A 0 to 99 roll below the percentage wins: 0 never wins, 100 always does.
-            bool isTrue = UnityEngine.Random.Range(0, 100) <  rewardPercentage;
-            if(isTrue)
+            bool isRewarded = UnityEngine.Random.Range(0, 100) <  rewardPercentage;
+            if(isRewarded)
             {
                 // The float Range includes its maximum and is truncated, so the result lies
                 // between x and y and reaches y only on an exact hit.

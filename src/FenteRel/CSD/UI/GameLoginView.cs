@@ -37,9 +37,9 @@ namespace FenteRel.CSD.UI
                 }
                 // Keeps the reference before clearing the image, because the texture can only be
                 // reached through the sprite.
-                Sprite s = logoImage.sprite;
+                Sprite logo = logoImage.sprite;
                 logoImage.sprite = null;
-                Resources.UnloadAsset(s.texture);
+                Resources.UnloadAsset(logo.texture);
             });
         }
 

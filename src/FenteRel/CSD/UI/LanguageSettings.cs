@@ -24,15 +24,15 @@ namespace FenteRel.CSD.UI
 
 		private void SetSelectedLanguageText()
 		{
-			string ret = "ENGLISH";
+			string languageText = "ENGLISH";
 			// Reads the language actually set on LocalizationManager, so any other language shows
 			// "ENGLISH".
 			if (LocalizationManager.CurrentLanguage.Equals("Arabic"))
 			{
 				// The Arabic label needs the RTL fix to render in the correct order.
-				ret = LocalizationManager.ApplyRTLfix("عربى");
+				languageText = LocalizationManager.ApplyRTLfix("عربى");
 			}
-			settingText.text = ret;
+			settingText.text = languageText;
 		}
 
 		/// <summary>

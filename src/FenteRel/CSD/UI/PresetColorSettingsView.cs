@@ -73,8 +73,8 @@ namespace FenteRel.CSD.UI
 
             // Int Range excludes the max, giving 5 to 9 colours; presetColorImageList needs at
             // least 9 entries or SetPresetImageColor goes out of range.
-            int randomNum = UnityEngine.Random.Range(5, 10);
-            for (int j = 0; j < randomNum; j++)
+            int colorCount = UnityEngine.Random.Range(5, 10);
+            for (int j = 0; j < colorCount; j++)
             {
                 presetColorList.Add(UnityEngine.Random.ColorHSV());
             }
