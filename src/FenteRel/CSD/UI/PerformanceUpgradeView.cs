@@ -612,10 +612,7 @@ namespace FenteRel.CSD.UI
             float speedMarkValue = Mathf.InverseLerp(speedSlider.currentValueSlider.minValue, speedSlider.currentValueSlider.maxValue, speedSlider.currentValueSlider.value);
             float shiftMarkValue = 1 - Mathf.InverseLerp(shiftTimeSlider.currentValueSlider.minValue, shiftTimeSlider.currentValueSlider.maxValue, shiftTimeSlider.currentValueSlider.value);
             float accMarkValue = Mathf.InverseLerp(accelerationSlider.currentValueSlider.minValue, accelerationSlider.currentValueSlider.maxValue, accelerationSlider.currentValueSlider.value);
-            float performance = (float)Math.Round(Mathf.InverseLerp(0, 5, accMarkValue + powerMarkValue + torqueMarkValue + speedMarkValue + shiftMarkValue) * 100, 2);
-
-
-            return performance;
+            return (float)Math.Round(Mathf.InverseLerp(0, 5, accMarkValue + powerMarkValue + torqueMarkValue + speedMarkValue + shiftMarkValue) * 100, 2);
         }
 
         private void PlayFeedbackSound(Upgrade upgrade)

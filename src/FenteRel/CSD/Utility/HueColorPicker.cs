@@ -88,9 +88,7 @@ namespace FenteRel.CSD.Utility
 			float _angle = colorPickerKnob.eulerAngles.z;
 			// eulerAngles come back in the range 0 to 360, so 90 degrees gives 0.25. A reading of
 			// exactly 0 takes the second branch and gives 1.
-			float _value = _angle > 0 ? _angle / 360 : (360 + _angle) / 360;
-
-			return _value;
+			return _angle > 0 ? _angle / 360 : (360 + _angle) / 360;
 		}
 
 		private double Angle(Vector2 start, Vector2 end) { return System.Math.Atan2(start.y - end.y, end.x - start.x) * Rad2Deg; }
