@@ -6,7 +6,6 @@ using UnityEngine;
 namespace FenteRel.CSD.UI
 {
     using Sirenix.OdinInspector;
-    using Manager = Manager;
     /// <summary>
     /// Gameplay UI root for challenge mode. It pushes the spawned car into the HUD whenever the car
     /// variable changes.

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace FenteRel.CSD.UI
 {
-    using Manager = Manager;
     public class GameModeSelectionView : View
     {
         public void OnClimbingRaceButton()
