@@ -69,21 +69,21 @@ namespace FenteRel.CSD.Utility
         /// </summary>
         public UpgradeText GetText(string key, string value)
         {
-            UpgradeText _partsName = new UpgradeText();
+            UpgradeText _partText = new UpgradeText();
             if (partsName.ContainsKey(key))
             {
                 foreach (var item in partsName[key])
                 {
                     if(item.text["en"] == value)
                     {
-                        _partsName.text["en"] = item.text["en"];
-                        _partsName.text["ar"] = item.text["ar"];
+                        _partText.text["en"] = item.text["en"];
+                        _partText.text["ar"] = item.text["ar"];
 
                         break;
                     }
                 }
             }
-            return _partsName;
+            return _partText;
         }
 
         public int GetFisrtTier
