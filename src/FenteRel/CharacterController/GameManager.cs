@@ -70,7 +70,7 @@ namespace FenteRel.CharacterController {
         void NetworkListener_onSpawnPlayer(string prefabId, Vector3 position, Quaternion rotation, int spawnId) {
             GameObject player = GetPrefab(int.Parse(prefabId));
             if (player != null) {
-                m_player = Instantiate(player, position, rotation) as GameObject;
+                m_player = Instantiate(player, position, rotation);
                 PhotonView pv = m_player.GetComponent<PhotonView>();
                 // The received view ID must be assigned before isMine is read, because PUN derives
                 // ownership from the view ID.
