@@ -38,26 +38,24 @@ namespace FenteRel.Utility
         }
         public string GetCurrentTimeInStringFormate()
         {
-            int minutes = Mathf.FloorToInt(currentTime);
-            int min = minutes / 60;
-            int secs = minutes % 60;
+            int totalSeconds = Mathf.FloorToInt(currentTime);
+            int min = totalSeconds / 60;
+            int secs = totalSeconds % 60;
             // Example: 75.4567 s gives 1 minute, 15 seconds, 457 milliseconds, shown as "
             // 1:15:457".
             int miliSecs = Mathf.RoundToInt(currentTime * 1000) % 1000;
-            string timer = string.Format("{0,3}:{1,2:00}:{2,3:000}", min, secs, miliSecs);
-            return timer;
+            return string.Format("{0,3}:{1,2:00}:{2,3:000}", min, secs, miliSecs);
         }
 
         public TimerTime GetCurrentTimeInTimeForamte()
         {
-            int minutes = Mathf.FloorToInt(currentTime);
-            TimerTime timerTime = new TimerTime()
+            int totalSeconds = Mathf.FloorToInt(currentTime);
+            return new TimerTime()
             {
-                minutes = minutes / 60,
-                seconds = minutes % 60,
+                minutes = totalSeconds / 60,
+                seconds = totalSeconds % 60,
                 miliSeconds = Mathf.RoundToInt(currentTime * 1000) % 1000,
             };
-            return timerTime;
         }
 
     }
