@@ -58,7 +58,7 @@ namespace FenteRel.Utility
                 DragGesture.Instance.OnPointerDownEvent.AddListener(DragGesture_OnPointerDown);
                 DragGesture.Instance.OnBeginDragEvent.AddListener(DragGesture_OnBeginDrag);
                 DragGesture.Instance.OnDragEvent.AddListener(DragGesture_OnDrag);
-                DragGesture.Instance.OnEndDragEvent.AddListener(ScreenGesture_OnEndDrag);
+                DragGesture.Instance.OnEndDragEvent.AddListener(DragGesture_OnEndDrag);
             }
         }
 
@@ -74,7 +74,7 @@ namespace FenteRel.Utility
                 DragGesture.Instance.OnPointerDownEvent.RemoveListener(DragGesture_OnPointerDown);
                 DragGesture.Instance.OnBeginDragEvent.RemoveListener(DragGesture_OnBeginDrag);
                 DragGesture.Instance.OnDragEvent.RemoveListener(DragGesture_OnDrag);
-                DragGesture.Instance.OnEndDragEvent.RemoveListener(ScreenGesture_OnEndDrag);
+                DragGesture.Instance.OnEndDragEvent.RemoveListener(DragGesture_OnEndDrag);
             }
         }
 
@@ -168,7 +168,7 @@ namespace FenteRel.Utility
             }
         }
 
-        void ScreenGesture_OnEndDrag(PointerEventData data)
+        void DragGesture_OnEndDrag(PointerEventData data)
         {
             freeLookCamera.m_XAxis.m_InputAxisValue = 0;
             freeLookCamera.m_YAxis.m_InputAxisValue = 0;
