@@ -29,19 +29,19 @@ namespace FenteRel
 		void OnEnable()
 		{
 			// Pickup turns the arrow on; delivery or a break turns it off.
-			AnimalManager.onCamelPickUP += AnimalManager_onCamelAtTent;
+			AnimalManager.onCamelPickUP += AnimalManager_onCamelPickUP;
 			Draggable.onDraggableItemCollect += Draggable_onDraggableItemCollect;
 			Draggable.onDraggableItemBreak += Draggable_onDraggableItemBreak;
 		}
 	
 		void OnDisable()
 		{
-			AnimalManager.onCamelPickUP -= AnimalManager_onCamelAtTent;
+			AnimalManager.onCamelPickUP -= AnimalManager_onCamelPickUP;
 			Draggable.onDraggableItemCollect -= Draggable_onDraggableItemCollect;
 			Draggable.onDraggableItemBreak -= Draggable_onDraggableItemBreak;
 		}
 
-		private void AnimalManager_onCamelAtTent()
+		private void AnimalManager_onCamelPickUP()
 		{
 			showDirection = true;
 			targetCar = OfflineModeGameManager.offlineCar.transform;
