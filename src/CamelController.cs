@@ -117,7 +117,7 @@ public class CamelController : MonoBehaviour
         }
     }
 
-    public void DieAnimal(Vector3 forceMagnitude, Vector3 direction)
+    public void DieAnimal(Vector3 force, Vector3 direction)
     {
         isDie = true;
         StopCoroutine("PlayAnimalBarking");
@@ -126,7 +126,7 @@ public class CamelController : MonoBehaviour
             dieSound.Play();
 
         ToggleCollider(false);
-        camelRagdollController.CamelDie(forceMagnitude, direction);
+        camelRagdollController.CamelDie(force, direction);
     }
 
     public void ToggleCollider(bool enable)
