@@ -127,10 +127,10 @@ namespace FenteRel.VPExtensions
         {
             // Values from vehicle.data are integers. Dividing by 1000 turns them into floats, and
             // Abs drops the sign.
-            int[] engineData = vehicle.data.Get(1);
+            int[] engineData = vehicle.data.Get(Channel.Vehicle);
 
-            m_EngineRpm.Set(Mathf.Abs(engineData[1] / 1000f));
-            m_EngineLoadRatio.Set(Mathf.Abs(engineData[5] / 1000f));
+            m_EngineRpm.Set(Mathf.Abs(engineData[VehicleData.EngineRpm] / 1000f));
+            m_EngineLoadRatio.Set(Mathf.Abs(engineData[VehicleData.EngineLoad] / 1000f));
         }
 
         void ProcessInterpolatedEngineAudio()

@@ -118,7 +118,7 @@ namespace FenteRel.VPExtensions
                 if (vehicle)
                 {
                     // Vehicle data stores rpm as an integer scaled by 1000.
-                    return vehicle.data.Get(1, 1) / 1000f;
+                    return vehicle.data.Get(Channel.Vehicle, VehicleData.EngineRpm) / 1000f;
                 }
 
                 return 0f;
@@ -134,35 +134,35 @@ namespace FenteRel.VPExtensions
         /// Use as integers for consistent output
         /// Example: 35.5809 returns 36 (36)
         /// </summary>
-        public int SpeedKPH { get { return Mathf.RoundToInt(vehicle.data.Get(1, 0) / 1000f * 3.600f); } }
+        public int SpeedKPH { get { return Mathf.RoundToInt(vehicle.data.Get(Channel.Vehicle, VehicleData.Speed) / 1000f * 3.600f); } }
 
-        public float SpeedKPHFloat { get { return vehicle.data.Get(1, 0) / 1000f * 3.600f; } }
+        public float SpeedKPHFloat { get { return vehicle.data.Get(Channel.Vehicle, VehicleData.Speed) / 1000f * 3.600f; } }
 
         /// <summary>
         /// 2.237 converts m/s to mph; the result is rounded to a whole number although the property
         /// is a float.
         /// </summary>
-        public float SpeedMPH { get { return Mathf.RoundToInt(vehicle.data.Get(1, 0) / 1000f * 2.237f); } }
+        public float SpeedMPH { get { return Mathf.RoundToInt(vehicle.data.Get(Channel.Vehicle, VehicleData.Speed) / 1000f * 2.237f); } }
         /// <summary>
         /// CurrentGear
         /// </summary>
-        public int Gear { get { return vehicle.data.Get(1, 11); } }
-        public int ManualGear { get { return vehicle.data.Get(0, 5); } }
+        public int Gear { get { return vehicle.data.Get(Channel.Vehicle, VehicleData.GearboxGear); } }
+        public int ManualGear { get { return vehicle.data.Get(Channel.Input, InputData.Gear); } }
         /// <summary>
         /// Gear Information
         /// </summary>
         public int TotalGears { get { return m_Gearbox.settings.forwardGearRatios.Length; } }
         public float[] ForwardGearRatios { get { return m_Gearbox.settings.forwardGearRatios; } set { m_Gearbox.settings.forwardGearRatios = value; } }
 
-        public float EngineTorque { get { return vehicle.data.Get(1, 6) / 1000f; } }
+        public float EngineTorque { get { return vehicle.data.Get(Channel.Vehicle, VehicleData.EngineTorque) / 1000f; } }
 
-        public float EngineLoad { get { return vehicle.data.Get(1, 5) / 1000f; } }
+        public float EngineLoad { get { return vehicle.data.Get(Channel.Vehicle, VehicleData.EngineLoad) / 1000f; } }
 
         public float EngineLoadRaw
         {
             get
             {
-                float load = (vehicle.data.Get(1, 5)) / 1000f;
+                float load = vehicle.data.Get(Channel.Vehicle, VehicleData.EngineLoad) / 1000f;
 
                 // Load reads zero while the engine is cut at full throttle, so this reports full
                 // load instead.
@@ -178,7 +178,7 @@ namespace FenteRel.VPExtensions
         /// <summary>
         /// The limiter channel reads zero while the rev limiter is cutting.
         /// </summary>
-        public bool EngineLimiter { get { return vehicle.data.Get(1, 4) == 0; } }
+        public bool EngineLimiter { get { return vehicle.data.Get(Channel.Vehicle, VehicleData.EngineFiring) == 0; } }
 
 
         public float HandbrakeTorque { get { return ((VPVehicleController)this.vehicle).brakes.handbrakeTorque; } set { ((VPVehicleController)vehicle).brakes.handbrakeTorque = value; } }
@@ -199,7 +199,7 @@ namespace FenteRel.VPExtensions
         /// <summary>
         /// Input
         /// </summary>
-        public float Throttle { get { return vehicle.data.Get(0, 1) / 10000f; } }
+        public float Throttle { get { return vehicle.data.Get(Channel.Input, InputData.Throttle) / 10000f; } }
 
 
         public float TurboRatio { get { return m_TurboRatio; } set { m_TurboRatio = value; } }
@@ -220,9 +220,7 @@ namespace FenteRel.VPExtensions
 
                 float upperGearTopSpeedMPH = GetTopSpeedOfGear(0) / 1.609344f;
 
-                float force = horsepowerTTToUs * (MaxHorsePower / upperGearTopSpeedMPH);
-
-                return force;
+                return horsepowerTTToUs * (MaxHorsePower / upperGearTopSpeedMPH);
             }
         }
         public float Acceleration
@@ -397,7 +395,7 @@ namespace FenteRel.VPExtensions
             }
 
             // Divides by wheelCount, so a vehicle with no wheels yields NaN.
-            return slip / (float)vehicle.wheelCount;
+            return slip / vehicle.wheelCount;
         }
 
         public void Refresh()

@@ -129,13 +129,12 @@ namespace FenteRel.VPExtensions
         }
         public override void FixedUpdateVehicle()
         {
-            vehicleData = vehicle.data.Get(1);
+            vehicleData = vehicle.data.Get(Channel.Vehicle);
 
-            // Channel 1 is engine rpm and 5 is load, both scaled by 1000; Abs keeps rates
-            // positive.
-            m_engineRpm.Set(Mathf.Abs(vehicleData[1] / 1000f));
+            // Engine rpm and load are both scaled by 1000; Abs keeps rates positive.
+            m_engineRpm.Set(Mathf.Abs(vehicleData[VehicleData.EngineRpm] / 1000f));
 
-            m_engineLoadRatio.Set(Mathf.Abs(vehicleData[5] / 1000f));
+            m_engineLoadRatio.Set(Mathf.Abs(vehicleData[VehicleData.EngineLoad] / 1000f));
 
             for (int i = 0; i < exhaustParticles.Length; i++)
             {
@@ -158,7 +157,7 @@ namespace FenteRel.VPExtensions
         {
             // A backfire fires once when throttle and load are both below half and rpm sits in the
             // 500 rpm band just under the cutoff.
-            if (isExhaustFired == false && vehicle.data.Get(0, 1) / 10000f < 0.5f && m_engineLoadRatio.Get() < 0.5f &&
+            if (isExhaustFired == false && vehicle.data.Get(Channel.Input, InputData.Throttle) / 10000f < 0.5f && m_engineLoadRatio.Get() < 0.5f &&
             m_engineRpm.Get() < exhaustFireCutoffRPM && m_engineRpm.Get() > exhaustFireCutoffRPM - 500f)
             {
                 isExhaustFired = true;
