@@ -86,7 +86,7 @@ namespace FenteRel.VPExtensions
             // The sum is divided only when more than one wheel is grounded; with zero or one
             // grounded wheel the sum stands as is, so no wheels gives 0.
             if(numWheelsGrounded > 1)
-                offroadSpeed /= (float)numWheelsGrounded;
+                offroadSpeed /= numWheelsGrounded;
             // Exponential smoothing toward the averaged speed; with rate 20 at 0.02 s per frame
             // the factor is 0.4, and at 0.05 s or longer it clamps to 1, so the value snaps with
             // no smoothing.
@@ -95,19 +95,19 @@ namespace FenteRel.VPExtensions
            // Skid is averaged over all wheels, not just grounded ones, so airborne wheels pull the
            // level down: one wheel fully skidding on a four-wheel car gives 0.25.
            skid  /= vehicle.wheelCount;
-            float valueTemp;
+            float speedRatio;
             float volume;
             // Below minSpeed the volume ramps from zero at offroadCutoutSpeed up to minVolume at
             // minSpeed, and from there up to maxVolume at maxSpeed.
             if (m_offroadSpeed < tire.minSpeed)
             {
-                valueTemp = Mathf.InverseLerp(offroadCutoutSpeed, tire.minSpeed, m_offroadSpeed);
-                volume = Mathf.Lerp(0f, tire.minVolume, valueTemp);
+                speedRatio = Mathf.InverseLerp(offroadCutoutSpeed, tire.minSpeed, m_offroadSpeed);
+                volume = Mathf.Lerp(0f, tire.minVolume, speedRatio);
             }
             else
             {
-                valueTemp = Mathf.InverseLerp(tire.minSpeed, tire.maxSpeed, m_offroadSpeed);
-                volume = Mathf.Lerp(tire.minVolume, tire.maxVolume, valueTemp);
+                speedRatio = Mathf.InverseLerp(tire.minSpeed, tire.maxSpeed, m_offroadSpeed);
+                volume = Mathf.Lerp(tire.minVolume, tire.maxVolume, speedRatio);
             }
 
             if (tire.tireEvent.Event.isValid())

@@ -177,8 +177,7 @@ namespace FenteRel.VPExtensions
                 var velo = Mathf.Clamp(WheelState.wheelVelocity.magnitude / 10f, 0, 1);
                 emmis_ForceDust.rateOverTimeMultiplier = Mathf.Abs(slip) * Ground.slipDust_MaxEmmision;
                 main_ForceDust.startLifetimeMultiplier = Mathf.Lerp(Ground.slipDust_LifeTime.x, Ground.slipDust_LifeTime.y, 1f - velo);
-                var calc = Mathf.Lerp(Ground.slipDust_MaxForce.x, Ground.slipDust_MaxForce.y, engineTorque);
-                main_ForceDust.startSpeedMultiplier = calc;
+                main_ForceDust.startSpeedMultiplier = Mathf.Lerp(Ground.slipDust_MaxForce.x, Ground.slipDust_MaxForce.y, engineTorque);
                 main_ForceDust.startColor = Ground.slipDust_StartColor;
             }
             else
@@ -215,8 +214,7 @@ namespace FenteRel.VPExtensions
                 // in 0..1.
                 sandFlyIntensity = Mathf.Abs(engineTorque * slip);
                 main_DustSpread.startLifetimeMultiplier = Mathf.Lerp(Ground.dustSpread_LifeTime.x, Ground.dustSpread_LifeTime.y, 1f - velo);
-                var calc = Mathf.Lerp(Ground.dustSpread_MaxForce.x, Ground.dustSpread_MaxForce.y, engineTorque);
-                main_DustSpread.startSpeedMultiplier = calc * speedMod;
+                main_DustSpread.startSpeedMultiplier = Mathf.Lerp(Ground.dustSpread_MaxForce.x, Ground.dustSpread_MaxForce.y, engineTorque) * speedMod;
                 main_DustSpread.startColor = Ground.dustSpread_StartColor;
             }
             else
