@@ -108,8 +108,8 @@ namespace FenteRel.VPExtensions
             // Release hides it again.
             if (moveToTouch)
             {
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(m_CachedTransform, eventData.position, eventData.pressEventCamera, out Vector2 screenPos);
-                steeringRectTrans.localPosition = screenPos;
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(m_CachedTransform, eventData.position, eventData.pressEventCamera, out Vector2 localPoint);
+                steeringRectTrans.localPosition = localPoint;
                 steeringImage.enabled = true;
             }
         }

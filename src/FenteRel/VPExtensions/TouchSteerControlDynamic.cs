@@ -19,8 +19,8 @@ namespace FenteRel.VPExtensions
         /// </summary>
         public void OnPointerDown(PointerEventData eventData)
         {
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, eventData.position, eventData.pressEventCamera, out Vector2 screenPos);
-            target.anchoredPosition = screenPos;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, eventData.position, eventData.pressEventCamera, out Vector2 localPoint);
+            target.anchoredPosition = localPoint;
         }
     }
 }

@@ -585,7 +585,7 @@ namespace FenteRel.VPExtensions
 		IEnumerator ToggelEngine(bool toStartEngine)
 		{
 			int count = 0;
-			bool m_ignitionKeyReleased = false;
+			bool ignitionKeyReleased = false;
 			externalIgnition = IgnitionKey.Drive;
 
 			yield return 0;
@@ -600,12 +600,12 @@ namespace FenteRel.VPExtensions
 				else if (ignitionKeyState == 0)
 				{
 					externalIgnition = IgnitionKey.Off;
-					m_ignitionKeyReleased = true;
+					ignitionKeyReleased = true;
 				}
 				count++;
 				// The limit ends the loop even if the engine never responded; when starting, only
 				// this limit ever ends it.
-				if (m_ignitionKeyReleased || count > 50 /* < safety cutoff */)
+				if (ignitionKeyReleased || count > 50 /* < safety cutoff */)
 					break;
 				yield return 0;
 			}
