@@ -148,7 +148,7 @@ namespace FenteRel.Upgrades
         {
             // The indexer throws if this car never had an object instantiated, even when the
             // dictionary exists.
-            if (m_InstantiatedObject is object)
+            if (m_InstantiatedObject != null)
             {
                 Dictionary<string, object> data = (Dictionary<string, object>) upgradable;
                 bool forcePlace = false;
