@@ -98,9 +98,9 @@ namespace com.FenteRel.Network
 				NetworkDebug.LogError ("Invalid view id for spawn : " + spawnId);
 				return;
 			}
-			GameObject player = GetPrefab (parsedPrefabId);
-			if (player != null) {
-				m_player = Instantiate (player, position, rotation);
+			GameObject prefab = GetPrefab (parsedPrefabId);
+			if (prefab != null) {
+				m_player = Instantiate (prefab, position, rotation);
 				PhotonView view = m_player.GetComponent<PhotonView> ();
 				view.viewID = spawnId;
 				// Only the local player's object gets the camera, placed behind and above it.
@@ -117,15 +117,15 @@ namespace com.FenteRel.Network
 
 		private void NetworkListener_OnPlayerDisconnectedFromRoom (NetworkPlayer player)
 		{
-			PhotonPlayer p = player.Self as PhotonPlayer;
+			PhotonPlayer photonPlayer = player.Self as PhotonPlayer;
 			// Only objects recorded through AddPlayer are removed; when Photon auto-cleans,
 			// nothing is done here.
-			if (!m_settings.autoCleanUpPlayerObjects && m_connectedPlayers.ContainsKey (p)) {
-				for (int i = 0; i < m_connectedPlayers [p].Count; i++) {
+			if (!m_settings.autoCleanUpPlayerObjects && m_connectedPlayers.ContainsKey (photonPlayer)) {
+				for (int i = 0; i < m_connectedPlayers [photonPlayer].Count; i++) {
 					if (m_settings.useManualInstantiation) {
-						Destroy (m_connectedPlayers [p] [i].gameObject);
+						Destroy (m_connectedPlayers [photonPlayer] [i].gameObject);
 					} else {
-						PhotonNetwork.Destroy (m_connectedPlayers [p] [i].gameObject);
+						PhotonNetwork.Destroy (m_connectedPlayers [photonPlayer] [i].gameObject);
 					}
 				}
 			}

@@ -14,8 +14,8 @@ namespace com.FenteRel.Network
 		public void Awake ()
 		{
 			if (FindObjectOfType<NetworkManager> () == null) {
-				GameObject obj = new GameObject ("Network Manager");
-				obj.AddComponent<NetworkManager> ().Init (networkSource, settings);
+				GameObject managerObject = new GameObject ("Network Manager");
+				managerObject.AddComponent<NetworkManager> ().Init (networkSource, settings);
 				
 			}
 		}
