@@ -16,8 +16,7 @@ namespace com.FenteRel.Network
 				return new NullNetworkController ();
 			case NetworkSource.PUN:
 				// Added as a component because PUNController needs Unity lifecycle calls.
-				INetwork instance = gameObject.AddComponent<PUNController> ();
-				return instance;
+				return gameObject.AddComponent<PUNController> ();
 			case NetworkSource.SFS2X:
 				return new NullNetworkController ();
 			default:
