@@ -54,23 +54,23 @@ namespace com.FenteRel.DOTweenExtension
             // own components.
             UITweenOdin[] uiTweeners = gameObject.GetComponentsInChildren<UITweenOdin>(true);
 
-            List<UITweenerGroupOdin> uiTweeners2 = new List<UITweenerGroupOdin>();
+            List<UITweenerGroupOdin> groupEntries = new List<UITweenerGroupOdin>();
             UITweenOdin rootUITween = gameObject.GetComponent<UITweenOdin>();
             for (int i = 0; i < uiTweeners.Length; i++)
             {
                 // This object's own UITweenOdin is left out so it does not play itself as a child.
                 if(rootUITween == null || (rootUITween != null && rootUITween.GetInstanceID() != uiTweeners[i].GetInstanceID()))
                 {
-                    UITweenerGroupOdin temp = new UITweenerGroupOdin();
-                    temp.uiTween = uiTweeners[i];
-                    temp.executionDelay = 0;
-                    uiTweeners2.Add(temp);
+                    UITweenerGroupOdin entry = new UITweenerGroupOdin();
+                    entry.uiTween = uiTweeners[i];
+                    entry.executionDelay = 0;
+                    groupEntries.Add(entry);
                 }
                
             }
 
             // Replaces the whole list, so any delays set by hand are reset to 0.
-            group.uiTweenerGroup = uiTweeners2.ToArray();
+            group.uiTweenerGroup = groupEntries.ToArray();
         }
     }
 }
