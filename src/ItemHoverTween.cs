@@ -28,7 +28,7 @@ public class ItemHoverTween : MonoBehaviour , IPointerEnterHandler, IPointerExit
 	public bool playTweenAfterClick = true;
 
 	private RectTransform m_RectTransform;
-	private Vector3 m_Vector;
+	private Vector3 m_RestValue;
 	private bool m_Down;
 
 	void Start()
@@ -36,13 +36,13 @@ public class ItemHoverTween : MonoBehaviour , IPointerEnterHandler, IPointerExit
 		m_RectTransform = GetComponent<RectTransform>();
 
 		if(hoverType == HoverType.TwoD)
-			m_Vector = m_RectTransform.localScale;
+			m_RestValue = m_RectTransform.localScale;
 		else
 		{
 			// ThreeD keeps the resting x and y. z is forced to 0, so the out tween returns to z 0,
 			// not to the starting z.
-			m_Vector = m_RectTransform.anchoredPosition3D;
-			m_Vector.z = 0f;
+			m_RestValue = m_RectTransform.anchoredPosition3D;
+			m_RestValue.z = 0f;
 		}
 	}
 
@@ -53,7 +53,7 @@ public class ItemHoverTween : MonoBehaviour , IPointerEnterHandler, IPointerExit
 		if(hoverType == HoverType.TwoD)
 			tween = m_RectTransform.DOScale(Vector3.one * Mathf.Abs(hoverOffset), settings.duration).SetDelay(settings.delay);
 		else
-			tween = m_RectTransform.DOAnchorPos3D(new Vector3(m_Vector.x, m_Vector.y, hoverOffset), settings.duration).SetDelay(settings.delay);
+			tween = m_RectTransform.DOAnchorPos3D(new Vector3(m_RestValue.x, m_RestValue.y, hoverOffset), settings.duration).SetDelay(settings.delay);
 
 		if(settings.easeType == UITweenEaseTypeOdin.Standard)
 			tween.SetEase(settings.ease);
@@ -66,9 +66,9 @@ public class ItemHoverTween : MonoBehaviour , IPointerEnterHandler, IPointerExit
 		Tweener tween;
 
 		if(hoverType == HoverType.TwoD)
-			tween = m_RectTransform.DOScale(m_Vector, settings.duration).SetDelay(settings.delay);
+			tween = m_RectTransform.DOScale(m_RestValue, settings.duration).SetDelay(settings.delay);
 		else
-			tween = m_RectTransform.DOAnchorPos3D(m_Vector, settings.duration).SetDelay(settings.delay);
+			tween = m_RectTransform.DOAnchorPos3D(m_RestValue, settings.duration).SetDelay(settings.delay);
 
 		if(settings.easeType == UITweenEaseTypeOdin.Standard)
 			tween.SetEase(settings.ease);
