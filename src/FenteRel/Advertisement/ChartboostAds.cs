@@ -138,30 +138,30 @@ namespace FenteRel.Advertisement
         /// </summary>
         void didInitialize(bool status)
         {
-            UnityEngine.Debug.Log(string.Format("didInitialize: {0}", status));
+            Debug.Log(string.Format("didInitialize: {0}", status));
             CacheInterstitialAd();
             CacheVideoAd();
         }
 
         void didFailToLoadInterstitial(CBLocation location, CBImpressionError error)
         {
-            UnityEngine.Debug.Log(string.Format("didFailToLoadInterstitial: {0} at location {1}", error, location));
+            Debug.Log(string.Format("didFailToLoadInterstitial: {0} at location {1}", error, location));
         }
 
         void didCloseInterstitial(CBLocation location)
         {
-            UnityEngine.Debug.Log("didCloseInterstitial: " + location);
+            Debug.Log("didCloseInterstitial: " + location);
             Manager.AdManager.OnInterstitialClosed(AdProvider.Chartboost);
         }
 
         void didCacheInterstitial(CBLocation location)
         {
-            UnityEngine.Debug.Log("didCacheInterstitial: " + location);
+            Debug.Log("didCacheInterstitial: " + location);
         }
 
         void didFailToLoadRewardedVideo(CBLocation location, CBImpressionError error)
         {
-            UnityEngine.Debug.Log(string.Format("didFailToLoadRewardedVideo: {0} at location {1}", error, location));
+            Debug.Log(string.Format("didFailToLoadRewardedVideo: {0} at location {1}", error, location));
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace FenteRel.Advertisement
         /// </summary>
         void didCloseRewardedVideo(CBLocation location)
         {
-            UnityEngine.Debug.Log("didCloseRewardedVideo: " + location);
+            Debug.Log("didCloseRewardedVideo: " + location);
             if (!rewardedVideoCompleted)
                 Manager.AdManager.OnFailedToDisplayAd(AdProvider.Chartboost);
             rewardedVideoCompleted = false;
@@ -178,7 +178,7 @@ namespace FenteRel.Advertisement
 
         void didCacheRewardedVideo(CBLocation location)
         {
-            UnityEngine.Debug.Log("didCacheRewardedVideo: " + location);
+            Debug.Log("didCacheRewardedVideo: " + location);
         }
 
         /// <summary>
@@ -186,14 +186,14 @@ namespace FenteRel.Advertisement
         /// </summary>
         void didCompleteRewardedVideo(CBLocation location, int reward)
         {
-            UnityEngine.Debug.Log(string.Format("didCompleteRewardedVideo: reward {0} at location {1}", reward, location));
+            Debug.Log(string.Format("didCompleteRewardedVideo: reward {0} at location {1}", reward, location));
             rewardedVideoCompleted = true;
             Manager.AdManager.OnVideoAdFinished(AdProvider.Chartboost);
         }
 
         void willDisplayVideo(CBLocation location)
         {
-            UnityEngine.Debug.Log("willDisplayVideo: " + location);
+            Debug.Log("willDisplayVideo: " + location);
         }
     }
 }
